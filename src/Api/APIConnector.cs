@@ -1,0 +1,154 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+using System;
+using UnityEngine;
+
+namespace Api
+{
+    /// <summary>
+    /// Singleton MonoBehaviour that sends JSON requests and passes the reply text, or the error
+    /// text, to a parser supplied by each endpoint controller.
+    /// </summary>
+    public class APIConnector : MonoBehaviour
+    {
+        /// <summary>
+        /// Number of one-second ticks CheckTimeout waits, so a POST is reported as "timeout" after
+        /// about eight seconds.
+        /// </summary>
+        public const int WAIT_TIME = 8;
+
+        public string baseUrl = "http://studio.example/game/web/api/";
+
+        public static APIConnector instance;
+
+        private int timer = 0;
+
+        private bool requestEnded = false;
+
+        private IEnumerator coroutineCheckTimeOut;
+
+        private IEnumerator coroutineWaitForRequest;
+
+        public static APIConnector Instance
+        {
+            get
+            {
+                return instance;
+            }
+        }
+
+        private void Awake()
+        {
+            // A second copy destroys its own GameObject, so the first instance is the one kept
+            // across scene loads.
+            if (instance != null && instance != this)
+            {
+                Destroy(this.gameObject);
+                return;
+            }
+
+            instance = this;
+            DontDestroyOnLoad(this.gameObject);
+        }
+
+        public WWW GET<T1, T2>(string url, Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
+        {
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            headers.Add("Content-Type", "application/json");
+
+            byte[] bodyRaw = Encoding.UTF8.GetBytes(string.Empty);
+
+            WWW www = new WWW(url, bodyRaw, headers);
+            // Unlike POST, no timeout coroutine is started here, so this call waits for as long as
+            // WWW takes.
+            StartCoroutine(WaitForRequest(www, onComplete, onCompleteTop));
+
+            return www;
+        }
+
+        public WWW POST<T1, T2>(string url, string req, Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
+        {
+            WWWForm form = new WWWForm();
+            Dictionary<string, string> headers = new Dictionary<string, string>();
+            headers.Add("Content-Type", "application/json");
+
+            byte[] bodyRaw = Encoding.UTF8.GetBytes(req);
+
+            WWW www = new WWW(url, bodyRaw, headers);
+            // These fields belong to the instance, so only one POST is tracked at a time, and
+            // starting another resets the timer and replaces the stored coroutines.
+            requestEnded = false;
+            timer = 0;
+            coroutineWaitForRequest = WaitForRequest(www, onComplete, onCompleteTop);
+            StartCoroutine(coroutineWaitForRequest);
+
+            coroutineCheckTimeOut = CheckTimeout(onComplete, onCompleteTop);
+            StartCoroutine(coroutineCheckTimeOut);
+
+            return www;
+        }
+
+        public IEnumerator CheckTimeout<T1, T2>(Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
+        {
+            Debug.Log("GOING!");
+
+            // The loop ends after WAIT_TIME ticks, or earlier once WaitForRequest sets
+            // requestEnded.
+            while (timer < WAIT_TIME && !requestEnded)
+            {
+                timer++;
+                yield return new WaitForSeconds(1);
+            }
+
+            if (!requestEnded)
+            {
+                Debug.Log("GOING END!");
+                StopCoroutine(coroutineCheckTimeOut);
+                // Stopping WaitForRequest keeps a late reply from calling onComplete again after
+                // "timeout" has been reported.
+                StopCoroutine(coroutineWaitForRequest);
+
+                // The parsers treat "timeout" as a non-JSON reply and report it as networkErr.
+                onComplete(onCompleteTop, "timeout");
+
+                requestEnded = true;
+            }
+            else
+            {
+                Debug.Log("STOP CHECKTIMEOUT");
+                StopCoroutine(coroutineCheckTimeOut);
+            }
+        }
+
+        private IEnumerator WaitForRequest<T1, T2>(WWW www, Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
+        {
+            Debug.Log("GOING FIRST!");
+
+            yield return www;
+
+            Debug.Log("STOP GOING!");
+
+            // This is set before the callback runs, so on its next tick CheckTimeout takes the
+            // else branch and does not report a timeout.
+            requestEnded = true;
+            StopCoroutine(coroutineCheckTimeOut);
+
+            if (www.error == null)
+            {
+                Debug.Log("success apiconnector");
+                Debug.Log(www.text);
+
+                onComplete(onCompleteTop, www.text);
+            }
+            else
+            {
+                Debug.Log("error apiconnector");
+                Debug.Log(www.error);
+
+                // The parser receives the error string instead of a body.
+                onComplete(onCompleteTop, www.error);
+            }
+        }
+    }
+}
