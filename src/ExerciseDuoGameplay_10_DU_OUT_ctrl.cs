@@ -1,10 +1,8 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using GameUtilities;
 using LorbeNix;
 using UnityEngine.Audio;
-using RoutineUtilities;
 
 /// <summary>
 /// Outdoor duo exercise. It has the same detection and timing logic as the indoor screen, but the

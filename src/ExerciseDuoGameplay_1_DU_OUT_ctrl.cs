@@ -1,10 +1,8 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using GameUtilities;
 using LorbeNix;
 using UnityEngine.Audio;
-using RoutineUtilities;
 
 /// <summary>
 /// Outdoor duo exercise that plays a second looping source, karateAudio, alongside the exercise

@@ -1,10 +1,8 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using GameUtilities;
 using LorbeNix;
 using UnityEngine.Audio;
-using RoutineUtilities;
 
 /// <summary>
 /// Exercise screen that counts a point each time the raw accelerometer magnitude rises above the

@@ -1,7 +1,6 @@
 using LorbeNix;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Score goes to uiManager.countScore and not to a local counter; GetPoints and GetIdExercise

@@ -2,7 +2,6 @@ using LorbeNix;
 using GameUtilities;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Counts a jump on each sampled rising crossing of threshold by the raw acceleration magnitude.

@@ -2,7 +2,6 @@ using LorbeNix;
 using GameUtilities;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using UnityEngine.Audio;
 
 /// <summary>

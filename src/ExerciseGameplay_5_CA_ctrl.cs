@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class ExerciseGameplay_5_CA_ctrl : ExerciseGameplay_ctrl {

@@ -1,7 +1,6 @@
 using LorbeNix;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 {

@@ -6,7 +6,6 @@ using UnityEngine.Audio;
 using System;
 using LorbeNix;
 using GameUtilities;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Drives the two-player exercise screen: narrated context, a swipe that starts the countdown, a

@@ -4,7 +4,6 @@ using UnityEngine;
 using Api;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Requests the sponsor data for the player's city and loads each sponsored achievement image,
