@@ -108,6 +108,8 @@ namespace Runner
                 GameObject go = Obj(name, owner);
                 Component c = go.AddComponent(type);
                 if (IsProject(type)) queue.Enqueue(c);
+                if (c is AudioSource source) source.clip = new AudioClip { name = name };
+                if (c is Image image) image.sprite = Sprite.Create(new Texture2D(8, 8) { name = name }, new UnityEngine.Rect(0, 0, 8, 8), Vector2.zero);
                 return c;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))

@@ -22,6 +22,7 @@ namespace Runner
         {
             if (!g.activeInHierarchy) return;
             string line = new string(' ', depth * 2) + g.name;
+            if (g.transform.localPosition != Vector3.zero) line += " at " + g.transform.localPosition;
             foreach (Component c in g.GetComponents<Component>())
             {
                 switch (c)

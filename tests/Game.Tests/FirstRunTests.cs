@@ -1,0 +1,48 @@
+using System.IO;
+using Runner;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class FirstRunTests
+    {
+        static void Start(string data)
+        {
+            Player.Out = TextWriter.Null;
+            Host.Start(data, "http://127.0.0.1:9/", null, "DisclaimerCheck");
+            Host.Execute("run 5");
+        }
+
+        static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+        [Fact]
+        public void NewPlayerChoosesLanguageAndReturningPlayerGoesStraightToItsSplash()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "first-run-" + Path.GetRandomFileName());
+            Start(data);
+            Assert.True(SceneManager.GetSceneByName("ChooseLanguage").isLoaded);
+
+            foreach (string line in new[] { "call ChooseLanguage ChooseLanguageButton 1", "call Disclaimer ShowDisclaimer",
+                "call Disclaimer NextDisclaimerPage", "call ChooseLanguage AcceptDisclaimer Confirm", "call ChooseLanguage LaunchSplash", "run 5" })
+                Host.Execute(line);
+            Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
+            Assert.True(Shown("SplashPOR") && !Shown("SplashES"));
+            Assert.Equal(1, PlayerPrefs.GetInt("Language"));
+            Assert.Equal(1, PlayerPrefs.GetInt("HasChooseLanguage"));
+            Assert.Equal("1_1_1_1_1_1_1_1_1_1", PlayerPrefs.GetString("DualOutside"));
+            Assert.Equal(30, PlayerPrefs.GetString("Achievements").Split('_').Length);
+
+            Start(data);
+            Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
+            Assert.True(Shown("SplashPOR"));
+
+            PlayerPrefs.SetInt("Language", 0);
+            Start(data);
+            Assert.True(Shown("SplashES") && !Shown("SplashPOR"));
+            Directory.Delete(data, true);
+        }
+    }
+}
