@@ -126,7 +126,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return Object.FindObjectOfType<Camera>() is Camera c && c.CompareTag("MainCamera") ? c : Player.AllComponents().OfType<Camera>().FirstOrDefault(x => x.CompareTag("MainCamera") && x.gameObject.activeInHierarchy); }
+            get { return Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera") && c.gameObject.activeInHierarchy); }
         }
 
         /// <summary>Orthographic: the screen's centre is the camera's position, orthographicSize is half the height.</summary>
@@ -151,10 +151,16 @@ namespace UnityEngine
         /// <summary>As Unity writes an exception from a script: its type, message and the script's frame.</summary>
         public static void LogException(Exception e)
         {
-            var trace = new System.Diagnostics.StackTrace(e, false);
-            var frame = trace.GetFrames()?.Select(f => f.GetMethod()).FirstOrDefault(m => m != null && m.DeclaringType != null && m.DeclaringType.Assembly != typeof(Debug).Assembly && !m.DeclaringType.Namespace?.StartsWith("System") == true)
-                ?? trace.GetFrames()?.Select(f => f.GetMethod()).FirstOrDefault(m => m?.DeclaringType != null && m.DeclaringType.Assembly != typeof(Debug).Assembly && m.DeclaringType.Namespace == null);
-            string where = frame == null ? "" : " (at " + (frame.DeclaringType.DeclaringType ?? frame.DeclaringType).FullName + "." + frame.Name + ")";
+            System.Reflection.MethodBase frame = new System.Diagnostics.StackTrace(e, false).GetFrames().Select(f => f.GetMethod())
+                .FirstOrDefault(m => m?.DeclaringType != null && m.DeclaringType.Assembly != typeof(Debug).Assembly && !(m.DeclaringType.Namespace ?? "").StartsWith("System"));
+            string where = "";
+            if (frame != null)
+            {
+                Type type = frame.DeclaringType;
+                string method = frame.Name;
+                if (type.Name.StartsWith("<")) { method = type.Name.Substring(1, type.Name.IndexOf('>') - 1); type = type.DeclaringType; }
+                where = " (at " + type.FullName + "." + method + ")";
+            }
             Player.Out.WriteLine("error: " + e.GetType().FullName + ": " + e.Message + where);
         }
 

@@ -412,7 +412,11 @@ namespace StandIn
             Scene into = parent != null ? parent.gameObject.scene : SceneForNewObjects;
             GameObject clone = CloneTree(source, map, into);
             foreach (var pair in map.ToArray())
-                if (pair.Key is Component from && !(from is Transform)) Serialization.Copy(from, pair.Value, map);
+                if (pair.Key is Component from && !(from is Transform))
+                {
+                    Serialization.Copy(from, pair.Value, map);
+                    if (from is Behaviour b) ((Behaviour)pair.Value).enabledValue = b.enabledValue;
+                }
             clone.name = source.name + "(Clone)";
             if (parent != null) clone.transform.SetParent(parent, false);
             if (position.HasValue) clone.transform.position = position.Value;
