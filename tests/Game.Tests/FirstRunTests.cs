@@ -42,6 +42,13 @@ namespace Game.Tests
             PlayerPrefs.SetInt("Language", 0);
             Start(data);
             Assert.True(Shown("SplashES") && !Shown("SplashPOR"));
+            var output = new StringWriter();
+            Player.Out = output;
+            Host.Execute("call ChooseLanguage NoSuchMethod");
+            Host.Execute("load NoSuchScene");
+            Host.Execute("run 1");
+            Assert.Equal(2, output.ToString().Split("error:").Length - 1);
+            Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
             Directory.Delete(data, true);
         }
     }
