@@ -17,26 +17,19 @@ namespace UnityEngine
         static float frameDelta;
 
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get; private set; }
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
-        public static float unscaledDeltaTime { get; private set; }
 
         internal static void Advance(float step)
         {
             frameDelta = step * timeScale;
-            unscaledDeltaTime = step;
             time += frameDelta;
-            unscaledTime += step;
-            frameCount++;
         }
 
         internal static void Reset()
         {
-            time = unscaledTime = frameDelta = unscaledDeltaTime = 0;
-            frameCount = 0;
+            time = frameDelta = 0;
             timeScale = 1;
         }
     }
@@ -45,14 +38,12 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119 }
+    public enum KeyCode { None = 0, A = 97 }
 
     /// <summary>Input as the host sets it each frame.</summary>
     public static class Input
@@ -122,11 +113,11 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
+
 
         public static Camera main
         {
-            get { return Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera") && c.gameObject.activeInHierarchy); }
+            get { return Player.AllComponents().OfType<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera" && c.gameObject.activeInHierarchy); }
         }
 
         /// <summary>Orthographic: the screen's centre is the camera's position, orthographicSize is half the height.</summary>
@@ -143,8 +134,6 @@ namespace UnityEngine
         public static void Log(object message) { Player.Out.WriteLine("log: " + message); }
 
         public static void Log(object message, Object context) { Log(message); }
-
-        public static void LogWarning(object message) { Player.Out.WriteLine("warning: " + message); }
 
         public static void LogError(object message) { Player.Out.WriteLine("error: " + message); }
 
@@ -186,7 +175,6 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 
-        public static void Quit() { Player.Out.WriteLine("device: quit"); }
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -276,15 +264,12 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(key, value); }
 
-        public static bool HasKey(string key) { return All.ContainsKey(key); }
-
         public static void DeleteAll()
         {
             All.Clear();
             Write();
         }
 
-        public static void Save() { }
     }
 
     /// <summary>Newtonsoft.Json with Unity's contract: public and [SerializeField] fields, no properties.</summary>
@@ -341,7 +326,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Gizmos

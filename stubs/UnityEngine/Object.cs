@@ -11,8 +11,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
-
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -23,10 +21,6 @@ namespace UnityEngine
         readonly int id = ++nextId;
 
         public string name { get; set; }
-
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return id; }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -55,22 +49,13 @@ namespace UnityEngine
             Player.pendingDestroy.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj) { Player.DestroyNow(obj); }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.MoveToScene(Player.DontDestroyScene);
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return Player.AllComponents().OfType<T>().FirstOrDefault(c => (c as Component).gameObject.activeInHierarchy);
+            if (go != null) go.transform.root().gameObject.MoveToScene(Player.DontDestroyScene);
         }
 
         public static Object Instantiate(Object original) { return Player.Clone(original, null, null, null); }
-
-        public static Object Instantiate(Object original, Transform parent) { return Player.Clone(original, parent, null, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
@@ -78,8 +63,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Player.Clone(original, null, null, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Player.Clone(original, parent, null, null); }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
@@ -97,11 +80,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         internal GameObject(string name, bool withTransform)
         {
             this.name = name;
@@ -112,8 +90,6 @@ namespace UnityEngine
         }
 
         public string tag { get; set; }
-
-        public int layer { get; set; }
 
         public Transform transform { get { return (Transform)components[0]; } }
 
@@ -147,8 +123,6 @@ namespace UnityEngine
             if (was != activeInHierarchy) Player.ActiveChanged(this, !was);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)
@@ -179,8 +153,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -190,10 +162,6 @@ namespace UnityEngine
                 found.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
             return found.ToArray();
         }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -235,22 +203,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
-
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-
-        public bool CompareTag(string t) { return gameObject.tag == t; }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObject.SendMessage(methodName, value, options);
-        }
     }
 
     public class Behaviour : Component
@@ -267,8 +220,6 @@ namespace UnityEngine
                 if (gameObject.activeInHierarchy && Player.Awoken(this)) Messages.Send(this, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledValue && gameObject.activeInHierarchy; } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -286,26 +237,14 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName).Invoke(this, null));
-        }
-
         public void StopCoroutine(IEnumerator routine) { Player.StopCoroutines(c => c.owner == this && c.routine == routine); }
 
         public void StopCoroutine(Coroutine routine) { Player.StopCoroutines(c => c == routine); }
-
-        public void StopAllCoroutines() { Player.StopCoroutines(c => c.owner == this); }
 
         public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time, -1); }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.AddInvoke(this, methodName, time, repeatRate); }
 
-        public void CancelInvoke() { Player.invokes.RemoveAll(i => i.owner == this); }
-
-        public void CancelInvoke(string methodName) { Player.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-
-        public bool IsInvoking(string methodName) { return Player.invokes.Any(i => i.owner == this && i.method == methodName); }
     }
 
     public class ScriptableObject : Object
@@ -327,11 +266,6 @@ namespace UnityEngine
     internal static class Messages
     {
         static readonly Dictionary<(Type, string), MethodInfo[]> cache = new Dictionary<(Type, string), MethodInfo[]>();
-
-        internal static MethodInfo Find(Type type, string name, int args = -1)
-        {
-            return Candidates(type, name).FirstOrDefault(m => args < 0 || m.GetParameters().Length == args);
-        }
 
         static MethodInfo[] Candidates(Type type, string name)
         {

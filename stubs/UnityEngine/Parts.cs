@@ -168,12 +168,6 @@ namespace UnityEngine
             pixels = new Color[w * h];
         }
 
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
-
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-
         public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 
         public void ReadPixels(Rect source, int destX, int destY)
@@ -236,8 +230,6 @@ namespace UnityEngine
             return png.ToArray();
         }
 
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-
         static void PutBigEndian(byte[] d, int at, int v)
         {
             d[at] = (byte)(v >> 24); d[at + 1] = (byte)(v >> 16); d[at + 2] = (byte)(v >> 8); d[at + 3] = (byte)v;
@@ -280,7 +272,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
         public Vector2 mainTextureOffset { get; set; }
     }
 
@@ -288,7 +279,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
-        public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
     }
 
@@ -321,9 +311,6 @@ namespace UnityEngine
         public int priority { get; set; } = 128;
         public float spatialBlend { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float time { get; set; }
 
         public bool isPlaying { get { return playingUntil >= 0 && (loop || Time.time < playingUntil); } }
 
@@ -335,8 +322,6 @@ namespace UnityEngine
             playingUntil = Time.time + (clip == null ? 0 : clip.length);
         }
 
-        public void PlayDelayed(float delay) { Play(); }
-
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
 
         public void PlayOneShot(AudioClip c, float volumeScale) { Player.Out.WriteLine("sound: " + Describe(c)); }
@@ -344,8 +329,6 @@ namespace UnityEngine
         public void Stop() { playingUntil = -1; }
 
         public void Pause() { playingUntil = -1; }
-
-        public void UnPause() { if (clip != null) playingUntil = Time.time + clip.length; }
     }
 
     public class AudioListener : Behaviour
@@ -362,21 +345,15 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1;
         public string state { get; private set; }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0; }
         public void Play(string stateName) { state = stateName; }
         public void Play(string stateName, int layer) { state = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
-        public void Rebind() { parameters.Clear(); state = null; }
 
         public IEnumerable<KeyValuePair<string, object>> Parameters { get { return parameters; } }
     }
@@ -384,24 +361,11 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
-    public class SphereCollider : Collider
-    {
-        public float radius { get; set; } = 0.5f;
-    }
+    public class SphereCollider : Collider { }
 
-    public class BoxCollider : Collider { }
-
-    public class Collider2D : Behaviour
-    {
-        public bool isTrigger { get; set; }
-    }
-
-    public class BoxCollider2D : Collider2D { }
-
-    public class CircleCollider2D : Collider2D { }
+    public class Collider2D : Behaviour { }
 
     public class Collision2D
     {
@@ -409,18 +373,11 @@ namespace UnityEngine
 
         public GameObject gameObject { get; }
         public Transform transform { get { return gameObject.transform; } }
-        public Collider2D collider { get { return gameObject.GetComponent<Collider2D>(); } }
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-
         public Vector3 angularVelocity { get; set; }
-
-        public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
 
         public void AddTorque(Vector3 torque) { angularVelocity += torque * Time.fixedDeltaTime; }
     }
@@ -428,30 +385,19 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
-    /// <summary>Moves by its velocity each fixed step; forces change the velocity by force / mass.</summary>
+    /// <summary>Moves by its velocity each fixed step (no gravity or collisions: no physics engine); forces change the velocity.</summary>
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
-        public float mass { get; set; } = 1;
-        public float gravityScale { get; set; } = 1;
-        public bool isKinematic { get; set; }
-        public bool simulated { get; set; } = true;
-        public RigidbodyType2D bodyType { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
 
-        public void AddForce(Vector2 force) { velocity += force / mass * Time.fixedDeltaTime; }
+        public void AddForce(Vector2 force) { velocity += force * Time.fixedDeltaTime; }
 
-        public void AddTorque(float torque) { angularVelocity += torque / mass * Time.fixedDeltaTime; }
-
-        public void MovePosition(Vector2 position) { transform.position = new Vector3(position.x, position.y, transform.position.z); }
+        public void AddTorque(float torque) { angularVelocity += torque * Time.fixedDeltaTime; }
 
         internal void Step(float dt)
         {
-            if (!simulated || isKinematic || bodyType != RigidbodyType2D.Dynamic) return;
-            velocity += new Vector2(0, -9.81f * gravityScale * dt);
             Vector2 v = velocity;
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
@@ -465,7 +411,6 @@ namespace UnityEngine
     public struct WebCamDevice
     {
         public string name { get; internal set; }
-        public bool isFrontFacing { get; internal set; }
     }
 
     /// <summary>One device, blank frames.</summary>
@@ -473,11 +418,10 @@ namespace UnityEngine
     {
         public WebCamTexture() { width = 640; height = 480; }
 
-        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera 0", isFrontFacing = true } }; } }
+        public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Camera 0" } }; } }
 
         public bool isPlaying { get; private set; }
         public string deviceName { get; set; }
-        public bool didUpdateThisFrame { get { return isPlaying; } }
 
         public void Play() { isPlaying = true; Player.Out.WriteLine("device: camera on"); }
 
@@ -515,7 +459,6 @@ namespace UnityEngine
 
         public T CallStatic<T>(string method, params object[] args) { return Call<T>(method, args); }
 
-        public void CallStatic(string method, params object[] args) { Call<object>(method, args); }
 
         public void Dispose() { }
     }

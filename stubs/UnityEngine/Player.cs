@@ -429,7 +429,7 @@ namespace StandIn
 
         static GameObject CloneTree(GameObject source, Dictionary<UnityEngine.Object, UnityEngine.Object> map, Scene into)
         {
-            var go = new GameObject(source.name, false) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name, false) { tag = source.tag };
             go.sceneValue = into;
             go.activeSelfValue = source.activeSelfValue;
             map[source] = go;

@@ -35,14 +35,10 @@ namespace UnityEngine.SceneManagement
     {
         public static int sceneCount { get { return Player.loaded.Count; } }
 
-        public static Scene GetActiveScene() { return Player.activeScene; }
-
         public static Scene GetSceneByName(string name)
         {
             return Player.loaded.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
         }
-
-        public static Scene GetSceneAt(int index) { return Player.loaded[index]; }
 
         public static void LoadScene(string sceneName) { Player.RequestLoad(sceneName, LoadSceneMode.Single); }
 

@@ -108,13 +108,7 @@ namespace StandIn
             to.localPosition = from.localPosition;
             to.localRotation = from.localRotation;
             to.localScale = from.localScale;
-            if (from is RectTransform a && to is RectTransform b)
-            {
-                b.sizeDelta = a.sizeDelta;
-                b.anchorMin = a.anchorMin;
-                b.anchorMax = a.anchorMax;
-                b.pivot = a.pivot;
-            }
+            if (from is RectTransform a && to is RectTransform b) b.sizeDelta = a.sizeDelta;
         }
     }
 }

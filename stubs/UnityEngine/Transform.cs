@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform parentValue;
@@ -18,7 +16,7 @@ namespace UnityEngine
 
         public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
 
-        public Transform root { get { return parentValue == null ? this : parentValue.root; } }
+        internal Transform root() { return parentValue == null ? this : parentValue.root(); }
 
         public int childCount { get { return children.Count; } }
 
@@ -42,8 +40,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotationValue = Quaternion.Euler(value); } }
-
         public Vector3 lossyScale
         {
             get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
@@ -54,10 +50,6 @@ namespace UnityEngine
             get { return rotation * Vector3.forward; }
             set { rotation = Quaternion.LookRotation(value); }
         }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -72,22 +64,12 @@ namespace UnityEngine
             return new Vector3(Divide(q.x, localScaleValue.x), Divide(q.y, localScaleValue.y), Divide(q.z, localScaleValue.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        /// <summary>Moves along this object's own axes.</summary>
+        public void Translate(Vector3 translation) { position += rotation * translation; }
 
         static float Divide(float a, float b) { return b == 0 ? 0 : a / b; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Rotate(Vector3 eulers) { localRotationValue = localRotationValue * Quaternion.Euler(eulers); }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+        public void Rotate(float x, float y, float z) { localRotationValue = localRotationValue * Quaternion.Euler(x, y, z); }
 
         public void LookAt(Transform target) { LookAt(target.position); }
 
@@ -122,22 +104,6 @@ namespace UnityEngine
             if (wasActive != gameObject.activeInHierarchy) StandIn.Player.ActiveChanged(gameObject, !wasActive);
         }
 
-        public void SetAsLastSibling()
-        {
-            if (parentValue == null) return;
-            parentValue.children.Remove(this);
-            parentValue.children.Add(this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if (parentValue == null) return;
-            parentValue.children.Remove(this);
-            parentValue.children.Insert(0, this);
-        }
-
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
         public Transform GetChild(int index) { return children[index]; }
 
         /// <summary>A child by name, or a path of names separated by '/'.</summary>
@@ -153,8 +119,6 @@ namespace UnityEngine
         }
 
         public Transform FindChild(string n) { return Find(n); }
-
-        public bool IsChildOf(Transform p) { return this == p || (parentValue != null && parentValue.IsChildOf(p)); }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
@@ -178,28 +142,19 @@ namespace UnityEngine
     {
         Vector2 sizeDeltaValue = new Vector2(100, 100);
 
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
-        /// <summary>The position of the pivot against the anchors; with the anchors together it is the local position.</summary>
+        /// <summary>With the anchors together at the parent's centre, the local position.</summary>
         public Vector2 anchoredPosition
         {
             get { return localPosition; }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-
         public Vector2 sizeDelta { get { return sizeDeltaValue; } set { sizeDeltaValue = value; } }
 
         public Rect rect
         {
-            get { return new Rect(-pivot.x * sizeDeltaValue.x, -pivot.y * sizeDeltaValue.y, sizeDeltaValue.x, sizeDeltaValue.y); }
+            get { return new Rect(-sizeDeltaValue.x / 2, -sizeDeltaValue.y / 2, sizeDeltaValue.x, sizeDeltaValue.y); }
         }
-
-        public Vector2 offsetMin { get; set; }
-
-        public Vector2 offsetMax { get; set; }
     }
 }

@@ -3,8 +3,8 @@
 // component to the target, which runs the tween in Update over Time.deltaTime; Stop removes them.
 // Keys read (as the callers use them; key case is ignored, so islocal and isLocal are the same):
 // position (Vector3 or Transform), x, y, islocal, time (default 1 s), delay, scale, volume,
-// easetype (linear, easeOutQuad, easeInCubic, easeOutElastic, easeOutBounce; default easeOutExpo),
-// from, to, onupdate, onupdatetarget, oncomplete, oncompletetarget, oncompleteparams.
+// easetype (linear, easeOutQuad, easeInCubic, easeOutElastic, easeOutBounce; default linear),
+// from, to, onupdate, onupdatetarget, oncomplete, oncompletetarget.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -162,7 +162,7 @@ public class iTween : MonoBehaviour
                 if (audioSource) audioSource.volume = endValue;
                 break;
         }
-        Send("oncomplete", "oncompletetarget", args.TryGetValue("oncompleteparams", out object value) ? value : null);
+        Send("oncomplete", "oncompletetarget", null);
         Destroy(this);
     }
 
@@ -179,12 +179,11 @@ public class iTween : MonoBehaviour
     {
         switch (name)
         {
-            case "linear": return t => t;
             case "easeOutQuad": return t => 1f - (1f - t) * (1f - t);
             case "easeInCubic": return t => t * t * t;
             case "easeOutElastic": return EaseOutElastic;
             case "easeOutBounce": return EaseOutBounce;
-            default: return t => 1f - (float)Math.Pow(2, -10 * t);   // easeOutExpo
+            default: return t => t;
         }
     }
 
