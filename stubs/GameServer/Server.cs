@@ -80,16 +80,6 @@ namespace GameServer
             listener = null;
         }
 
-        public int TotalScore(string cityName)
-        {
-            lock (gate) return cities[cityName]["collaborative"]["totalScore"].GetValue<int>();
-        }
-
-        public List<Device> Devices
-        {
-            get { lock (gate) return new List<Device>(devices); }
-        }
-
         void Accept()
         {
             HttpListener l = listener;

@@ -228,6 +228,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal MonoBehaviour owner;
         internal object waitingFor;
+        internal int yieldFrame;
         internal bool done;
     }
 

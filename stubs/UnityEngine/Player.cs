@@ -40,6 +40,7 @@ namespace StandIn
         static Scene building;
         internal static Scene activeScene;
         static float fixedTime;
+        static int frame;
 
         public static readonly Scene DontDestroyScene = new Scene(-1, "DontDestroyOnLoad", -1);
 
@@ -56,6 +57,11 @@ namespace StandIn
         /// <summary>Clears every object, scene and timer: a new start of the game.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear();
             awoken.Clear(); started.Clear(); pendingLoads.Clear(); contacts.Clear(); loaded.Clear();
             building = default; activeScene = default; fixedTime = 0;
@@ -126,6 +132,7 @@ namespace StandIn
         public static void Frame()
         {
             Time.Advance(FrameStep);
+            frame++;
             RunStarts();
             while (fixedTime + Time.fixedDeltaTime <= Time.time)
             {
@@ -247,6 +254,7 @@ namespace StandIn
                 object current = top.Current;
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitingFor = current is WaitForSeconds w ? new WaitUntilTime(Time.time + w.seconds) : current;
+                co.yieldFrame = frame;
                 return;
             }
         }
@@ -257,11 +265,12 @@ namespace StandIn
             public WaitUntilTime(float until) { this.until = until; }
         }
 
-        static bool Ready(object waitingFor, bool endOfFrame)
+        /// <summary>A yield other than WaitForEndOfFrame resumes in a later frame than the one it was made in.</summary>
+        static bool Ready(Coroutine co, bool endOfFrame)
         {
-            if (waitingFor is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
-            switch (waitingFor)
+            if (co.waitingFor is WaitForEndOfFrame) return endOfFrame;
+            if (endOfFrame || co.yieldFrame == frame) return false;
+            switch (co.waitingFor)
             {
                 case WaitUntilTime t: return Time.time >= t.until;
                 case WWW www: return www.isDone;
@@ -277,7 +286,7 @@ namespace StandIn
             {
                 if (co.done) continue;
                 if (!co.owner) { StopCoroutines(c => c == co); continue; }
-                if (Ready(co.waitingFor, endOfFrame)) Step(co);
+                if (Ready(co, endOfFrame)) Step(co);
             }
         }
 
