@@ -78,7 +78,7 @@ namespace Runner
                 case "pause": Player.Broadcast("OnApplicationPause", true); break;
                 case "resume": Player.Broadcast("OnApplicationPause", false); break;
                 case "type":
-                    Find(w[1]).GetComponent<InputField>().text = line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim();
+                    (Find(w[1]).GetComponent<InputField>() ?? throw new ArgumentException("no InputField on " + w[1])).text = line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim();
                     break;
                 case "trigger":
                 case "collide":
