@@ -14,28 +14,7 @@ public class AudioLocalizationColl_scrObj : ScriptableObject
 public class ExerciseCollAudio
 {
     public string exerciseName;
-    public LocalizedCollAudio[] contex;
-    public LocalizedCollAudio[] feedbackGood;
-    public LocalizedCollAudio[] feedbackBad;
-}
-
-[System.Serializable]
-public class LocalizedCollAudio
-{
-    public AudioClip portuguese;
-    public AudioClip spanish;
-
-    /// <summary>
-    /// A language of 1 selects Portuguese. Any other value falls back to Spanish.
-    /// </summary>
-    public AudioClip GetLocalizedAudio(int language)
-    {
-        switch (language)
-        {
-            case 1:
-                return portuguese;
-            default:
-                return spanish;
-        }
-    }
+    public LocalizedAudio[] contex;
+    public LocalizedAudio[] feedbackGood;
+    public LocalizedAudio[] feedbackBad;
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         internal float destroyAt = -1;
         readonly int id = ++nextId;
 
-        public string name { get; set; }
+        public virtual string name { get; set; }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -55,18 +55,18 @@ namespace UnityEngine
             if (go != null) go.transform.root().gameObject.MoveToScene(Player.DontDestroyScene);
         }
 
-        public static Object Instantiate(Object original) { return Player.Clone(original, null, null, null); }
+        public static Object Instantiate(Object original) { return Player.Clone(original, null, null); }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Player.Clone(original, null, position, rotation);
+            return Player.Clone(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Player.Clone(original, null, null, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Player.Clone(original, null, null); }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Player.Clone(original, null, position, rotation);
+            return (T)Player.Clone(original, position, rotation);
         }
     }
 
@@ -75,8 +75,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal Scene sceneValue;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, true) { }
 
@@ -132,7 +130,6 @@ namespace UnityEngine
             if (type.Namespace == "UnityEngine.UI" && !(components[0] is RectTransform)) ((Transform)components[0]).BecomeRect();
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObjectValue = this;
-            c.name = name;
             Serialization.FillDefaults(c);
             components.Add(c);
             Player.Added(c);
@@ -196,6 +193,9 @@ namespace UnityEngine
         internal GameObject gameObjectValue;
 
         public GameObject gameObject { get { return gameObjectValue; } }
+
+        /// <summary>A component is named as its object.</summary>
+        public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
 
         public Transform transform { get { return gameObjectValue.transform; } }
 

@@ -400,7 +400,7 @@ namespace StandIn
 
         // ---- Instantiate
 
-        internal static UnityEngine.Object Clone(UnityEngine.Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        internal static UnityEngine.Object Clone(UnityEngine.Object original, Vector3? position, Quaternion? rotation)
         {
             if (original is ScriptableObject so)
             {
@@ -418,8 +418,7 @@ namespace StandIn
             }
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<UnityEngine.Object, UnityEngine.Object>();
-            Scene into = parent != null ? parent.gameObject.scene : SceneForNewObjects;
-            GameObject clone = CloneTree(source, map, into);
+            GameObject clone = CloneTree(source, map, SceneForNewObjects);
             foreach (var pair in map.ToArray())
                 if (pair.Key is Component from && !(from is Transform))
                 {
@@ -427,7 +426,6 @@ namespace StandIn
                     if (from is Behaviour b) ((Behaviour)pair.Value).enabledValue = b.enabledValue;
                 }
             clone.name = source.name + "(Clone)";
-            if (parent != null) clone.transform.SetParent(parent, false);
             if (position.HasValue) clone.transform.position = position.Value;
             if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             if (!(building.IsValid() && clone.scene == building) && clone.activeInHierarchy)
@@ -444,7 +442,6 @@ namespace StandIn
             map[source] = go;
             var t = (Transform)Activator.CreateInstance(source.transform.GetType(), true);
             t.gameObjectValue = go;
-            t.name = source.name;
             go.components.Add(t);
             Serialization.CopyTransform(source.transform, t);
             map[source.transform] = t;
@@ -452,7 +449,6 @@ namespace StandIn
             {
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.gameObjectValue = go;
-                copy.name = source.name;
                 go.components.Add(copy);
                 map[c] = copy;
             }

@@ -125,7 +125,7 @@ namespace UnityEngine
         /// <summary>Makes this object's Transform a RectTransform, as adding a UI component does.</summary>
         internal RectTransform BecomeRect()
         {
-            var rect = new RectTransform { gameObjectValue = gameObject, name = name };
+            var rect = new RectTransform { gameObjectValue = gameObject };
             rect.parentValue = parentValue;
             rect.localPositionValue = localPositionValue;
             rect.localRotationValue = localRotationValue;
