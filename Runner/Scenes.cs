@@ -63,7 +63,7 @@ namespace Runner
             disclaimer.spanishPages = new[] { Page("PaginaES1", popUp), Page("PaginaES2", popUp) };
             disclaimer.portuguesePages = new[] { Page("PaginaPT1", popUp), Page("PaginaPT2", popUp), Page("PaginaPT3", popUp) };
             disclaimer.accept = Label("Accept", popUp);
-            Rect("Confirm", canvas).localPosition = new Vector3(0, -720, 0);
+            Rect("PopUp", canvas).localPosition = new Vector3(0, -720, 0);
         }
 
         static RectTransform Page(string name, GameObject parent)

@@ -26,7 +26,7 @@ namespace Game.Tests
             Assert.True(SceneManager.GetSceneByName("ChooseLanguage").isLoaded);
 
             foreach (string line in new[] { "call ChooseLanguage ChooseLanguageButton 1", "call Disclaimer ShowDisclaimer",
-                "call Disclaimer NextDisclaimerPage", "call ChooseLanguage AcceptDisclaimer Confirm", "call ChooseLanguage LaunchSplash", "run 5" })
+                "call Disclaimer NextDisclaimerPage", "call ChooseLanguage AcceptDisclaimer PopUp", "call ChooseLanguage LaunchSplash", "run 5" })
                 Host.Execute(line);
             Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
             Assert.True(Shown("SplashPOR") && !Shown("SplashES"));
