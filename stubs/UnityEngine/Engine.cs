@@ -216,7 +216,7 @@ namespace UnityEngine
         static Dictionary<string, object> prefs;
         static string loadedFrom;
 
-        public static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
         internal static Dictionary<string, object> All
         {

@@ -88,9 +88,6 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
 
-        /// <summary>Waits for the reply: for the host and tests, where no frames run.</summary>
-        public void Wait() { task.Wait(); }
-
         public void Dispose() { }
     }
 
@@ -354,8 +351,6 @@ namespace UnityEngine
         public void Play(string stateName) { state = stateName; }
         public void Play(string stateName, int layer) { state = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
-
-        public IEnumerable<KeyValuePair<string, object>> Parameters { get { return parameters; } }
     }
 
     public class Collider : Component
