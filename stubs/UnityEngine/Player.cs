@@ -109,7 +109,7 @@ namespace StandIn
             {
                 foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray())
                 {
-                    if (nowActive) Wake(b);
+                    if (nowActive) { if (!(building.IsValid() && g.scene == building)) Wake(b); }
                     else
                     {
                         if (b.enabledValue && awoken.Contains(b)) Messages.Send(b, "OnDisable");
