@@ -35,9 +35,13 @@ namespace Game.Tests
             Assert.Equal("1_1_1_1_1_1_1_1_1_1", PlayerPrefs.GetString("DualOutside"));
             Assert.Equal(30, PlayerPrefs.GetString("Achievements").Split('_').Length);
 
+            PlayerPrefs.SetString("Achievements", "0_1_0");
+            PlayerPrefs.SetInt("Nationality", 3);
             Start(data);
             Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
             Assert.True(Shown("SplashPOR"));
+            Assert.Equal(1, PersistentData.achievements[1]);
+            Assert.Equal(3, PersistentData.city);
 
             PlayerPrefs.SetInt("Language", 0);
             Start(data);
