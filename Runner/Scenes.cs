@@ -1,6 +1,7 @@
 // The scene table: the scenes that the game loads, each with the project's components on their
-// objects and only what a scene holds that a job needs. The filler gives every serialized
-// reference still unassigned a blank placeholder of its type.
+// objects and only what a scene holds that a job needs (one file a group of scenes:
+// Scenes.*.cs). The filler gives every serialized reference still unassigned a blank placeholder
+// of its type.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace Runner
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public static void Register(string server)
         {
@@ -22,6 +23,12 @@ namespace Runner
             Add("DisclaimerCheck", () => On<DisclaimerCheck>(Obj("DisclaimerCheck")));
             Add("ChooseLanguage", ChooseLanguageScene);
             Add("SplashScreen", SplashScene);
+            StartupScenes(server);
+            ScreenScenes(server);
+            ExerciseScenes();
+            CollaborativeScenes(server);
+            MiniGameScenes();
+            ComponentScenes(server);
         }
 
         static void Add(string name, Action build) { Player.SceneTable.Add(new KeyValuePair<string, Action>(name, build)); }

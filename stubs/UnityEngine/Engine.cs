@@ -165,7 +165,7 @@ namespace UnityEngine
         /// <summary>The folder that the host names.</summary>
         public static string persistentDataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), ".player");
 
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
         public static bool isEditor { get { return false; } }
 

@@ -27,22 +27,12 @@ namespace Game.Tests
 
         public void Dispose() { server.Stop(); }
 
-        static void RunUntil(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++)
-            {
-                Thread.Sleep(10);
-                Player.Frame();
-            }
-            Assert.True(done());
-        }
-
         [Fact]
         public void CollaborativeGameOfTheCityFillsPersistentData()
         {
             PersistentData.collaborativeChecked = false;
             new GameObject("charge").AddComponent<ChargeCollaborativesGames>().GetSettingCollaboratives();
-            RunUntil(() => PersistentData.collaborativeChecked);
+            Play.Until(() => PersistentData.collaborativeChecked);
             Assert.True(PersistentData.isCollaborativeGameAvailable);
             Assert.Equal("Reto Monserrate", PersistentData.collaborativeGameName);
             Assert.Equal(100000, PersistentData.scoreObjectiveColl);
@@ -51,7 +41,7 @@ namespace Game.Tests
             PersistentData.collaborativeChecked = false;
             server.Stop();
             new GameObject("charge").AddComponent<ChargeCollaborativesGames>().GetSettingCollaboratives();
-            RunUntil(() => PersistentData.collaborativeChecked);
+            Play.Until(() => PersistentData.collaborativeChecked);
         }
 
         [Fact]
@@ -67,7 +57,7 @@ namespace Game.Tests
 
             PersistentData.deviceRegistred = false;
             notificator.OnSubscribe(null);
-            RunUntil(() => PersistentData.deviceRegistred);
+            Play.Until(() => PersistentData.deviceRegistred);
             Assert.Equal(1, PlayerPrefs.GetInt("DeviceSubscribed"));
 
             PlayerPrefs.SetInt("DeviceSubscribed", 0);

@@ -1,0 +1,12 @@
+// The scene table, the mini-games: MiniGame_1 to MiniGame_5.
+using UnityEngine;
+
+namespace Runner
+{
+    public static partial class Scenes
+    {
+        static void MiniGameScenes()
+        {
+        }
+    }
+}
