@@ -1,4 +1,4 @@
-// The scene table, the mini-games: MiniGame_1 to MiniGame_5.
+// The scene table, the mini-games: MiniGame_1 to MiniGame_3.
 using UnityEngine;
 
 namespace Runner

@@ -28,6 +28,7 @@ namespace Runner
             ExerciseScenes();
             CollaborativeScenes(server);
             MiniGameScenes();
+            MiniGame45Scenes();
             ComponentScenes(server);
         }
 
