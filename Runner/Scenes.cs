@@ -83,7 +83,7 @@ namespace Runner
         {
             GameObject splash = Obj("Splash");
             SplashController controller = On<SplashController>(splash);
-            controller.nextScene = "LoadingScene";
+            controller.nextScene = "VideoTestAndroid";
             controller.duration = 1;
             LocalizationSplashScreen localization = On<LocalizationSplashScreen>(splash);
             localization.splashES = Obj("SplashES", splash, false);

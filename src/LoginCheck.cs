@@ -55,6 +55,7 @@ public class LoginCheck : MonoBehaviour
 
         if (www.error == null && !failNet)
         {
+            loadSponsors.CheckSponsors();
             // A logged-in device not yet subscribed goes through SendToken; both branches then
             // load the collaborative games.
             if (PlayerPrefs.GetInt("IsLoggedIn") == 1 && PlayerPrefs.GetInt("DeviceSubscribed") == 0)

@@ -30,6 +30,7 @@ public class PushNotificationAPI : MonoBehaviour
 		// The order must match the city index stored in PersistentData.city.
 		string[] cities = {"Buenos Aires", "San Pablo", "Bogotá", "Ciudad de México", "Santo Domingo"};
 		registerDevice.cityName = cities[PersistentData.city];
+		registerDevice.deviceToken = Pushwoosh.DeviceToken;
 		// Any platform other than Android, including the editor, is reported as iOS.
 		if(Application.platform == RuntimePlatform.Android)
 		{

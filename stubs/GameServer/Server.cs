@@ -42,6 +42,9 @@ namespace GameServer
         /// <summary>When false, nothing is written to stdout (handy in tests).</summary>
         public bool Log { get; set; } = true;
 
+        /// <summary>The devices registered so far.</summary>
+        public Device[] Devices { get { lock (gate) return devices.ToArray(); } }
+
         /// <param name="dataFile">Defaults to cities.json next to the assembly.</param>
         public Server(int port, string dataFile = null)
         {
@@ -174,6 +177,7 @@ namespace GameServer
                 DeviceToken = body["deviceToken"]?.ToString(),
                 DeviceType = body["deviceType"]?.ToString()
             });
+            if (Log) Console.WriteLine("device registered: " + body["cityName"] + " " + body["deviceType"] + " " + body["deviceToken"]);
             return new JsonObject { ["status"] = true };
         }
 

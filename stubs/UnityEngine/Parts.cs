@@ -19,6 +19,7 @@ namespace UnityEngine
     public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        static readonly List<Task> inFlight = new List<Task>();
         readonly Task task;
         byte[] data = new byte[0];
         string errorText;
@@ -44,6 +45,19 @@ namespace UnityEngine
                     }
             }
             task = Send(request);
+            lock (inFlight) inFlight.Add(task);
+        }
+
+        /// <summary>The host's network is as quick as loopback: a frame waits (up to 5 s) for the requests in flight.</summary>
+        internal static void Settle()
+        {
+            Task[] tasks;
+            lock (inFlight)
+            {
+                tasks = inFlight.ToArray();
+                inFlight.Clear();
+            }
+            Task.WaitAll(tasks, 5000);
         }
 
         async Task Send(HttpRequestMessage request)

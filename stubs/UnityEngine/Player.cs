@@ -131,6 +131,7 @@ namespace StandIn
         /// <summary>One step of the player loop.</summary>
         public static void Frame()
         {
+            WWW.Settle();
             Time.Advance(FrameStep);
             frame++;
             RunStarts();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Runner;
 using StandIn;
 using Xunit;
@@ -24,14 +23,10 @@ namespace Game.Tests
             foreach (string line in lines) Host.Execute(line);
         }
 
-        /// <summary>Frames, a little real time apart so that web replies come in, until done (at most 20 s of game time).</summary>
+        /// <summary>Frames until done (at most 20 s of game time).</summary>
         public static void Until(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
-            {
-                Thread.Sleep(5);
-                Player.Frame();
-            }
+            for (int i = 0; i < 600 && !done(); i++) Player.Frame();
             Assert.True(done());
         }
     }
