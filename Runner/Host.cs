@@ -23,6 +23,7 @@ namespace Runner
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = Invariant;
             Player.Reset();
             Application.persistentDataPath = Path.GetFullPath(dataDir);
+            Directory.CreateDirectory(Application.persistentDataPath);
             if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
             Scenes.Register(server);
             Player.SceneChanged = change => Player.Out.WriteLine("scene: " + change);
@@ -100,13 +101,13 @@ namespace Runner
                 ?? throw new ArgumentException("no object " + name);
         }
 
-        /// <summary>The active component TYPE (on OBJECT), as TYPE[#OBJECT] names it.</summary>
+        /// <summary>The component TYPE (on OBJECT), as TYPE[#OBJECT] names it, active ones first (a button may call a component on an inactive object).</summary>
         public static Component FindComponent(string spec)
         {
             string[] parts = spec.Split('#');
-            return Player.AllComponents().FirstOrDefault(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy
-                    && (parts.Length == 1 || c.gameObject.name == parts[1]))
-                ?? throw new ArgumentException("no active component " + spec);
+            return Player.AllComponents().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1)
+                    .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]))
+                ?? throw new ArgumentException("no component " + spec);
         }
 
         static void Call(string[] w)
