@@ -380,20 +380,27 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
 
-    /// <summary>Moves by its velocity each fixed step (no gravity or collisions: no physics engine); forces change the velocity.</summary>
+    /// <summary>
+    /// Moves by its velocity each fixed step (no gravity or collisions: no physics engine). Forces
+    /// added during a step change the velocity in that step's simulation, after the scripts'
+    /// FixedUpdate, by force / mass (a mass of 1) over the step.
+    /// </summary>
     public class Rigidbody2D : Component
     {
+        Vector2 force;
+
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
 
-        public void AddForce(Vector2 force) { velocity += force * Time.fixedDeltaTime; }
+        public void AddForce(Vector2 force) { this.force += force; }
 
         public void AddTorque(float torque) { angularVelocity += torque * Time.fixedDeltaTime; }
 
         internal void Step(float dt)
         {
-            Vector2 v = velocity;
+            Vector2 v = velocity + force * dt;
+            force = Vector2.zero;
             if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
             if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
             velocity = v;
