@@ -1,5 +1,6 @@
-// The screen as text: the active objects with their texts, sprites, buttons and sliders, and a
-// component's serialized fields as the inspector shows them.
+// The screen as text: the active objects (where they stand, turned and sized) with their texts,
+// sprites and texture offsets, animations, buttons and sliders, and a component's serialized fields
+// as the inspector shows them.
 using System;
 using System.Collections;
 using System.Linq;
@@ -23,13 +24,19 @@ namespace Runner
             if (!g.activeInHierarchy) return;
             string line = new string(' ', depth * 2) + g.name;
             if (g.transform.localPosition != Vector3.zero) line += " at " + g.transform.localPosition;
+            if (g.transform.localRotation != Quaternion.identity) line += " turned " + g.transform.localRotation.eulerAngles;
+            if (g.transform is RectTransform rect && rect.sizeDelta != new Vector2(100, 100)) line += " size " + rect.sizeDelta;
             foreach (Component c in g.GetComponents<Component>())
             {
                 switch (c)
                 {
                     case Text t: line += " [text \"" + t.text + "\"]"; break;
                     case Image i: line += " [image " + (i.sprite == null ? "none" : i.sprite.name) + "]"; break;
-                    case SpriteRenderer s: line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + "]"; break;
+                    case SpriteRenderer s:
+                        Vector2 offset = s.material.mainTextureOffset;
+                        line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + (offset == Vector2.zero ? "" : ", offset " + offset.x.ToString("0.00") + " " + offset.y.ToString("0.00")) + "]";
+                        break;
+                    case Animator a when a.state != null: line += " [animation " + a.state + "]"; break;
                     case Slider s: line += " [slider " + s.value + "]"; break;
                     case Button b: line += b.interactable ? " [button]" : " [button, off]"; break;
                     case InputField f: line += " [input \"" + f.text + "\"]"; break;

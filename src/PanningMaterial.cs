@@ -13,7 +13,7 @@ public class PanningMaterial : MonoBehaviour {
 	void Update () {
 	
 		// Reading material gives this renderer its own material instance.
-		gameObject.GetComponent<SpriteRenderer>().material.mainTextureOffset = new Vector2(0, yOffset + Time.deltaTime);
+		gameObject.GetComponent<SpriteRenderer>().material.mainTextureOffset = new Vector2(0, yOffset + Time.time);
 
 	}
 }
