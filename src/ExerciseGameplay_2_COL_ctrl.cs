@@ -220,13 +220,12 @@ public class ExerciseGameplay_2_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     void SelectExerciseAudio()
     {
-        // This check starts at 0, while the scoring switch and SelectTimeToExercise start at 1, so
-        // id 1 gets exerciseTwoAudio.
-        if (currentExerciseColl == 0)
+        // Counts from 1, as the scoring switch and SelectTimeToExercise do.
+        if (currentExerciseColl == 1)
         {
             exerciseAudio.clip = exerciseOneAudio;
         }
-        else if (currentExerciseColl == 1)
+        else if (currentExerciseColl == 2)
         {
             exerciseAudio.clip = exerciseTwoAudio;
         }

@@ -221,12 +221,12 @@ public class ExerciseGameplay_3_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     void SelectExerciseAudio()
     {
-        // This check starts at 0, while the scoring switch and SelectTimeToExercise start at 1.
-        if (currentExerciseColl == 0)
+        // Counts from 1, as the scoring switch and SelectTimeToExercise do.
+        if (currentExerciseColl == 1)
         {
             exerciseAudio.clip = exerciseOneAudio;
         }
-        else if (currentExerciseColl == 1)
+        else if (currentExerciseColl == 2)
         {
             exerciseAudio.clip = exerciseTwoAudio;
         }
