@@ -144,13 +144,17 @@ namespace Runner
             if (type == typeof(string)) return string.IsNullOrEmpty((string)value) ? path : value;
             if (typeof(Object).IsAssignableFrom(type))
                 return (Object)value ? value : Placeholder(type, path, null, new Queue<Component>());
-            if (value is Array array)
+            if (value is System.Collections.IList list)
             {
-                for (int i = 0; i < array.Length; i++)
-                    array.SetValue(FillValue(array.GetValue(i), type.GetElementType(), path + "[" + i + "]"), i);
-                return array;
+                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                for (int i = 0; i < list.Count; i++) list[i] = FillValue(list[i], element, path + "[" + i + "]");
+                return list;
             }
-            if (value != null && type.IsClass && type.GetCustomAttribute<SerializableAttribute>() != null) FillAsset(value, path + ".");
+            if (type.IsClass && !type.IsArray && type.GetCustomAttribute<SerializableAttribute>() != null)
+            {
+                value = value ?? Activator.CreateInstance(type); // as Unity's serializer, never a null entry
+                FillAsset(value, path + ".");
+            }
             return value;
         }
     }

@@ -28,7 +28,7 @@ namespace Runner
                 switch (c)
                 {
                     case Text t: line += " [text \"" + t.text + "\"]"; break;
-                    case Image i: line += " [image " + (i.sprite == null ? "none" : i.sprite.name) + "]"; break;
+                    case Image i: line += " [image " + (i.sprite == null ? "none" : i.sprite.name) + (i.fillAmount != 1 ? ", fill " + i.fillAmount : "") + "]"; break;
                     case SpriteRenderer s: line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + "]"; break;
                     case Slider s: line += " [slider " + s.value + "]"; break;
                     case Button b: line += b.interactable ? " [button]" : " [button, off]"; break;
@@ -62,6 +62,8 @@ namespace Runner
                 case UnityEngine.Object o: return o ? o.name : "null";
                 case string s: return "\"" + s + "\"";
                 case IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(Describe)) + "]";
+                case object o when o.GetType().IsClass && o.GetType().GetCustomAttribute<SerializableAttribute>() != null:
+                    return "{" + string.Join(", ", Serialization.AllFields(o.GetType()).Where(Serialization.IsSerialized).Select(f => f.Name + " = " + Describe(f.GetValue(o)))) + "}";
                 default: return v.ToString();
             }
         }
