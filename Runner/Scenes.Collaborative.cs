@@ -45,115 +45,115 @@ namespace Runner
             controller.pointForDetect = new[] { 10, 5, 10 };
             controller.maxPointsColl = 300;
 
-            Interfaz_Col_manager ui = On<Interfaz_Col_manager>(Obj("Interfaz_Col_manager", root));
-            ui.exercise = controller;
-            ui.cities = new[] { "Buenos Aires", "San Pablo", "Bogotá", "Ciudad de México", "Santo Domingo" };
-            ui.currentScoreExColl = new int[3];
-            ui.textExercise = Asset<LocalizationCollExercise_scrObj>("textExercise", a => a.exerciseList = Enumerable.Range(0, 4)
+            Interfaz_Col_manager manager = On<Interfaz_Col_manager>(Obj("Interfaz_Col_manager", root));
+            manager.exercise = controller;
+            manager.cities = new[] { "Buenos Aires", "San Pablo", "Bogotá", "Ciudad de México", "Santo Domingo" };
+            manager.currentScoreExColl = new int[3];
+            manager.textExercise = Asset<LocalizationCollExercise_scrObj>("textExercise", asset => asset.exerciseList = Enumerable.Range(0, 4)
                 .Select(i => new ExerciseCollText { context = new TextColl[3], feedbackGood = new TextColl[3], feedbackBad = new TextColl[3] }).ToList());
-            ui.audioNarratorColl = Asset<AudioLocalizationColl_scrObj>("audioNarratorColl", a => a.exerciseList = Enumerable.Range(0, 4)
+            manager.audioNarratorColl = Asset<AudioLocalizationColl_scrObj>("audioNarratorColl", asset => asset.exerciseList = Enumerable.Range(0, 4)
                 .Select(i => new ExerciseCollAudio { contex = new LocalizedAudio[3], feedbackGood = new LocalizedAudio[3], feedbackBad = new LocalizedAudio[3] }).ToList());
-            ui.textScenesColl = Asset<ExerciseCollSetup_scrObj>("textScenesColl", a => a.exerciseList.Add(new ExerciseCollSetup { titleExercise = new LocalizedCollTextGameplay[3] }));
-            ui.textGameplayEx = Asset<LocalizedTextGameplay_scrObj>("textGameplayEx", a => a.exerciseList.Add(new TextExerciseGameplay { msgGameplay = new LocalizedTextGameplay[4] }));
+            manager.textScenesColl = Asset<ExerciseCollSetup_scrObj>("textScenesColl", asset => asset.exerciseList.Add(new ExerciseCollSetup { titleExercise = new LocalizedCollTextGameplay[3] }));
+            manager.textGameplayEx = Asset<LocalizedTextGameplay_scrObj>("textGameplayEx", asset => asset.exerciseList.Add(new TextExerciseGameplay { msgGameplay = new LocalizedTextGameplay[4] }));
 
             RectTransform canvas = Rect("Canvas", root);
             canvas.sizeDelta = new Vector2(1280, 720);
-            ui.canvasRect = canvas;
-            ui.posRefLeft = Obj("PosRefLeft", canvas.gameObject);
-            ui.posRefLeft.transform.localPosition = new Vector3(-1280, 0, 0);
-            ui.posRefMid = Obj("PosRefMid", canvas.gameObject);
-            ui.posRefRight = Obj("PosRefRight", canvas.gameObject);
-            ui.posStartFeed = Obj("PosStartFeed", canvas.gameObject);
-            ui.posRefRight.transform.localPosition = ui.posStartFeed.transform.localPosition = new Vector3(1280, 0, 0);
+            manager.canvasRect = canvas;
+            manager.posRefLeft = Obj("PosRefLeft", canvas.gameObject);
+            manager.posRefLeft.transform.localPosition = new Vector3(-1280, 0, 0);
+            manager.posRefMid = Obj("PosRefMid", canvas.gameObject);
+            manager.posRefRight = Obj("PosRefRight", canvas.gameObject);
+            manager.posStartFeed = Obj("PosStartFeed", canvas.gameObject);
+            manager.posRefRight.transform.localPosition = manager.posStartFeed.transform.localPosition = new Vector3(1280, 0, 0);
 
             // The home panel: the city's end date and progress, and the three sub-exercises with their best scores.
             GameObject home = Obj("PanelHomeColl", canvas.gameObject);
-            ui.panelHomeColl = home;
-            ui.textFinishDate = Label("FinishDateTitle", home);
-            ui.finalDateColl = Label("FinalDate", home);
-            ui.scoreObjColl = On<Image>(Obj("ScoreObjective", home));
-            ui.textTitlesExColl = new Text[3];
-            ui.textHighScoreExColl = new Text[3];
-            ui.bgHighScoreExHome = new Image[3];
-            ui.cupHighScoreHome = new GameObject[3];
-            ui.btnShareFB = new GameObject[3];
+            manager.panelHomeColl = home;
+            manager.textFinishDate = Label("FinishDateTitle", home);
+            manager.finalDateColl = Label("FinalDate", home);
+            manager.scoreObjColl = On<Image>(Obj("ScoreObjective", home));
+            manager.textTitlesExColl = new Text[3];
+            manager.textHighScoreExColl = new Text[3];
+            manager.bgHighScoreExHome = new Image[3];
+            manager.cupHighScoreHome = new GameObject[3];
+            manager.btnShareFB = new GameObject[3];
             for (int i = 0; i < 3; i++)
             {
                 Image slot = On<Image>(Rect("Exercise" + (i + 1), home).gameObject);
-                ui.bgHighScoreExHome[i] = slot;
-                ui.textTitlesExColl[i] = Label("Title", slot.gameObject);
-                ui.textHighScoreExColl[i] = Label("HighScore", slot.gameObject);
-                ui.cupHighScoreHome[i] = Obj("Cup", slot.gameObject);
-                ui.btnShareFB[i] = Obj("ShareFB", slot.gameObject);
-                On<Button>(ui.btnShareFB[i]);
+                manager.bgHighScoreExHome[i] = slot;
+                manager.textTitlesExColl[i] = Label("Title", slot.gameObject);
+                manager.textHighScoreExColl[i] = Label("HighScore", slot.gameObject);
+                manager.cupHighScoreHome[i] = Obj("Cup", slot.gameObject);
+                manager.btnShareFB[i] = Obj("ShareFB", slot.gameObject);
+                On<Button>(manager.btnShareFB[i]);
             }
 
             // The intro of the chosen sub-exercise, waiting off screen to the right, with its character.
             RectTransform contex = Rect("ContexExercises", canvas.gameObject, false);
             contex.anchoredPosition = new Vector2(1280, 0);
-            ui.contexExercises = contex.gameObject;
-            ui.contexText = Label("ContexText", contex.gameObject);
-            ui.parentsAnimContex = new GameObject[3];
-            for (int i = 0; i < 3; i++) ui.parentsAnimContex[i] = Obj("AnimContex" + (i + 1), contex.gameObject, false);
-            ui.parentCharacterContextEx1 = ui.parentsAnimContex[0].transform;
-            ui.parentCharacterContextEx2 = ui.parentsAnimContex[1].transform;
-            ui.parentCharacterContextEx3 = ui.parentsAnimContex[2].transform;
-            ui.characterPrefabEx1 = Character("CharacterEx1", prefabs);
-            ui.characterPrefabEx2 = Character("CharacterEx2", prefabs);
-            ui.characterPrefabEx3 = Character("CharacterEx3", prefabs);
+            manager.contexExercises = contex.gameObject;
+            manager.contexText = Label("ContexText", contex.gameObject);
+            manager.parentsAnimContex = new GameObject[3];
+            for (int i = 0; i < 3; i++) manager.parentsAnimContex[i] = Obj("AnimContex" + (i + 1), contex.gameObject, false);
+            manager.parentCharacterContextEx1 = manager.parentsAnimContex[0].transform;
+            manager.parentCharacterContextEx2 = manager.parentsAnimContex[1].transform;
+            manager.parentCharacterContextEx3 = manager.parentsAnimContex[2].transform;
+            manager.characterPrefabEx1 = Character("CharacterEx1", prefabs);
+            manager.characterPrefabEx2 = Character("CharacterEx2", prefabs);
+            manager.characterPrefabEx3 = Character("CharacterEx3", prefabs);
 
             // The panel swiped in from the right to start the countdown.
             RectTransform countDownPanel = Rect("PanelCountDown", canvas.gameObject);
-            ui.panelCountDown = countDownPanel;
-            ui.panelCountDownObj = countDownPanel.gameObject;
-            ui.slotNextScreen = On<Image>(Rect("SlotNextScreen", countDownPanel.gameObject).gameObject);
+            manager.panelCountDown = countDownPanel;
+            manager.panelCountDownObj = countDownPanel.gameObject;
+            manager.slotNextScreen = On<Image>(Rect("SlotNextScreen", countDownPanel.gameObject).gameObject);
 
             GameObject gameplay = Obj("UIGamePlay", canvas.gameObject);
-            ui.uiGamePlay = gameplay;
-            ui.textScoreGameplayColl = Label("Score", gameplay);
-            ui.txt_TimeExercise = Label("Time", gameplay);
-            ui.faceChar = On<Image>(Obj("FaceChar", gameplay));
-            ui.facesCharactersEx1 = Faces("facesCharactersEx1");
-            ui.facesCharactersEx2 = Faces("facesCharactersEx2");
-            ui.facesCharactersEx3 = Faces("facesCharactersEx3");
-            ui.msgExercise = Obj("MsgExercise", gameplay);
-            ui.textMsgExercise = Label("Text", ui.msgExercise);
+            manager.uiGamePlay = gameplay;
+            manager.textScoreGameplayColl = Label("Score", gameplay);
+            manager.txt_TimeExercise = Label("Time", gameplay);
+            manager.faceChar = On<Image>(Obj("FaceChar", gameplay));
+            manager.facesCharactersEx1 = Faces("facesCharactersEx1");
+            manager.facesCharactersEx2 = Faces("facesCharactersEx2");
+            manager.facesCharactersEx3 = Faces("facesCharactersEx3");
+            manager.msgExercise = Obj("MsgExercise", gameplay);
+            manager.textMsgExercise = Label("Text", manager.msgExercise);
 
             GameObject countDown = Obj("CountDownAnim", canvas.gameObject, false);
             On<Animator>(countDown);
             CountDownCollAnim countDownAnim = On<CountDownCollAnim>(countDown);
             countDownAnim.exercise = controller;
-            countDownAnim.panelCountDown = ui.panelCountDownObj;
+            countDownAnim.panelCountDown = manager.panelCountDownObj;
             countDownAnim.panelGamePlay = gameplay;
             countDownAnim.panelHomeColl = home;
-            ui.countDownAnim = countDown;
+            manager.countDownAnim = countDown;
 
             // The feedback panel, waiting off screen to the right: the score against the best, and the character's spot for each sub-exercise.
             GameObject feedback = Obj("UIFeedback", canvas.gameObject, false);
             feedback.transform.localPosition = new Vector3(1280, 0, 0);
-            ui.uiFeedback = feedback;
-            ui.feedbackText = Label("Feedback", feedback);
-            ui.scoreTitleFB = Label("ScoreTitle", feedback);
-            ui.textCurrentScoreFB = Label("CurrentScore", feedback);
-            ui.highscoreTitleFB = Label("HighScoreTitle", feedback);
-            ui.textHighScoreFB = Label("HighScore", feedback);
-            ui.parentCharacterFB = Rect("Characters", feedback);
-            ui.parentCharacterContextFB = Obj("CharacterFB1", ui.parentCharacterFB.gameObject).transform;
-            ui.parentCharacterContextFB2 = Obj("CharacterFB2", ui.parentCharacterFB.gameObject).transform;
-            ui.parentCharacterContextFB3 = Obj("CharacterFB3", ui.parentCharacterFB.gameObject).transform;
-            On<PlayStarsFBColl>(Obj("Stars", feedback)).uiIndividual = ui;
+            manager.uiFeedback = feedback;
+            manager.feedbackText = Label("Feedback", feedback);
+            manager.scoreTitleFB = Label("ScoreTitle", feedback);
+            manager.textCurrentScoreFB = Label("CurrentScore", feedback);
+            manager.highscoreTitleFB = Label("HighScoreTitle", feedback);
+            manager.textHighScoreFB = Label("HighScore", feedback);
+            manager.parentCharacterFB = Rect("Characters", feedback);
+            manager.parentCharacterContextFB = Obj("CharacterFB1", manager.parentCharacterFB.gameObject).transform;
+            manager.parentCharacterContextFB2 = Obj("CharacterFB2", manager.parentCharacterFB.gameObject).transform;
+            manager.parentCharacterContextFB3 = Obj("CharacterFB3", manager.parentCharacterFB.gameObject).transform;
+            On<PlayStarsFBColl>(Obj("Stars", feedback)).uiIndividual = manager;
 
             Text updateScore = Label("LabelUpdateScore", canvas.gameObject);
             updateScore.transform.localPosition = new Vector3(0, 350, 0);
-            ui.labelUpdateScore = updateScore.gameObject;
-            ui.textLabelUpdateScore = updateScore;
+            manager.labelUpdateScore = updateScore.gameObject;
+            manager.textLabelUpdateScore = updateScore;
 
             ParentControl parentControl = On<ParentControl>(Obj("ParentControl", canvas.gameObject, false));
             parentControl.numberList = new[] { 0, 5 };
             parentControl.localizationTitle = Named("localizationTitle", 2);
             parentControl.localizationError = Named("localizationError", 2);
             parentControl.localizationbtn = Named("localizationbtn", 2);
-            ui.panelParentCtrl = parentControl.gameObject;
+            manager.panelParentCtrl = parentControl.gameObject;
 
             GameObject tutorialObject = Obj("TutorialColl", canvas.gameObject);
             TutorialColl_ctrl tutorial = On<TutorialColl_ctrl>(tutorialObject);

@@ -53,35 +53,35 @@ namespace Game.Tests
         [Fact]
         public void NewBestIsSavedAndItsGainReachesTheCityTotal()
         {
-            Interfaz_Col_manager ui = Open("LoadPPG", "CollGame1", "0_0_0");
-            Assert.Equal("2026/12/31", ui.finalDateColl.text);
+            Interfaz_Col_manager manager = Open("LoadPPG", "CollGame1", "0_0_0");
+            Assert.Equal("2026/12/31", manager.finalDateColl.text);
             int total = PersistentData.scoreAcumColl;
 
             PlayRound(1, 9);
             Assert.Contains("sound: exerciseOneAudio", output.ToString());
-            Assert.Equal("exerciseList[0].feedbackGood[0].text.spanish", ui.feedbackText.text);
-            Assert.Equal("90", ui.textHighScoreFB.text);
+            Assert.Equal("exerciseList[0].feedbackGood[0].text.spanish", manager.feedbackText.text);
+            Assert.Equal("90", manager.textHighScoreFB.text);
             Assert.Equal("90_0_0", PlayerPrefs.GetString("CollGame1"));
             Play.Until(() => output.ToString().Contains("{\"status\":true}"));
 
             FetchCityGame();
             Assert.Equal(total + 90, PersistentData.scoreAcumColl);
             Play.Run("load Pre_Collaboratives", "call LoadColl_test LoadPPG", "wait 3");
-            ui = (Interfaz_Col_manager)Host.FindComponent("Interfaz_Col_manager");
-            Assert.Equal((total + 90) / 100000f, ui.scoreObjColl.fillAmount, 6);
-            Assert.Equal("90", ui.textHighScoreExColl[0].text);
+            manager = (Interfaz_Col_manager)Host.FindComponent("Interfaz_Col_manager");
+            Assert.Equal((total + 90) / 100000f, manager.scoreObjColl.fillAmount, 6);
+            Assert.Equal("90", manager.textHighScoreExColl[0].text);
         }
 
         [Fact]
         public void LowerScoreSavesAndPostsNothingAndBelowThirtyPercentIsBadFeedback()
         {
-            Interfaz_Col_manager ui = Open("LoadSteven", "CollGame2", "0_100_0");
+            Interfaz_Col_manager manager = Open("LoadSteven", "CollGame2", "0_100_0");
             int total = PersistentData.scoreAcumColl;
 
             PlayRound(2, 17);
             Assert.Contains("sound: exerciseTwoAudio", output.ToString());
-            Assert.Equal("85", ui.textCurrentScoreFB.text);
-            Assert.Equal("exerciseList[1].feedbackBad[1].text.spanish", ui.feedbackText.text);
+            Assert.Equal("85", manager.textCurrentScoreFB.text);
+            Assert.Equal("exerciseList[1].feedbackBad[1].text.spanish", manager.feedbackText.text);
             Assert.Equal("0_100_0", PlayerPrefs.GetString("CollGame2"));
             FetchCityGame();
             Assert.Equal(total, PersistentData.scoreAcumColl);
@@ -90,14 +90,14 @@ namespace Game.Tests
         [Fact]
         public void HomePanelMarksTheTopBestScoreAndNoneBeforeAnyScore()
         {
-            Interfaz_Col_manager ui = Open("LoadWBB", "CollGame3", "20_70_40");
-            Assert.Equal(new[] { "20", "70", "40" }, ui.textHighScoreExColl.Select(t => t.text));
-            Assert.Equal(new[] { false, true, false }, ui.cupHighScoreHome.Select(c => c.activeSelf));
-            Assert.Equal(new[] { false, true, false }, ui.btnShareFB.Select(b => b.activeSelf));
+            Interfaz_Col_manager manager = Open("LoadWBB", "CollGame3", "20_70_40");
+            Assert.Equal(new[] { "20", "70", "40" }, manager.textHighScoreExColl.Select(t => t.text));
+            Assert.Equal(new[] { false, true, false }, manager.cupHighScoreHome.Select(c => c.activeSelf));
+            Assert.Equal(new[] { false, true, false }, manager.btnShareFB.Select(b => b.activeSelf));
 
-            ui = Open("LoadAdventure", "CollGame4", "0_0_0");
-            Assert.DoesNotContain(ui.cupHighScoreHome, c => c.activeSelf);
-            Assert.DoesNotContain(ui.btnShareFB, b => b.activeSelf);
+            manager = Open("LoadAdventure", "CollGame4", "0_0_0");
+            Assert.DoesNotContain(manager.cupHighScoreHome, c => c.activeSelf);
+            Assert.DoesNotContain(manager.btnShareFB, b => b.activeSelf);
         }
 
         [Fact]
