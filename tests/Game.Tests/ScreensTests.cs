@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 using Runner;
@@ -104,6 +105,7 @@ namespace Game.Tests
         {
             PersistentData.languange = 0;
             PersistentData.collaborativeGameName = "Reto";
+            Array.Clear(PersistentData.achievementsRequirements);
             PersistentData.achievementsRequirements[5] = 1;
             PersistentData.achievements[5] = 0;
             PersistentData.outsideAchievementsList.Clear();
@@ -123,7 +125,6 @@ namespace Game.Tests
             Assert.Equal("1", PlayerPrefs.GetString("Achievements").Split('_')[5]);
             Assert.Empty(PersistentData.outsideAchievementsList);
             Assert.DoesNotContain("error:", output.ToString());
-            PersistentData.achievementsRequirements[5] = 0;
         }
 
         [Fact]
