@@ -349,6 +349,7 @@ public class Interfaz_manager : MonoBehaviour
 	{
 		if(exercise.NeedScoreExercise())
 		{
+			countScore = exercise.GetPoints();
 			// The star sound plays on the move after a threshold was reached, and only once per
 			// threshold.
 			if (isGetStar==true && isGetStarAux==true) { 
