@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Score goes to uiManager.countScore and not to a local counter; GetPoints and GetIdExercise
-/// return fixed values.
+/// Score goes to uiManager.countScore and not to a local counter; GetIdExercise returns a fixed
+/// value.
 /// </summary>
 public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
     public Interfaz_manager uiManager;
@@ -59,9 +59,9 @@ public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
             timeExercise -= Time.deltaTime;
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
-            // Runs on every frame once seconds is at or below zero, because isStartGame is not
-            // cleared here; the same wrap at each minute applies.
+            // Stopping first gives the feedback once; the same wrap at each minute applies.
             if (seconds <= 0) {
+                StopExercise();
                 uiManager.GoToFeedback();
             }
             // Unlike the other exercises, no needScore check gates the sampling.
@@ -132,8 +132,8 @@ public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
     }
 
     public override int GetPoints() {
-        Debug.Log("GetPoints:" + 50);
-        return (50);
+        Debug.Log("GetPoints:" + uiManager.countScore);
+        return uiManager.countScore;
     }
 
     public override int GetIdExercise() {
@@ -164,8 +164,8 @@ public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
     }
 
     public override void StartExercise() {
-        // Does not set isStartGame, so Update stays idle until that field is set by other means.
         Debug.Log("Ejercicio Inicializado");
+        isStartGame = true;
     }
 
     public override void StopExercise() {
