@@ -46,6 +46,11 @@ public class DisclaimerCheck : MonoBehaviour
                 j++;
             }
 
+            PersistentData.individualInside = Array.ConvertAll(PlayerPrefs.GetString("IndividualInside").Split('_'), int.Parse);
+            PersistentData.individualOutside = Array.ConvertAll(PlayerPrefs.GetString("IndividualOutside").Split('_'), int.Parse);
+            PersistentData.dualInside = Array.ConvertAll(PlayerPrefs.GetString("DualInside").Split('_'), int.Parse);
+            PersistentData.dualOutside = Array.ConvertAll(PlayerPrefs.GetString("DualOutside").Split('_'), int.Parse);
+
             SceneManager.LoadScene("SplashScreen");
         }
         else
