@@ -3,6 +3,7 @@
 // Scenes.*.cs). The filler gives every serialized reference still unassigned a blank placeholder
 // of its type.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -132,7 +133,8 @@ namespace Runner
             return blank;
         }
 
-        /// <summary>An asset's strings name their own path (exerciseList[3].context.spanish); its clips and sprites are blanks so named.</summary>
+        /// <summary>An asset's strings name their own path (exerciseList[3].context.spanish); its clips and sprites are blanks so named,
+        /// and the null entries of its arrays and lists are made.</summary>
         static void FillAsset(object target, string path)
         {
             foreach (FieldInfo f in Serialization.AllFields(target.GetType()).Where(Serialization.IsSerialized))
@@ -144,12 +146,15 @@ namespace Runner
             if (type == typeof(string)) return string.IsNullOrEmpty((string)value) ? path : value;
             if (typeof(Object).IsAssignableFrom(type))
                 return (Object)value ? value : Placeholder(type, path, null, new Queue<Component>());
-            if (value is Array array)
+            if (value is IList list)
             {
-                for (int i = 0; i < array.Length; i++)
-                    array.SetValue(FillValue(array.GetValue(i), type.GetElementType(), path + "[" + i + "]"), i);
-                return array;
+                Type entry = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                for (int i = 0; i < list.Count; i++)
+                    list[i] = FillValue(list[i], entry, path + "[" + i + "]");
+                return list;
             }
+            if (value == null && type.GetCustomAttribute<SerializableAttribute>() != null && type.GetConstructor(Type.EmptyTypes) != null)
+                value = Activator.CreateInstance(type);
             if (value != null && type.IsClass && type.GetCustomAttribute<SerializableAttribute>() != null) FillAsset(value, path + ".");
             return value;
         }
