@@ -3,6 +3,7 @@
 // Scenes.*.cs). The filler gives every serialized reference still unassigned a blank placeholder
 // of its type.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -132,7 +133,8 @@ namespace Runner
             return blank;
         }
 
-        /// <summary>An asset's strings name their own path (exerciseList[3].context.spanish); its clips and sprites are blanks so named.</summary>
+        /// <summary>An asset's strings name their own path (exerciseList[3].context.spanish); its clips and sprites are blanks so named,
+        /// and the null entries of its arrays and lists are made.</summary>
         static void FillAsset(object target, string path)
         {
             foreach (FieldInfo f in Serialization.AllFields(target.GetType()).Where(Serialization.IsSerialized))
