@@ -181,14 +181,6 @@ namespace Runner
             return asset;
         }
 
-        static GameObject Character(string name, GameObject prefabs)
-        {
-            GameObject character = Obj(name, prefabs);
-            On<Animator>(character);
-            On<CharacterContx_ctrl>(character);
-            return character;
-        }
-
         static Image Star(string name, GameObject parent, Sprite sprite)
         {
             Image star = On<Image>(Obj(name, parent));

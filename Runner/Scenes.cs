@@ -146,7 +146,7 @@ namespace Runner
             if (type == typeof(string)) return string.IsNullOrEmpty((string)value) ? path : value;
             if (typeof(Object).IsAssignableFrom(type))
                 return (Object)value ? value : Placeholder(type, path, null, new Queue<Component>());
-            if (value is System.Collections.IList list)
+            if (value is IList list)
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 for (int i = 0; i < list.Count; i++) list[i] = FillValue(list[i], element, path + "[" + i + "]");
