@@ -11,14 +11,14 @@ namespace Game.Tests
     /// <summary>The single-player exercises, from the context through the countdown and the player's shakes to the feedback.</summary>
     public class ExerciseTests
     {
-        /// <summary>Starts the exercise as the player does: the context, a swipe to the left, the countdown's end.</summary>
+        /// <summary>Starts the exercise as the player does, over MainMenu: the context, a swipe to the left, the countdown's end.</summary>
         static StringWriter Begin(string scene)
         {
             PersistentData.achievementsRequirements = new int[34];
             PersistentData.individualInside = new int[10];
             PersistentData.loadedFromProfile = false;
-            StringWriter output = Play.Start(scene);
-            Play.Run("run 2", "touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
+            StringWriter output = Play.Start("MainMenu");
+            Play.Run("add " + scene, "run 2", "touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
             Assert.NotNull(GameObject.Find("countDownAnim"));
             Play.Run("call CountDownAnim ExitCountDown");
             return output;
@@ -55,6 +55,7 @@ namespace Game.Tests
 
             Play.Run("call Interfaz_manager ExitExercise Exercise_1_IN_IN", "run 1");
             Assert.False(SceneManager.GetSceneByName("Exercise_1_IN_IN").isLoaded);
+            Assert.True(SceneManager.GetSceneByName("MainMenu").isLoaded);
         }
 
         [Fact]
