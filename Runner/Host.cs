@@ -58,7 +58,7 @@ namespace Runner
                     for (int i = int.Parse(w[1]); i > 0; i--) Player.Frame();
                     break;
                 case "wait":
-                    for (float t = F(w[1]); t > 0; t -= Player.FrameStep * Time.timeScale) Player.Frame();
+                    for (float t = F(w[1]); t > 0; t -= Player.FrameStep) Player.Frame();
                     break;
                 case "call": Call(w); break;
                 case "accel": Input.acceleration = new Vector3(F(w[1]), F(w[2]), F(w[3])); break;

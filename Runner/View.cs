@@ -29,7 +29,7 @@ namespace Runner
                 {
                     case Text t: line += " [text \"" + t.text + "\"]"; break;
                     case Image i: line += " [image " + (i.sprite == null ? "none" : i.sprite.name) + "]"; break;
-                    case SpriteRenderer s: line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + "]"; break;
+                    case SpriteRenderer s: line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + (s.color.a < 1 ? ", alpha " + s.color.a : "") + "]"; break;
                     case Slider s: line += " [slider " + s.value + "]"; break;
                     case Button b: line += b.interactable ? " [button]" : " [button, off]"; break;
                     case InputField f: line += " [input \"" + f.text + "\"]"; break;

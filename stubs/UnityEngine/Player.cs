@@ -179,7 +179,7 @@ namespace StandIn
             foreach (var (a, b, trigger) in contacts.ToArray())
             {
                 contacts.Remove((a, b, trigger));
-                if (!a || !b) continue;
+                if (!Touchable(a) || !Touchable(b)) continue;
                 if (trigger)
                 {
                     SendContact(a, b, "OnTriggerEnter2D", b.GetComponent<Collider2D>(), "OnTriggerEnter", b.GetComponent<Collider>());
@@ -191,6 +191,12 @@ namespace StandIn
                     SendContact(b, a, "OnCollisionEnter2D", new Collision2D(a), null, null);
                 }
             }
+        }
+
+        /// <summary>As in the engine, an inactive object or a switched-off collider touches nothing.</summary>
+        static bool Touchable(GameObject g)
+        {
+            return g && g.activeInHierarchy && g.GetComponent<Collider>()?.enabled != false && g.GetComponent<Collider2D>()?.enabled != false;
         }
 
         static void SendContact(GameObject to, GameObject other, string message2D, object arg2D, string message3D, object arg3D)
