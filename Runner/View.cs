@@ -34,7 +34,8 @@ namespace Runner
                     case Image i: line += " [image " + (i.sprite == null ? "none" : i.sprite.name) + (i.fillAmount != 1 ? ", fill " + i.fillAmount : "") + "]"; break;
                     case SpriteRenderer s:
                         Vector2 offset = s.material.mainTextureOffset;
-                        line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + (offset == Vector2.zero ? "" : ", offset " + offset.x.ToString("0.00") + " " + offset.y.ToString("0.00")) + "]";
+                        line += " [sprite " + (s.sprite == null ? "none" : s.sprite.name) + (offset == Vector2.zero ? "" : ", offset " + offset.x.ToString("0.00") + " " + offset.y.ToString("0.00"))
+                            + (s.color.a < 1 ? ", alpha " + s.color.a : "") + "]";
                         break;
                     case Animator a when a.state != null: line += " [animation " + a.state + "]"; break;
                     case Slider s: line += " [slider " + s.value + "]"; break;
