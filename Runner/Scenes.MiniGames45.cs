@@ -2,8 +2,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Audio;
-using UnityEngine.UI;
 
 namespace Runner
 {
@@ -15,49 +13,6 @@ namespace Runner
             Add("MiniGame_5", HopScene);
         }
 
-        /// <summary>
-        /// What the mini-games share, set on the game's controller by its field names: the main camera,
-        /// the tutorial panel with its texts and BeginPlay button, the points, the countdown screen, the
-        /// pause button and background, the results panel, the mixers and the localized texts.
-        /// Returns the canvas.
-        /// </summary>
-        static GameObject MiniGameFrame(Component controller, int tutorialTexts)
-        {
-            dynamic game = controller;
-            GameObject camera = Obj("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0, 0, -10);
-            On<AudioListener>(camera);
-            game.mainCam = On<Camera>(camera);
-            GameObject canvas = Obj("Canvas");
-            GameObject panel = Obj("Panel", Obj("Tutorial", canvas));
-            game.tutorialTexts = Enumerable.Range(1, tutorialTexts).Select(i => Label("TutorialText" + i, panel)).ToArray();
-            On<Button>(Obj("BeginPlay", panel));
-            game.pointsText = Label("Points", canvas);
-            On<Image>(Obj("PauseButton", canvas));
-            game.countdownScreen = Obj("Countdown", canvas, false);
-            game.pauseBackground = Obj("PauseBackground", canvas, false);
-            GameObject results = Obj("Results", canvas, false);
-            game.results = results;
-            game.scoreText = Label("Score", results);
-            game.scoreResult = Label("ScoreResult", results);
-            var mixer = new AudioMixer { name = "Mixer" };
-            game.sfxMixer = new AudioMixerGroup { name = "SFX", audioMixer = mixer };
-            game.musicMixer = new AudioMixerGroup { name = "Music", audioMixer = mixer };
-            var texts = ScriptableObject.CreateInstance<LocalizationInfoSet_scrObj>();
-            texts.name = "localizationInfo";
-            texts.miniGameInfo_1.points = new string[2];
-            texts.miniGameInfo_1.scores = new string[2];
-            texts.miniGameInfo_4.tutorial_1 = new string[2];
-            texts.miniGameInfo_4.tutorial_2 = new string[2];
-            texts.miniGameInfo_5.tutorial = new string[2];
-            texts.miniGameInfo_5.info_1 = new string[2];
-            texts.miniGameInfo_5.info_2 = new string[2];
-            FillAsset(texts, "");
-            game.localizationInfo = texts;
-            return canvas;
-        }
-
         static AudioClip[] Clips(string name, int count)
         {
             return Enumerable.Range(0, count).Select(i => new AudioClip { name = name + "[" + i + "]" }).ToArray();
@@ -66,10 +21,9 @@ namespace Runner
         /// <summary>MiniGame_4: kicks along a drawn curve past barriers (a keeper above 20 points) into the goal.</summary>
         static void KickScene()
         {
-            GameObject prefabs = Obj("Prefabs", null, false);
             GameObject controller = Obj("Game");
             SumoCharacterController_ctrl game = On<SumoCharacterController_ctrl>(controller);
-            game.gameTimeText = Label("Timer", MiniGameFrame(game, 2));
+            GameObject prefabs = MiniGameFrame(game, 2).prefabs;
             game.gameTime = 60;
             game.startPosition = Obj("StartPosition", controller).transform;
             game.endPosition = Obj("EndPosition", controller).transform;
@@ -137,7 +91,8 @@ namespace Runner
             On<Animator>(raccoon);
             On<Collider2D>(raccoon);
             FuerzaMachapeController_ctrl game = On<FuerzaMachapeController_ctrl>(raccoon);
-            game.timeText = Label("Timer", MiniGameFrame(game, 3));
+            MiniGameParts parts = MiniGameFrame(game, 3);
+            game.timeText = parts.gameTimeText;
             game.time = 60;
             game.eggAudioClips = Clips("eggAudioClips", 2);
 
@@ -146,10 +101,9 @@ namespace Runner
             spawner.playerController = game;
             spawner.minNumberIntemsRange = 10;
             spawner.maxNumberIntemsRange = 20;
-            GameObject prefabs = Obj("Prefabs", null, false);
             spawner.pickUps = new[] { "GoodFood", "BadFood" }.Select(kind =>
             {
-                GameObject food = Obj(kind, prefabs);
+                GameObject food = Obj(kind, parts.prefabs);
                 food.tag = kind;
                 On<SpriteRenderer>(food);
                 On<Animator>(food);
