@@ -56,7 +56,8 @@ namespace Runner
             parts.musicMixer = new AudioMixerGroup { name = "Music", audioMixer = mixer };
 
             GameObject canvas = parts.canvas = Obj("Canvas");
-            GameObject tutorial = Obj("Tutorial", canvas);
+            // FuerzaMapacheSpawner's BeginPlay hides the button's grandparent, the tutorial.
+            GameObject tutorial = Obj("Panel", Obj("Tutorial", canvas));
             parts.tutorialTexts = Enumerable.Range(1, tutorialTexts).Select(i => Label("TutorialText" + i, tutorial)).ToArray();
             parts.beginGameButton = On<Button>(Obj("BeginPlay", tutorial));
             // The countdown animation's last event (fired through `call`) starts the game music and hides it.

@@ -1,6 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Runner;
 using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,16 +9,17 @@ using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The five mini-games, each opened over MainMenu, through the scene table and player loop.</summary>
     public class MiniGameTests
     {
-        /// <summary>A player past the first run (the favourite flags saved) starts SCENE, and plays past the tutorial and the countdown.</summary>
-        static StringWriter StartPlaying(string scene, string controller, string favorites = "0_0_0_0_0", int language = 0, bool fromProfile = false)
+        /// <summary>A player past the first run (the favourite flags saved) opens SCENE over MainMenu, and plays past the tutorial (BEGIN) and the countdown.</summary>
+        static StringWriter StartPlaying(string scene, string begin, string favorites = "0_0_0_0_0", int language = 0, bool fromProfile = false)
         {
             PersistentData.languange = language;
             PersistentData.loadedFromProfile = fromProfile;
-            StringWriter output = Play.Start(scene);
+            StringWriter output = Play.Start("MainMenu");
             PlayerPrefs.SetString("FavoriteGames", favorites);
-            Play.Run("run 1", "call " + controller + " BeginPlay Tutorial", "wait 3.1");
+            Play.Run("add " + scene, "run 1", begin, "wait 3.1");
             return output;
         }
 
@@ -35,12 +36,12 @@ namespace Game.Tests
 
         static bool Shown(string name) { return GameObject.Find(name) != null; }
 
-        static void AddScene(string name) { Player.SceneTable.Add(new KeyValuePair<string, Action>(name, () => new GameObject(name))); }
+        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
         [Fact]
         public void PunchAndEatScoresFishInTheMouthAndWoodOnTheFistAndSavesTheRecord()
         {
-            StartPlaying("MiniGame_1", "CharacterBehaviour_ctrl", "1_0_0_0_0", 1);
+            StartPlaying("MiniGame_1", "call CharacterBehaviour_ctrl BeginPlay Tutorial", "1_0_0_0_0", 1);
             var bear = GameObject.Find("Bear").GetComponent<CharacterBehaviour_ctrl>();
             Assert.Equal("miniGameInfo_1.tutorial_1[1]", bear.tutorialTexts[0].text);
             Assert.False(Shown("Tutorial") || Shown("FavoriteButton"));
@@ -68,7 +69,7 @@ namespace Game.Tests
         [Fact]
         public void LaneCatchMovesTheRunnersAndScoresTheFoodTheyMeet()
         {
-            StartPlaying("MiniGame_2", "AthleteGameInfo_manager");
+            StartPlaying("MiniGame_2", "call AthleteGameInfo_manager BeginPlay Tutorial");
             var manager = GameObject.FindGameObjectWithTag("GameController").GetComponent<AthleteGameInfo_manager>();
             Assert.True(Shown("FavoriteButton"));
 
@@ -103,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void FingerDragFollowsTheFingerPastHazardsAndPickUps()
         {
-            StartPlaying("MiniGame_3", "CharacterController_ctrl");
+            StartPlaying("MiniGame_3", "call CharacterController_ctrl BeginPlay Tutorial");
             var character = GameObject.Find("Character").GetComponent<CharacterController_ctrl>();
             Play.Run("run 1", "touch moved 800 500", "run 1");
             Assert.True(Vector3.Distance(new Vector3(160 / 72f, 140 / 72f, 0), character.transform.position) < 0.001f);
@@ -126,8 +127,7 @@ namespace Game.Tests
         [Fact]
         public void PauseFreezesTheTimerALowerScoreKeepsTheRecordAndLoadHomeLeavesMainMenuAlone()
         {
-            StringWriter output = StartPlaying("MiniGame_1", "CharacterBehaviour_ctrl");
-            AddScene("MainMenu");
+            StringWriter output = StartPlaying("MiniGame_1", "call CharacterBehaviour_ctrl BeginPlay Tutorial");
             PlayerPrefs.SetInt("KarateScore", 50);
             var bear = GameObject.Find("Bear").GetComponent<CharacterBehaviour_ctrl>();
             Play.Run("call CharacterBehaviour_ctrl PauseGame PauseButton");
@@ -144,27 +144,109 @@ namespace Game.Tests
             PlayToResults("KarateScore", 0, 50);
             Play.Run("call CharacterBehaviour_ctrl PauseGame PauseButton", "call CharacterBehaviour_ctrl LoadHome", "run 2");
             Assert.Equal(1, Time.timeScale);
-            Assert.Equal(1, SceneManager.sceneCount);
-            Assert.True(SceneManager.GetSceneByName("MainMenu").isLoaded);
+            Assert.True(!Loaded("MiniGame_1") && Loaded("MainMenu"));
         }
 
         [Fact]
         public void CloseGameLeavesTheGameOrGoesBackToTheProfileItWasOpenedFrom()
         {
             PersistentData.achievementsRequirements[8] = 0;
-            StartPlaying("MiniGame_3", "CharacterController_ctrl");
+            StartPlaying("MiniGame_3", "call CharacterController_ctrl BeginPlay Tutorial");
             Play.Run("call CharacterController_ctrl CloseGame", "run 1");
-            Assert.Equal(0, SceneManager.sceneCount);
+            Assert.True(SceneManager.sceneCount == 1 && Loaded("MainMenu"));
             Assert.Equal(1, PersistentData.achievementsRequirements[8]);
 
-            StartPlaying("MiniGame_2", "AthleteGameInfo_manager", fromProfile: true);
-            AddScene("Profile");
+            StartPlaying("MiniGame_2", "call AthleteGameInfo_manager BeginPlay Tutorial", fromProfile: true);
             Assert.False(Shown("FavoriteButton"));
             Assert.Equal("endGameIcon", GameObject.Find("EndGameButton").GetComponent<Image>().sprite.name);
             Play.Run("call AthleteGameInfo_manager CloseGame", "run 2");
-            Assert.Equal(1, SceneManager.sceneCount);
-            Assert.True(SceneManager.GetSceneByName("Profile").isLoaded);
+            Assert.True(SceneManager.sceneCount == 2 && Loaded("MainMenu") && Loaded("Profile"));
             PersistentData.loadedFromProfile = false;
+        }
+
+        static Vector3 At(string name) { return Host.Find(name).transform.position; }
+
+        static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual); }
+
+        [Fact]
+        public void KickSendsTheBallAlongTheDrawnGuides()
+        {
+            StartPlaying("MiniGame_4", "call SumoCharacterController_ctrl BeginPlay Tutorial");
+            // Guides two units up from the press, then two up and two right.
+            Play.Run("mouse down 640 108", "run 1", "mouse hold 640 252", "run 1", "mouse hold 784 396", "run 1", "mouse up 784 396", "run 1");
+            Near(At("Character"), At("Ball"));
+
+            Play.Run("run 5");
+            Vector3 first = At("Ball") - At("Character");
+            Near(Vector3.up, first.normalized);
+            Assert.InRange(first.y, 1, 2);
+            Play.Run("run 3");
+            Vector3 turned = At("Ball");
+            Play.Run("run 6");
+            Near(new Vector3(1, 1, 0).normalized, (At("Ball") - turned).normalized);
+        }
+
+        [Fact]
+        public void KickRoundScoresGoalsAndHitsAndEndsWithTheRecordSaved()
+        {
+            StartPlaying("MiniGame_4", "call SumoCharacterController_ctrl BeginPlay Tutorial");
+            PlayerPrefs.SetInt("PPGScore", 5);
+            var game = (SumoCharacterController_ctrl)Host.FindComponent("SumoCharacterController_ctrl");
+            Play.Run("collide Ball Cone", "run 1");
+            Assert.Equal(0, game.points);
+
+            Play.Run("collide Ball goal", "run 1");
+            Assert.Equal(10, game.points);
+            Play.Run("wait 1.1");
+            Assert.Equal(2, GameObject.FindGameObjectsWithTag("Barrier").Length);
+            Assert.Null(GameObject.FindGameObjectWithTag("GoalKeeper"));
+            Play.Run("collide Ball goal", "wait 1.1", "collide Ball goal", "wait 1.1");
+            Assert.Equal(30, game.points);
+            GameObject keeper = GameObject.FindGameObjectWithTag("GoalKeeper");
+            Assert.False(keeper.GetComponent<SumoClarenceMovement>().canMove);
+
+            Play.Run("collide Ball " + keeper.name, "run 1", "collide Ball Cone", "run 1", "collide Ball Outside", "run 1");
+            Assert.Equal(10, game.points);
+
+            Play.Run("call SumoCharacterController_ctrl PauseGame PauseButton", "run 30");
+            float left = game.gameTime;
+            Play.Run("run 30");
+            Assert.Equal(left, game.gameTime);
+            Play.Run("call SumoCharacterController_ctrl PauseGame PauseButton");
+            PlayToResults("PPGScore", 10, 10);
+
+            Play.Run("call SumoCharacterController_ctrl LoadHome", "run 2");
+            Assert.True(!Loaded("MiniGame_4") && Loaded("MainMenu"));
+        }
+
+        [Fact]
+        public void HopRoundEatsTheFoodOnTheSpotsAndEndsWithTheRecordSaved()
+        {
+            StartPlaying("MiniGame_5", "call FuerzaMapacheSpawner BeginPlay BeginPlay");
+            var spots = GameObject.FindGameObjectsWithTag("Spot").Select(s => s.transform.position).ToList();
+            var food = GameObject.FindGameObjectsWithTag("GoodFood").Concat(GameObject.FindGameObjectsWithTag("BadFood")).Select(f => f.transform.position).ToList();
+            Assert.InRange(food.Count, 10, 19);
+            Assert.All(food, at => Assert.Contains(at, spots));
+            Assert.Equal(food.Count, food.Distinct().Count());
+
+            // A tap on the left half, then hops: up to the top row, where it turns down; the left limit turns it right.
+            Play.Run("mouse down 300 300", "run 1", "mouse up 300 300", "call FuerzaMachapeController_ctrl Direction", "run 4");
+            Near(new Vector3(-2.4f, 12, 0), At("Raccoon"));
+            Play.Run("call FuerzaMachapeController_ctrl Direction", "run 4", "trigger Raccoon LeftLimit", "run 1", "call FuerzaMachapeController_ctrl Direction", "run 4");
+            Near(new Vector3(-2.4f, 8, 0), At("Raccoon"));
+
+            var game = (FuerzaMachapeController_ctrl)Host.FindComponent("FuerzaMachapeController_ctrl");
+            GameObject eaten = Host.Find("GoodFood(Clone)");
+            Play.Run("trigger Raccoon GoodFood(Clone)", "run 1");
+            Assert.Equal(10, game.point);
+            Play.Run("wait 1.1");
+            Assert.False(eaten);
+            Play.Run("trigger Raccoon BadFood(Clone)", "wait 1.1", "trigger Raccoon BadFood(Clone)", "wait 1.1", "trigger Raccoon GoodFood(Clone)", "run 1");
+            Assert.Equal(10, game.point);
+
+            PlayToResults("FuerzaMapacheScore", 10, 10);
+            Play.Run("call FuerzaMachapeController_ctrl CloseGame", "run 1");
+            Assert.True(SceneManager.sceneCount == 1 && Loaded("MainMenu"));
         }
     }
 }
