@@ -28,12 +28,13 @@ namespace Runner
         {
             foreach (Type type in typeof(PersistentData).Assembly.GetTypes())
             {
-                Match name = Regex.Match(type.Name, @"^ExerciseGameplay_(\d+)_(IN_IN|IN_OUT|CA|ES)_ctrl$");
+                Match name = Regex.Match(type.Name, @"^Exercise(Duo)?Gameplay_(\d+)_(IN_IN|IN_OUT|DU_IN|DU_OUT|CA|ES)_ctrl$");
                 if (!name.Success) continue;
-                int number = int.Parse(name.Groups[1].Value);
-                string scene = "Exercise_" + number + "_" + name.Groups[2].Value;
-                int id = Array.IndexOf(Kinds, name.Groups[2].Value) * 10 + number;
-                Add(scene, () => SingleExercise(type, id, number - 1, Array.IndexOf(Uncounted, scene) < 0));
+                int number = int.Parse(name.Groups[2].Value);
+                string scene = "Exercise" + name.Groups[1].Value + "_" + number + "_" + name.Groups[3].Value;
+                int id = Array.IndexOf(Kinds, name.Groups[3].Value) * 10 + number;
+                if (name.Groups[1].Success) Add(scene, () => DuoExercise(type, id, number - 1));
+                else Add(scene, () => SingleExercise(type, id, number - 1, Array.IndexOf(Uncounted, scene) < 0));
             }
             Add("ExerciseJump", () => SingleExercise(typeof(ExerciseGameplayJump_ctrl), 0, 0, true));
             Add("ExerciseGameplayJumpStar_ctrl", () =>
@@ -48,32 +49,62 @@ namespace Runner
         static Interfaz_manager SingleExercise(Type controller, int id, int exerciseNum, bool needScore)
         {
             var exercise = (ExerciseGameplay_ctrl)Obj("Exercise").AddComponent(controller);
-            Tune(exercise, id, needScore);
-            Set(exercise, "exerciseNum", exerciseNum);
-            Set(exercise, "isIndividual", true);
+            Tune(exercise, id, exerciseNum, needScore, false);
 
-            Interfaz_manager ui = ExerciseInterface<Interfaz_manager>(exercise);
-            CountDownAnim countDown = On<CountDownAnim>(ui.countDownAnim);
-            countDown.exercise = exercise;
-            countDown.panelCountDown = ui.panelCountDown.gameObject;
-            countDown.panelGamePlay = ui.uiGamePlay;
+            Interfaz_manager ui = ExerciseInterface<Interfaz_manager, CountDownAnim>(exercise);
             ui.btnRefresh = ui.canvasRect.Find("buttons/RefreshButton").gameObject;
             ui.faceFinn = On<Image>(Obj("faceFinn", ui.uiGamePlay));
             On<PlayStarsFBSingle>(ui.starsFeedback).uiIndividual = ui;
             return ui;
         }
 
+        /// <summary>A duo exercise: its controller tuned for two turns, and Interfaz_Duo_manager with what it holds beyond the single-player manager.</summary>
+        static void DuoExercise(Type controller, int id, int exerciseNum)
+        {
+            var exercise = (ExerciseDuoGameplay_ctrl)Obj("Exercise").AddComponent(controller);
+            Tune(exercise, id, exerciseNum, true, true);
+
+            Interfaz_Duo_manager ui = ExerciseInterface<Interfaz_Duo_manager, CountDownDuoAnim>(exercise);
+            GameObject canvas = ui.canvasRect.gameObject;
+            ui.faceChar = On<Image>(Obj("faceChar", ui.uiGamePlay));
+            ui.facesCharacters_Duo = Sprites("facesCharacters_Duo", 3);
+            GameObject gamePlay = GamePlay(ui, "_Duo", canvas, false);
+            ui.faceChar_Duo = On<Image>(Obj("faceChar_Duo", gamePlay));
+
+            // Player 1's end slides this panel in from below; player 2 swipes the countdown panel again.
+            GameObject prepare = Obj("uiPrepareDuo", canvas, false);
+            prepare.transform.localPosition = new Vector3(0, -Screen.height, 0);
+            ui.uiPrepareDuo = prepare;
+            ui.secondPlayer = Label("secondPlayer", prepare);
+            ui.uiCountDown = ui.panelCountDown.gameObject;
+            CountDownDuoAnim countDown = ui.countDownAnim.GetComponent<CountDownDuoAnim>();
+            countDown.uiDuo = ui;
+            countDown.panelGamePlay_Duo = gamePlay;
+            countDown.panelPlayerDuo = prepare;
+
+            ui.bgStarsFBDuo = Obj("bgStarsFBDuo", ui.uiFeedback);
+            GameObject starsFeedback = Obj("starsFeedbackDuo", ui.uiFeedback);
+            ui.starsFeedbackDuo = starsFeedback;
+            ui.star1FB_Duo = Star("star1FB_Duo", starsFeedback, ui.emptyStar);
+            ui.star2FB_Duo = Star("star2FB_Duo", starsFeedback, ui.emptyStar);
+            ui.star3FB_Duo = Star("star3FB_Duo", starsFeedback, ui.emptyStar);
+            On<PlayStarsFB>(ui.starsFeedback).uiDuo = ui;
+        }
+
         /// <summary>
         /// The tuning that a controller's fields take, for the fields it has: its setup (every id
-        /// with ExerciseData's defaults), id, scoring, and the thresholds that a shaken phone crosses
-        /// and a still one doesn't; the Jump controllers, which have no setup, keep the defaults'
-        /// duration and stars.
+        /// with ExerciseData's defaults), id, place in the saved difficulties, single-player or duo,
+        /// scoring, and the thresholds that a shaken phone crosses and a still one doesn't; the Jump
+        /// controllers, which have no setup, keep the defaults' duration and stars.
         /// </summary>
-        static void Tune(Component exercise, int id, bool needScore)
+        static void Tune(Component exercise, int id, int exerciseNum, bool needScore, bool duo)
         {
             var level = new ExerciseData();
             Set(exercise, "setupExercise", ExerciseAsset<ExerciseSetup_scrObj>());
             Set(exercise, "idExercise", id);
+            Set(exercise, "exerciseNum", exerciseNum);
+            Set(exercise, "isIndividual", !duo);
+            Set(exercise, "isDuoExercise", duo);
             Set(exercise, "needScore", needScore);
             Set(exercise, "threshold", MagnitudeThreshold);
             Set(exercise, "thresholdAcce", MagnitudeThreshold);
@@ -85,21 +116,22 @@ namespace Runner
             Set(exercise, "thirdStar", level.pointsForStar3);
         }
 
-        static void Set(Component exercise, string field, object value)
+        static void Set(Component component, string field, object value)
         {
-            FieldInfo f = exercise.GetType().GetField(field);
-            if (f != null) f.SetValue(exercise, value);
+            FieldInfo f = component.GetType().GetField(field);
+            if (f != null) f.SetValue(component, value);
         }
 
         /// <summary>
         /// What Interfaz_manager and Interfaz_Duo_manager both hold, set on the manager T on the
         /// canvas: the exercise; the texts, messages and narration of every id; the three characters
         /// as prefabs carrying CharacterContx_ctrl; the panels from the context through the countdown
-        /// (inactive, with EndCountdownAnim; the rule adds its countdown component) to the feedback.
-        /// The manager's parent holds the "camera_UI" and "EventSystem" that it turns off when it
-        /// loads a scene; the buttons carry the tags it looks up.
+        /// (inactive, with EndCountdownAnim and the countdown component TCountDown, which ends it
+        /// into the gameplay panel) to the feedback. The manager's parent holds the "camera_UI" and
+        /// "EventSystem" that it turns off when it loads a scene; the buttons carry the tags it
+        /// looks up.
         /// </summary>
-        static T ExerciseInterface<T>(MonoBehaviour exercise) where T : MonoBehaviour
+        static T ExerciseInterface<T, TCountDown>(MonoBehaviour exercise) where T : MonoBehaviour where TCountDown : MonoBehaviour
         {
             GameObject root = Obj("Interfaz");
             On<AudioListener>(On<Camera>(Obj("camera_UI", root)).gameObject);
@@ -113,7 +145,7 @@ namespace Runner
             ui.textExercise = ExerciseAsset<LocalizationExercise_scrObj>();
             ui.audioExercise = ExerciseAsset<AudioLocalization_scrObj>();
             var messages = ScriptableObject.CreateInstance<LocalizedTextGameplay_scrObj>();
-            messages.exerciseList.Add(new TextExerciseGameplay { msgGameplay = new LocalizedTextGameplay[4] });
+            messages.exerciseList.Add(new TextExerciseGameplay { msgGameplay = new LocalizedTextGameplay[4], secondPlayer = new LocalizedTextGameplay[1] });
             FillAsset(messages, "");
             ui.textGameplayEx = messages;
             ui.characterPrefab = Character("CharacterContext", prefabs);
@@ -134,19 +166,10 @@ namespace Runner
             On<Animator>(countDown);
             On<EndCountdownAnim>(countDown);
             ui.countDownAnim = countDown;
-
-            GameObject gamePlay = Obj("uiGamePlay", canvas.gameObject);
-            ui.uiGamePlay = gamePlay;
-            ui.txt_TimeExercise = Label("txt_TimeExercise", gamePlay);
-            GameObject stars = Obj("panelStarsExercise", gamePlay);
-            ui.panelStarsExercise = stars;
-            ui.star1AnimCtrl = On<Animator>(Obj("star1AnimCtrl", stars));
-            ui.star2AnimCtrl = On<Animator>(Obj("star2AnimCtrl", stars));
-            ui.star3AnimCtrl = On<Animator>(Obj("star3AnimCtrl", stars));
-            GameObject message = Obj("msgExercise", gamePlay);
-            On<DeactivateMsgExercise>(message).msgExercise = message;
-            ui.msgExercise = message;
-            ui.textMsgExercise = Label("textMsgExercise", message);
+            dynamic endCountDown = On<TCountDown>(countDown);
+            endCountDown.exercise = (dynamic)exercise;
+            endCountDown.panelCountDown = ui.panelCountDown.gameObject;
+            endCountDown.panelGamePlay = GamePlay(manager, "", canvas.gameObject, true);
             ui.facesCharacters = (Sprite[])FillValue(new Sprite[3], typeof(Sprite[]), "facesCharacters");
 
             GameObject feedback = Obj("uiFeedback", canvas.gameObject, false);
@@ -169,6 +192,22 @@ namespace Runner
             Obj("RefreshButton", buttons).tag = "RefreshButton";
             Obj("FavoritesButton", buttons).tag = "FavoritesButton";
             return manager;
+        }
+
+        /// <summary>A player's gameplay panel, set on the manager's fields whose names end in SUFFIX: the time, the stars and the message.</summary>
+        static GameObject GamePlay(MonoBehaviour ui, string suffix, GameObject canvas, bool active)
+        {
+            GameObject gamePlay = Obj("uiGamePlay" + suffix, canvas, active);
+            Set(ui, "uiGamePlay" + suffix, gamePlay);
+            Set(ui, "txt_TimeExercise" + suffix, Label("txt_TimeExercise" + suffix, gamePlay));
+            GameObject stars = Obj("panelStarsExercise" + suffix, gamePlay);
+            Set(ui, "panelStarsExercise" + suffix, stars);
+            for (int i = 1; i <= 3; i++) Set(ui, "star" + i + "AnimCtrl" + suffix, On<Animator>(Obj("star" + i + "AnimCtrl" + suffix, stars)));
+            GameObject message = Obj("msgExercise" + suffix, gamePlay);
+            On<DeactivateMsgExercise>(message).msgExercise = message;
+            Set(ui, "msgExercise" + suffix, message);
+            Set(ui, "textMsgExercise" + suffix, Label("textMsgExercise" + suffix, message));
+            return gamePlay;
         }
 
         /// <summary>An asset whose exerciseList has an entry for every exercise id, filled as the filler fills one.</summary>
