@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Runner;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The duo exercises: player 1's turn, the prepare-player-2 panel, player 2's turn, and the feedback of both.</summary>
+    public class DuoExerciseTests
+    {
+        static readonly int[] Counters = { 2, 4, 6, 14, 19, 25, 27 };
+
+        static Interfaz_Duo_manager Begin(string scene, out StringWriter output)
+        {
+            PersistentData.achievementsRequirements = new int[34];
+            PersistentData.dualInside = new int[10];
+            PersistentData.exercisesDone = new List<int>();
+            PersistentData.loadedFromProfile = false;
+            output = Play.Start(scene);
+            Play.Run("run 2");
+            return (Interfaz_Duo_manager)Host.FindComponent("Interfaz_Duo_manager");
+        }
+
+        /// <summary>The player swipes the countdown panel to the left and the countdown ends.</summary>
+        static void Swipe()
+        {
+            Play.Run("touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
+            Assert.NotNull(GameObject.Find("countDownAnim"));
+            Play.Run("call CountDownDuoAnim ExitCountDown");
+        }
+
+        static void Shake(int times)
+        {
+            for (int i = 0; i < times; i++) Play.Run("accel 0 0 -3", "run 4", "accel 0 0 -1", "run 4");
+        }
+
+        /// <summary>A whole turn: the swipe, the shakes, and the time running out.</summary>
+        static void Turn(int shakes)
+        {
+            Swipe();
+            Shake(shakes);
+            Play.Run("wait 21");
+        }
+
+        static string Animation(Interfaz_Duo_manager ui)
+        {
+            return ui.parentCharacterContextFB.GetChild(0).GetComponent<CharacterContx_ctrl>().startAnimation;
+        }
+
+        [Fact]
+        public void BothPlayersPlayInTurnAndTheFeedbackShowsTheStarsOfEach()
+        {
+            PersistentData.languange = 1;
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
+            Assert.Equal("exerciseList[21].context.portuguese", ui.contexText.text);
+            Turn(20);
+            Assert.Equal(2, ui.amountStar);
+            Assert.False(ui.uiGamePlay.activeSelf);
+            Assert.True(ui.uiPrepareDuo.activeSelf);
+            Assert.Equal(ui.uiGamePlay.transform.position, ui.uiPrepareDuo.transform.position);
+            Assert.Equal("exerciseList[0].secondPlayer[0].portuguese", ui.secondPlayer.text);
+
+            Swipe();
+            Assert.True(ui.uiGamePlay_Duo.activeSelf);
+            Assert.False(ui.uiPrepareDuo.activeSelf);
+            Shake(30);
+            Play.Run("wait 21");
+            Assert.Equal(new[] { 2, 3 }, new[] { ui.amountStar, ui.amountStar_Duo });
+            Assert.Equal(new[] { ui.fullStar, ui.fullStar, ui.emptyStar, ui.fullStar, ui.fullStar, ui.fullStar },
+                new[] { ui.star1FB, ui.star2FB, ui.star3FB, ui.star1FB_Duo, ui.star2FB_Duo, ui.star3FB_Duo }.Select(s => s.sprite));
+            Assert.True(ui.starsFeedbackDuo.activeInHierarchy);
+            Assert.Equal("exerciseList[21].feedbackGood.portuguese", ui.feedbackText.text);
+            Assert.Equal("Good", Animation(ui));
+            Assert.Single(output.ToString().Split(Environment.NewLine), l => l == "sound: exerciseList[21].feedbackGood.portuguese");
+            Assert.Equal(new[] { 1, 1, 1, 1, 1, 1, 1 }, Counters.Select(i => PersistentData.achievementsRequirements[i]));
+            Assert.Equal(Counters.Length, PersistentData.achievementsRequirements.Sum());
+            Assert.Equal(new[] { 21 }, PersistentData.exercisesDone);
+            Assert.DoesNotContain("error:", output.ToString());
+        }
+
+        [Fact]
+        public void PlayerTwoStartsOnTheFullTimeFromNoPointsAndEitherPlayersTwoStarsMakeTheFeedbackGood()
+        {
+            PersistentData.languange = 0;
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out _);
+            ExerciseDuoGameplay_ctrl exercise = ui.exercise;
+            Turn(10);
+            Assert.Equal(20, exercise.SetDuration());
+            Assert.Equal(new[] { 0, 0, 10 }, new[] { exercise.GetPoints(), ui.countScore, ui.countScoreP1 });
+            Swipe();
+            Shake(3);
+            Assert.Equal(3, exercise.GetPoints());
+            Assert.Equal(20 - 24 / 30f, exercise.SetDuration(), 3);
+            Shake(17);
+            Play.Run("wait 21");
+            Assert.Equal(new[] { 1, 2 }, new[] { ui.amountStar, ui.amountStar_Duo });
+            Assert.Equal("exerciseList[21].feedbackGood.spanish", ui.feedbackText.text);
+            Assert.Equal("Good", Animation(ui));
+
+            ui = Begin("ExerciseDuo_1_DU_IN", out _);
+            Turn(10);
+            Turn(0);
+            Assert.Equal("exerciseList[21].feedbackBad.spanish", ui.feedbackText.text);
+            Assert.Equal("Bad", Animation(ui));
+        }
+
+        [Fact]
+        public void ThreeStarCountersRiseOnceForEachPlayerWithThreeStars()
+        {
+            Begin("ExerciseDuo_1_DU_IN", out _);
+            Turn(30);
+            Turn(30);
+            Assert.Equal(new[] { 1, 2, 1, 2, 1, 2, 1 }, Counters.Select(i => PersistentData.achievementsRequirements[i]));
+        }
+    }
+}
