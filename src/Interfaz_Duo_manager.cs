@@ -623,9 +623,7 @@ public class Interfaz_Duo_manager : MonoBehaviour
 	{
 		if (exercise.NeedScoreExercise())
 		{
-			// The narration depends on the first player's stars only, unlike the character and
-			// text, which accept either player.
-			if (amountStar >= 2)
+			if (amountStar >= 2 || amountStar_Duo >= 2)
 			{
 				narratorAudio.clip = audioExercise.exerciseList [idExercise].feedbackGood.GetLocalizedAudio (language);
 			}

@@ -19,29 +19,16 @@ namespace Game.Tests
             PersistentData.dualInside = new int[10];
             PersistentData.exercisesDone = new List<int>();
             PersistentData.loadedFromProfile = false;
-            output = Play.Start(scene);
-            Play.Run("run 2");
+            output = Play.Start("MainMenu");
+            Play.Run("add " + scene, "run 2");
             return (Interfaz_Duo_manager)Host.FindComponent("Interfaz_Duo_manager");
-        }
-
-        /// <summary>The player swipes the countdown panel to the left and the countdown ends.</summary>
-        static void Swipe()
-        {
-            Play.Run("touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
-            Assert.NotNull(GameObject.Find("countDownAnim"));
-            Play.Run("call CountDownDuoAnim ExitCountDown");
-        }
-
-        static void Shake(int times)
-        {
-            for (int i = 0; i < times; i++) Play.Run("accel 0 0 -3", "run 4", "accel 0 0 -1", "run 4");
         }
 
         /// <summary>A whole turn: the swipe, the shakes, and the time running out.</summary>
         static void Turn(int shakes)
         {
-            Swipe();
-            Shake(shakes);
+            ExerciseTests.Swipe("CountDownDuoAnim");
+            ExerciseTests.Shake(shakes);
             Play.Run("wait 21");
         }
 
@@ -63,10 +50,10 @@ namespace Game.Tests
             Assert.Equal(ui.uiGamePlay.transform.position, ui.uiPrepareDuo.transform.position);
             Assert.Equal("exerciseList[0].secondPlayer[0].portuguese", ui.secondPlayer.text);
 
-            Swipe();
+            ExerciseTests.Swipe("CountDownDuoAnim");
             Assert.True(ui.uiGamePlay_Duo.activeSelf);
             Assert.False(ui.uiPrepareDuo.activeSelf);
-            Shake(30);
+            ExerciseTests.Shake(30);
             Play.Run("wait 21");
             Assert.Equal(new[] { 2, 3 }, new[] { ui.amountStar, ui.amountStar_Duo });
             Assert.Equal(new[] { ui.fullStar, ui.fullStar, ui.emptyStar, ui.fullStar, ui.fullStar, ui.fullStar },
@@ -85,20 +72,21 @@ namespace Game.Tests
         public void PlayerTwoStartsOnTheFullTimeFromNoPointsAndEitherPlayersTwoStarsMakeTheFeedbackGood()
         {
             PersistentData.languange = 0;
-            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out _);
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
             ExerciseDuoGameplay_ctrl exercise = ui.exercise;
             Turn(10);
             Assert.Equal(20, exercise.SetDuration());
             Assert.Equal(new[] { 0, 0, 10 }, new[] { exercise.GetPoints(), ui.countScore, ui.countScoreP1 });
-            Swipe();
-            Shake(3);
+            ExerciseTests.Swipe("CountDownDuoAnim");
+            ExerciseTests.Shake(3);
             Assert.Equal(3, exercise.GetPoints());
             Assert.Equal(20 - 24 / 30f, exercise.SetDuration(), 3);
-            Shake(17);
+            ExerciseTests.Shake(17);
             Play.Run("wait 21");
             Assert.Equal(new[] { 1, 2 }, new[] { ui.amountStar, ui.amountStar_Duo });
             Assert.Equal("exerciseList[21].feedbackGood.spanish", ui.feedbackText.text);
             Assert.Equal("Good", Animation(ui));
+            Assert.Contains("sound: exerciseList[21].feedbackGood.spanish", output.ToString());
 
             ui = Begin("ExerciseDuo_1_DU_IN", out _);
             Turn(10);

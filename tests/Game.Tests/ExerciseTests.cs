@@ -18,13 +18,20 @@ namespace Game.Tests
             PersistentData.individualInside = new int[10];
             PersistentData.loadedFromProfile = false;
             StringWriter output = Play.Start("MainMenu");
-            Play.Run("add " + scene, "run 2", "touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
-            Assert.NotNull(GameObject.Find("countDownAnim"));
-            Play.Run("call CountDownAnim ExitCountDown");
+            Play.Run("add " + scene, "run 2");
+            Swipe("CountDownAnim");
             return output;
         }
 
-        static void Shake(int times)
+        /// <summary>The player swipes the countdown panel to the left, and the countdown (COUNTDOWN) ends.</summary>
+        internal static void Swipe(string countDown)
+        {
+            Play.Run("touch Began 900 360", "run 1", "touch Moved 400 360 -500 0", "run 1", "touch Ended 400 360", "run 20");
+            Assert.NotNull(GameObject.Find("countDownAnim"));
+            Play.Run("call " + countDown + " ExitCountDown");
+        }
+
+        internal static void Shake(int times)
         {
             for (int i = 0; i < times; i++) Play.Run("accel 0 0 -3", "run 4", "accel 0 0 -1", "run 4");
         }
