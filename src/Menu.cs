@@ -41,8 +41,9 @@ public class Menu : MonoBehaviour
     public IEnumerator LoadAsyncLevel(string levelName, string unloadLevelName)
     {
         // The new scene loads additively. This scene's listener and event system are turned off so
-        // only the new scene's remain while both are loaded. An empty unload name skips the
-        // unload.
+        // only the new scene's remain while both are loaded. The named scene is unloaded only if it
+        // was open before, so ("Profile", "Profile") replaces an open profile and keeps the new one.
+        bool unload = unloadLevelName != string.Empty && SceneManager.GetSceneByName(unloadLevelName).isLoaded;
         AsyncOperation asyncOp = SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
 
         mainCam.GetComponent<AudioListener>().enabled = false;
@@ -53,7 +54,7 @@ public class Menu : MonoBehaviour
             yield return null;
         }
 
-        if (unloadLevelName != string.Empty)
+        if (unload)
         {
             SceneManager.UnloadScene(unloadLevelName);
         }
