@@ -172,7 +172,7 @@ public class ProfileInfo : MonoBehaviour
 			if(int.Parse(achievementes[i]) == 1)
 			{
 				availableAchievements[i].transform.parent.GetComponent<Button>().interactable = true;
-				if(PersistentData.sponsoredAchievementImage[i] != null)
+				if(i < 30 && PersistentData.sponsoredAchievementImage[i] != null)
 				{
 					availableAchievements[i].GetComponent<Image>().sprite = PersistentData.sponsoredAchievementImage[i];
 				}
