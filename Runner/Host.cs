@@ -112,7 +112,8 @@ namespace Runner
 
         static void Call(string[] w)
         {
-            Component target = FindComponent(w[1]);
+            // GameObject#OBJECT: a button that shows or hides an object (SetActive) in the scene's own wiring.
+            object target = w[1].StartsWith("GameObject#") ? Find(w[1].Substring("GameObject#".Length)) : FindComponent(w[1]);
             string[] args = w.Skip(3).ToArray();
             MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.Name == w[2] && m.GetParameters().Length == args.Length)

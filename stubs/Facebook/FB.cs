@@ -3,6 +3,7 @@
 // Sign-in and share answer at once as a user who accepts; what would be posted is logged.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
@@ -107,9 +108,17 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData)
         {
-            Debug.Log("FB.API would send: " + method + " " + query + (formData != null ? " with a form" : string.Empty));
+            Debug.Log("FB.API would send: " + method + " " + query + (formData != null ? " with a form" + string.Concat(formData.Files.Select(Describe)) : string.Empty));
             string id = NextPostId();
             if (callback != null) callback(new Result { RawResult = "{\"id\":\"" + id.Substring(id.IndexOf('_') + 1) + "\",\"post_id\":\"" + id + "\"}" });
+        }
+
+        /// <summary>A file of a form: its field, name and size, and an image's width and height from its header.</summary>
+        static string Describe((string name, byte[] data, string file, string type) part)
+        {
+            var image = new Texture2D(1, 1);
+            string size = image.LoadImage(part.data) ? ", an image of " + image.width + "x" + image.height : string.Empty;
+            return "; " + part.name + ": " + part.file + " (" + part.data.Length + " bytes" + size + ")";
         }
 
         static string NextPostId()

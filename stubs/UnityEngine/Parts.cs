@@ -120,6 +120,9 @@ namespace UnityEngine
             files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
         }
 
+        /// <summary>The files added, for the stand-ins that log what a form would send.</summary>
+        internal IEnumerable<(string name, byte[] data, string file, string type)> Files { get { return files; } }
+
         public Dictionary<string, string> headers
         {
             get
