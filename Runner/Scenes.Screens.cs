@@ -14,8 +14,11 @@ namespace Runner
             Add("Tutorial", TutorialScene);
             Add("Login", LoginScene);
             Add("MainMenu", () => MainMenuScene(server));
-            Add("Profile", ProfileScene);
+            Add("Profile", () => ProfileScene(server));
         }
+
+        // The tips that the main menu offers; a player keeps at most 19 of them (FavoritesInfo.FavoriteTip).
+        const int TipCount = 20;
 
         /// <summary>The texts of the home, profile, experience and mini-game screens, two languages each, and one entry for each achievement.</summary>
         static LocalizationInfoSet_scrObj LocalizationInfo()
@@ -30,6 +33,11 @@ namespace Runner
                     f.SetValue(section, new string[2]);
             FillAsset(asset, "");
             return asset;
+        }
+
+        static string[] Strings(string name, int count)
+        {
+            return Enumerable.Range(0, count).Select(i => name + "[" + i + "]").ToArray();
         }
 
         static Sprite[] Sprites(string name, int count)
@@ -103,8 +111,8 @@ namespace Runner
             TimeCountdown countdown = On<TimeCountdown>(Obj("Countdown", canvas));
             countdown.url = server;
             countdown.cityTimes = new double[5];
-            countdown.cities = Enumerable.Range(0, 5).Select(i => "cities[" + i + "]").ToArray();
-            countdown.citiesPT = Enumerable.Range(0, 5).Select(i => "citiesPT[" + i + "]").ToArray();
+            countdown.cities = Strings("cities", 5);
+            countdown.citiesPT = Strings("citiesPT", 5);
             countdown.city = Label("City", countdown.gameObject);
             countdown.noInternetWarning = Label("NoInternetWarning", countdown.gameObject, "", false);
             countdown.beforeRace = Obj("BeforeRace", countdown.gameObject);
@@ -135,20 +143,153 @@ namespace Runner
             achievement.achievementDescriptionText = Label("Description", parent);
             achievement.achievementImage = On<Image>(Obj("Image", parent));
 
+            // The favourite buttons of the five mini-games and of each tip (whose last child is its button).
+            var favoriteSound = (AudioSource)Placeholder(typeof(AudioSource), "FavoriteSound", canvas, null);
+            GameObject games = Obj("MiniGames", canvas);
+            for (int i = 1; i <= 5; i++)
+            {
+                GameObject button = Obj("MiniGameFavorite" + i, games);
+                On<Button>(button);
+                Favorites(button, menu, favoriteSound);
+            }
+            GameObject tips = Obj("Tips", canvas);
+            for (int i = 1; i <= TipCount; i++)
+            {
+                GameObject tip = Obj("Tip" + i, tips);
+                TipInfo info = On<TipInfo>(tip);
+                info.tipNumber = i;
+                info.tipName = Label("TipName" + i, tip);
+                info.tipDescription = Label("TipDescription" + i, tip);
+                info.tipImage = On<Image>(Obj("TipImage" + i, tip));
+                On<Button>(Obj("TipFavorite" + i, tip));
+                Favorites(tip, menu, favoriteSound);
+            }
+
             On<DebugCity>(Label("DebugCity", canvas).gameObject);
         }
 
-        /// <summary>The profile's texts and settings; the Favourites issue fills the rest.</summary>
-        static void ProfileScene()
+        static FavoritesInfo Favorites(GameObject target, Menu menu, AudioSource sound)
+        {
+            FavoritesInfo favorites = On<FavoritesInfo>(target);
+            favorites.menu = menu;
+            favorites.favoriteSound = sound;
+            return favorites;
+        }
+
+        /// <summary>
+        /// An exercise scene's favourite button, tagged as Interfaz_manager looks it up: FavoritesInfo.FavoriteExersice
+        /// marks the exercise, FavoriteButtonBehaviour runs the button's Animator. The exercise scene has no Menu
+        /// (FavoriteExersice uses none), so the link is a Menu of its own with a panel of its own, or the filler would
+        /// chain placeholders without end.
+        /// </summary>
+        static GameObject FavoriteExerciseButton(GameObject parent)
+        {
+            GameObject button = Obj("FavoritesButton", parent);
+            button.tag = "FavoritesButton";
+            On<Image>(button);
+            On<Animator>(button);
+            On<Button>(button);
+            On<FavoriteButtonBehaviour>(button);
+            Menu menu = On<Menu>(button);
+            menu.achievementPanel = On<AchievementBehaviour>(button);
+            menu.achievementPanel.menu = menu;
+            On<FavoritesInfo>(button).menu = menu;
+            return button;
+        }
+
+        /// <summary>
+        /// The profile: the player's names and country, a place for each favourite game, tip (19 at most) and exercise
+        /// (47 at most) and for each achievement, the sound settings, and the parental gate before a share.
+        /// </summary>
+        static void ProfileScene(string server)
         {
             LocalizationInfoSet_scrObj localizationInfo = LocalizationInfo();
             GameObject canvas = Obj("Canvas");
             ProfileInfo profile = On<ProfileInfo>(Obj("Profile", canvas));
-            profile.countries = Enumerable.Range(0, 5).Select(i => "countries[" + i + "]").ToList();
+            profile.userName = Field("UserName", canvas);
+            profile.parentName = Field("ParentName", canvas);
+            profile.nationality = Label("Nationality", canvas);
+            profile.countries = Strings("countries", 5).ToList();
+            // One flag for each mini-game until the player's first favourite is saved.
+            profile.favoriteGames = Enumerable.Repeat("0", 5).ToList();
+            GameObject games = Obj("FavoriteGames", canvas);
+            profile.favoriteAvailableGames = Enumerable.Range(1, 5).Select(i => Slot("FavoriteGame" + i, games, true).GetChild(0).gameObject).ToList();
+            GameObject tips = Obj("FavoriteTips", canvas);
+            profile.favoriteAvailableTips = Enumerable.Range(1, 19).Select(i => Slot("FavoriteTip" + i, tips, true).GetChild(1).gameObject).ToList();
+            GameObject exercises = Obj("FavoriteExercises", canvas);
+            profile.favoriteAvailableExersices = Enumerable.Range(1, 47).Select(i => Slot("FavoriteExercise" + i, exercises, false).GetChild(0).gameObject).ToList();
+            GameObject achievements = Obj("Achievements", canvas);
+            var achievementNames = new Text[PersistentData.achievements.Length];
+            for (int i = 0; i < achievementNames.Length; i++)
+            {
+                GameObject slot = Obj("Achievement" + i, achievements);
+                On<Button>(slot).interactable = false;
+                profile.availableAchievements.Add(On<Image>(Obj("AchievementImage" + i, slot)).gameObject);
+                achievementNames[i] = Label("AchievementName" + i, slot);
+            }
             profile.musicButton = On<Image>(Obj("MusicButton", canvas)).gameObject;
             profile.soundFXButton = On<Image>(Obj("SoundFXButton", canvas)).gameObject;
+            var images = ScriptableObject.CreateInstance<ExerciseImageSet_scrObj>();
+            images.name = "imagesSet";
+            images.exerciseImageSet = new ImageSetData { individualInside = new Sprite[10], dualInside = new Sprite[10], individualOutside = new Sprite[10], dualOutside = new Sprite[10] };
+            images.tips = Enumerable.Range(0, TipCount).Select(i => new TipSet()).ToArray();
+            FillAsset(images, "");
+            profile.imagesSet = images;
             profile.achievementsImageSet = localizationInfo;
-            On<ProfileLocalizationInfo>(Obj("ProfileTexts", canvas)).localizationInfo = localizationInfo;
+            ProfileLocalizationInfo texts = On<ProfileLocalizationInfo>(Obj("ProfileTexts", canvas));
+            texts.localizationInfo = localizationInfo;
+            texts.achievementsNames = achievementNames;
+
+            // The shares: Facebook behind the parental gate (hidden until a share button shows it), Twitter, and the screenshot.
+            ShareScript share = On<ShareScript>(Obj("ShareScript", canvas));
+            share.localizationCollaborative = Strings("localizationCollaborative", 2);
+            share.localizationTips = Strings("localizationTips", 2);
+            share.localizationAchivement = Strings("localizationAchivement", 2);
+            share.localizationDescription = Strings("localizationDescription", 2);
+            share.urlCollaborative = Pictures(server, "urlCollaborative");
+            share.urlTips = Pictures(server, "urlTips");
+            share.urlAchivement = Pictures(server, "urlAchivement");
+            GameObject gate = Obj("ParentControl", canvas, false);
+            ParentControl control = On<ParentControl>(gate);
+            control.shareFB = share;
+            control.shareType = 3;
+            control.numberList = new[] { 0, 5 };
+            control.animParent = On<Animator>(gate);
+            control.localizationTitle = Strings("localizationTitle", 2);
+            control.localizationError = Strings("localizationError", 2);
+            control.localizationbtn = Strings("localizationbtn", 2);
+            control.textTitle = Label("Title", gate);
+            control.operation = Label("Operation", gate);
+            control.enterResult = Field("EnterResult", gate);
+            control.result = control.enterResult.textComponent;
+            control.errorResult = Obj("ErrorResult", gate, false);
+            control.textError = Label("ErrorText", control.errorResult);
+            control.textbuttonNext = Label("NextText", On<Button>(Obj("Next", gate)).gameObject);
+            GameObject screenshot = Obj("ShareScreenshot", canvas);
+            On<Button>(screenshot);
+            On<ShareScreenshot>(screenshot).message = "message";
+        }
+
+        /// <summary>A share's picture in each language, on the game's server.</summary>
+        static string[] Pictures(string server, string name)
+        {
+            return Enumerable.Range(0, 2).Select(i => server + "images/" + name + "_" + i + ".png").ToArray();
+        }
+
+        static InputField Field(string name, GameObject parent)
+        {
+            InputField field = On<InputField>(Obj(name, parent));
+            field.textComponent = Label(name + "Text", field.gameObject);
+            return field;
+        }
+
+        /// <summary>A favourite's place on the profile: child 0 its button (off until a favourite fills it), child 1 its image.</summary>
+        static Transform Slot(string name, GameObject parent, bool imageShown)
+        {
+            GameObject slot = Obj(name, parent);
+            On<Button>(Obj(name + "Button", slot)).interactable = false;
+            On<Image>(Obj(name + "Image", slot, imageShown));
+            return slot.transform;
         }
     }
 }
