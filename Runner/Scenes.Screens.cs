@@ -179,8 +179,8 @@ namespace Runner
         /// <summary>
         /// An exercise scene's favourite button, tagged as Interfaz_manager looks it up: FavoritesInfo.FavoriteExersice
         /// marks the exercise, FavoriteButtonBehaviour runs the button's Animator. The exercise scene has no Menu
-        /// (FavoriteExersice uses none), so the link is a Menu of its own with a panel of its own, or the filler would
-        /// chain placeholders without end.
+        /// (FavoriteExersice uses none), so the link is a hidden Menu of its own with a panel of its own, or the filler
+        /// would chain placeholders without end.
         /// </summary>
         static GameObject FavoriteExerciseButton(GameObject parent)
         {
@@ -190,8 +190,9 @@ namespace Runner
             On<Animator>(button);
             On<Button>(button);
             On<FavoriteButtonBehaviour>(button);
-            Menu menu = On<Menu>(button);
-            menu.achievementPanel = On<AchievementBehaviour>(button);
+            GameObject link = Obj("Menu", button, false);
+            Menu menu = On<Menu>(link);
+            menu.achievementPanel = On<AchievementBehaviour>(link);
             menu.achievementPanel.menu = menu;
             On<FavoritesInfo>(button).menu = menu;
             return button;
