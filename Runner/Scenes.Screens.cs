@@ -168,12 +168,11 @@ namespace Runner
             On<DebugCity>(Label("DebugCity", canvas).gameObject);
         }
 
-        static FavoritesInfo Favorites(GameObject target, Menu menu, AudioSource sound)
+        static void Favorites(GameObject target, Menu menu, AudioSource sound)
         {
             FavoritesInfo favorites = On<FavoritesInfo>(target);
             favorites.menu = menu;
             favorites.favoriteSound = sound;
-            return favorites;
         }
 
         /// <summary>
