@@ -33,8 +33,10 @@ namespace Runner
                 int number = int.Parse(name.Groups[2].Value);
                 string scene = "Exercise" + name.Groups[1].Value + "_" + number + "_" + name.Groups[3].Value;
                 int id = Array.IndexOf(Kinds, name.Groups[3].Value) * 10 + number;
-                if (name.Groups[1].Success) Add(scene, () => DuoExercise(type, id, number - 1));
-                else Add(scene, () => SingleExercise(type, id, number - 1, Array.IndexOf(Uncounted, scene) < 0));
+                // The key that FavoritesInfo.FavoriteExersice saves for the exercise: number, I/D, inside/outside.
+                string favorite = number + (name.Groups[1].Success ? "D" : "I") + (name.Groups[3].Value.EndsWith("OUT") ? "O" : "I");
+                if (name.Groups[1].Success) Add(scene, () => DuoExercise(type, id, number - 1).nameEx = favorite);
+                else Add(scene, () => SingleExercise(type, id, number - 1, Array.IndexOf(Uncounted, scene) < 0).nameEx = favorite);
             }
             Add("ExerciseJump", () => SingleExercise(typeof(ExerciseGameplayJump_ctrl), 0, 0, true));
             Add("ExerciseGameplayJumpStar_ctrl", () =>
@@ -59,7 +61,7 @@ namespace Runner
         }
 
         /// <summary>A duo exercise: its controller tuned for two turns, and Interfaz_Duo_manager with what it holds beyond the single-player manager.</summary>
-        static void DuoExercise(Type controller, int id, int exerciseNum)
+        static Interfaz_Duo_manager DuoExercise(Type controller, int id, int exerciseNum)
         {
             var exercise = (ExerciseDuoGameplay_ctrl)Obj("Exercise").AddComponent(controller);
             Tune(exercise, id, exerciseNum, true, true);
@@ -89,6 +91,7 @@ namespace Runner
             ui.star2FB_Duo = Star("star2FB_Duo", starsFeedback, ui.emptyStar);
             ui.star3FB_Duo = Star("star3FB_Duo", starsFeedback, ui.emptyStar);
             On<PlayStarsFB>(ui.starsFeedback).uiDuo = ui;
+            return ui;
         }
 
         /// <summary>
@@ -190,7 +193,7 @@ namespace Runner
 
             GameObject buttons = Obj("buttons", canvas.gameObject);
             Obj("RefreshButton", buttons).tag = "RefreshButton";
-            Obj("FavoritesButton", buttons).tag = "FavoritesButton";
+            FavoriteExerciseButton(buttons);
             return manager;
         }
 

@@ -27,7 +27,7 @@ namespace Game.Tests
         public FavouritesTests()
         {
             PersistentData.languange = 0;
-            PersistentData.loadedFromProfile = false;
+            PersistentData.loadedFromProfile = PersistentData.isOutside = false;
             Array.Clear(PersistentData.achievements);
             Array.Clear(PersistentData.achievementsRequirements);
             PersistentData.outsideAchievementsList.Clear();
@@ -74,6 +74,20 @@ namespace Game.Tests
             Assert.True(Loaded("Profile"));
             Assert.Equal(2, SceneManager.sceneCount);
             Assert.DoesNotContain("error:", output.ToString());
+        }
+
+        [Fact]
+        public void FavouriteExerciseIsSavedAndItsButtonHiddenWhenItOpensAgain()
+        {
+            Play.Start("MainMenu");
+            Play.Run("add Exercise_1_IN_IN", "run 2", "call FavoritesInfo#FavoritesButton FavoriteExersice");
+            Assert.Equal("1II_", PlayerPrefs.GetString("FavoriteExersices"));
+            Assert.Equal((1, 1), (PersistentData.achievementsRequirements[12], PersistentData.achievementsRequirements[18]));
+            Assert.False(On("FavoritesButton"));
+
+            Play.Start("MainMenu", data: Application.persistentDataPath);
+            Play.Run("add Exercise_1_IN_IN", "run 2");
+            Assert.False(Shown("FavoritesButton"));
         }
 
         [Fact]
