@@ -12,15 +12,9 @@ namespace Game.Tests
     /// <summary>Favourites and achievements in MainMenu, the profile, the parental gate and the shares.</summary>
     public class FavouritesTests
     {
-        static string Text(string name) { return Host.Find(name).GetComponent<Text>().text; }
-
-        static bool Shown(string name) { return GameObject.Find(name) != null; }
-
         static bool On(string name) { return Host.Find(name).GetComponent<Button>().interactable; }
 
         static string Sprite(string name) { return Host.Find(name).GetComponent<Image>().sprite.name; }
-
-        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
         static int Count(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
 
@@ -51,27 +45,27 @@ namespace Game.Tests
             Play.Run("call FavoritesInfo#Tip3 FavoriteTip 3");
             Assert.Equal("3_", PlayerPrefs.GetString("FavoriteTips"));
             Assert.False(On("TipFavorite3"));
-            Assert.Equal("achievementInfo[12].achievementName[0]", Text("Name"));
+            Assert.Equal("achievementInfo[12].achievementName[0]", Play.Text("Name"));
             Assert.Equal(Vector3.zero, Host.Find("Achievement").transform.localPosition);
             Assert.Equal(new[] { 18 }, PersistentData.outsideAchievementsList);
 
             Play.Run("call AchievementBehaviour CloseAchievementeButton");
-            Assert.Equal(("Sponsor title", "Sponsor text"), (Text("Name"), Text("Description")));
+            Assert.Equal(("Sponsor title", "Sponsor text"), (Play.Text("Name"), Play.Text("Description")));
             Assert.Same(PersistentData.sponsoredAchievementImage[18], Host.Find("Image").GetComponent<Image>().sprite);
             string[] flags = PlayerPrefs.GetString("Achievements").Split('_');
             Assert.Equal(34, flags.Length);
             Assert.Equal(new[] { 12, 18 }, Enumerable.Range(0, 34).Where(i => flags[i] == "1"));
             Assert.Empty(PersistentData.outsideAchievementsList);
-            Assert.False(Loaded("Profile"));
+            Assert.False(Play.Loaded("Profile"));
 
             Play.Run("call AchievementBehaviour CloseAchievementeButton", "wait 1.1");
             Assert.Equal(new Vector3(0, -720, 0), Host.Find("Achievement").transform.localPosition);
-            Assert.True(Loaded("Profile") && Loaded("MainMenu"));
+            Assert.True(Play.Loaded("Profile") && Play.Loaded("MainMenu"));
 
             // Over an open profile, the next one replaces it.
             PersistentData.achievementsRequirements[5] = 1;
             Play.Run("call Menu AchievementsValidations", "call AchievementBehaviour CloseAchievementeButton", "run 2");
-            Assert.True(Loaded("Profile"));
+            Assert.True(Play.Loaded("Profile"));
             Assert.Equal(2, SceneManager.sceneCount);
             Assert.DoesNotContain("error:", output.ToString());
         }
@@ -87,7 +81,7 @@ namespace Game.Tests
 
             Play.Start("MainMenu", data: Application.persistentDataPath);
             Play.Run("add Exercise_1_IN_IN", "run 2");
-            Assert.False(Shown("FavoritesButton"));
+            Assert.False(Play.Shown("FavoritesButton"));
         }
 
         [Fact]
@@ -134,14 +128,14 @@ namespace Game.Tests
             PlayerPrefs.SetString("FavoriteExersices", "3II_10DO_");
             PlayerPrefs.SetString("Achievements", string.Join("_", Enumerable.Range(0, 34).Select(i => i == 5 || i == 12 || i == 31 ? 1 : 0)));
             Play.Run("wait 0.2");
-            Assert.Equal(("Ana", "Luis", "countries[3]"), (Text("UserNameText"), Text("ParentNameText"), Text("Nationality")));
+            Assert.Equal(("Ana", "Luis", "countries[3]"), (Play.Text("UserNameText"), Play.Text("ParentNameText"), Play.Text("Nationality")));
             Assert.Equal(("tips[2].tipImage", "tips[6].tipImage"), (Sprite("FavoriteTip1Image"), Sprite("FavoriteTip2Image")));
             Assert.True(On("FavoriteTip2Button") && !On("FavoriteTip3Button"));
             Assert.Equal(new[] { 3 }, Enumerable.Range(1, 5).Where(i => On("FavoriteGame" + i + "Button")));
             Assert.Equal("miniGames[2]", Sprite("FavoriteGame3Image"));
             Assert.Equal("exerciseImageSet.individualInside[2]", Sprite("FavoriteExercise1Image"));
             Assert.Equal("exerciseImageSet.dualOutside[9]", Sprite("FavoriteExercise2Image"));
-            Assert.True(Shown("FavoriteExercise2Image") && !Shown("FavoriteExercise3Image"));
+            Assert.True(Play.Shown("FavoriteExercise2Image") && !Play.Shown("FavoriteExercise3Image"));
             Assert.Equal(new[] { 5, 12, 31 }, Enumerable.Range(0, 34).Where(i => On("Achievement" + i)));
             Assert.Same(PersistentData.sponsoredAchievementImage[5], Host.Find("AchievementImage5").GetComponent<Image>().sprite);
             Assert.Equal("achievementInfo[31].achievementImage", Sprite("AchievementImage31"));
@@ -157,22 +151,22 @@ namespace Game.Tests
             Assert.Contains("name 'localizationCollaborative[0]'", output.ToString());
             Play.Run("call GameObject#ParentControl SetActive true", "run 1");
             var gate = (ParentControl)Host.FindComponent("ParentControl");
-            string first = Text("Operation");
+            string first = Play.Text("Operation");
             Assert.Equal(gate.firstNumber + " X " + gate.secondNumber, first);
-            Assert.Equal("localizationTitle[0]", Text("Title"));
+            Assert.Equal("localizationTitle[0]", Play.Text("Title"));
 
             Play.Run("type EnterResult " + (gate.resultOp + 1), "call ParentControl CheckResult");
-            Assert.True(Shown("ErrorResult"));
-            Assert.NotEqual(first, Text("Operation"));
-            Assert.Equal("", Text("EnterResultText"));
+            Assert.True(Play.Shown("ErrorResult"));
+            Assert.NotEqual(first, Play.Text("Operation"));
+            Assert.Equal("", Play.Text("EnterResultText"));
             Assert.Contains("sound: wrongResultAudio", output.ToString());
             Play.Run("wait 3.9");
-            Assert.True(Shown("ErrorResult"));
+            Assert.True(Play.Shown("ErrorResult"));
             Play.Run("wait 0.2");
-            Assert.False(Shown("ErrorResult"));
+            Assert.False(Play.Shown("ErrorResult"));
 
             Play.Run("type EnterResult " + gate.resultOp, "call ParentControl CheckResult");
-            Assert.False(Shown("ParentControl"));
+            Assert.False(Play.Shown("ParentControl"));
             Assert.Contains("name 'localizationAchivement[0]'", output.ToString());
             Assert.DoesNotContain("error:", output.ToString());
         }

@@ -16,8 +16,6 @@ namespace Game.Tests
             Host.Execute("run 5");
         }
 
-        static bool Shown(string name) { return GameObject.Find(name) != null; }
-
         [Fact]
         public void NewPlayerChoosesLanguageAndReturningPlayerGoesStraightToItsSplash()
         {
@@ -29,7 +27,7 @@ namespace Game.Tests
                 "call Disclaimer NextDisclaimerPage", "call ChooseLanguage AcceptDisclaimer PopUp", "call ChooseLanguage LaunchSplash", "run 5" })
                 Host.Execute(line);
             Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
-            Assert.True(Shown("SplashPOR") && !Shown("SplashES"));
+            Assert.True(Play.Shown("SplashPOR") && !Play.Shown("SplashES"));
             Assert.Equal(1, PlayerPrefs.GetInt("Language"));
             Assert.Equal(1, PlayerPrefs.GetInt("HasChooseLanguage"));
             Assert.Equal("1_1_1_1_1_1_1_1_1_1", PlayerPrefs.GetString("DualOutside"));
@@ -39,13 +37,13 @@ namespace Game.Tests
             PlayerPrefs.SetInt("Nationality", 3);
             Start(data);
             Assert.True(SceneManager.GetSceneByName("SplashScreen").isLoaded);
-            Assert.True(Shown("SplashPOR"));
+            Assert.True(Play.Shown("SplashPOR"));
             Assert.Equal(1, PersistentData.achievements[1]);
             Assert.Equal(3, PersistentData.city);
 
             PlayerPrefs.SetInt("Language", 0);
             Start(data);
-            Assert.True(Shown("SplashES") && !Shown("SplashPOR"));
+            Assert.True(Play.Shown("SplashES") && !Play.Shown("SplashPOR"));
             var output = new StringWriter();
             Player.Out = output;
             Host.Execute("call ChooseLanguage NoSuchMethod");

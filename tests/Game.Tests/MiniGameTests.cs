@@ -27,16 +27,10 @@ namespace Game.Tests
         static void PlayToResults(string recordKey, int points, int record)
         {
             Play.Run("wait 62");
-            Assert.True(Shown("Results"));
-            Assert.Equal(points.ToString(), Text("ScoreResult"));
+            Assert.True(Play.Shown("Results"));
+            Assert.Equal(points.ToString(), Play.Text("ScoreResult"));
             Assert.Equal(record, PlayerPrefs.GetInt(recordKey));
         }
-
-        static string Text(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-
-        static bool Shown(string name) { return GameObject.Find(name) != null; }
-
-        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
         [Fact]
         public void PunchAndEatScoresFishInTheMouthAndWoodOnTheFistAndSavesTheRecord()
@@ -44,15 +38,15 @@ namespace Game.Tests
             StartPlaying("MiniGame_1", "call CharacterBehaviour_ctrl BeginPlay Tutorial", "1_0_0_0_0", 1);
             var bear = GameObject.Find("Bear").GetComponent<CharacterBehaviour_ctrl>();
             Assert.Equal("miniGameInfo_1.tutorial_1[1]", bear.tutorialTexts[0].text);
-            Assert.False(Shown("Tutorial") || Shown("FavoriteButton"));
-            Assert.True(bear.beginPlay && Shown("Countdown"));
+            Assert.False(Play.Shown("Tutorial") || Play.Shown("FavoriteButton"));
+            Assert.True(bear.beginPlay && Play.Shown("Countdown"));
 
             string[] press = { "mouse down 640 300", "run 1", "mouse up 640 300", "run 1" };
-            Play.Until(() => Shown("Fish(Clone)"));
+            Play.Until(() => Play.Shown("Fish(Clone)"));
             Play.Run(press);
             Play.Run("trigger PlayerCollider Fish(Clone)", "run 1");
             Assert.Equal(10, bear.points);
-            Play.Until(() => Shown("Wood(Clone)") && !bear.isEating);
+            Play.Until(() => Play.Shown("Wood(Clone)") && !bear.isEating);
             Play.Run(press);
             Play.Run("trigger PlayerCollider Wood(Clone)", "run 1", "trigger PlayerCollider Wood(Clone)", "run 1");
             Assert.Equal(0, bear.points);
@@ -60,8 +54,8 @@ namespace Game.Tests
             Assert.True(bear.isHitting);
             Play.Run("trigger PlayerCollider Wood(Clone)", "run 1");
             Assert.Equal(10, bear.points);
-            Assert.Equal("10miniGameInfo_1.points[1]", Text("Points"));
-            Play.Until(() => Shown("LeftBearCollider"));
+            Assert.Equal("10miniGameInfo_1.points[1]", Play.Text("Points"));
+            Play.Until(() => Play.Shown("LeftBearCollider"));
 
             PlayToResults("KarateScore", 10, 10);
         }
@@ -71,7 +65,7 @@ namespace Game.Tests
         {
             StartPlaying("MiniGame_2", "call AthleteGameInfo_manager BeginPlay Tutorial");
             var manager = GameObject.FindGameObjectWithTag("GameController").GetComponent<AthleteGameInfo_manager>();
-            Assert.True(Shown("FavoriteButton"));
+            Assert.True(Play.Shown("FavoriteButton"));
 
             Play.Run("mouse down 300 300", "run 1", "mouse up 300 300", "mouse down 1000 300", "run 1", "mouse up 1000 300", "wait 0.5");
             Assert.Equal(-1.5f, GameObject.Find("LeftRunner").transform.position.x, 2);
@@ -79,23 +73,23 @@ namespace Game.Tests
             Play.Run("mouse down 300 300", "run 1", "mouse up 300 300", "wait 0.5");
             Assert.Equal(-5.8f, GameObject.Find("LeftRunner").transform.position.x, 2);
 
-            Play.Until(() => Shown("GoodFood(Clone)"));
+            Play.Until(() => Play.Shown("GoodFood(Clone)"));
             Play.Run("trigger LeftRunner GoodFood(Clone)", "run 1");
             Assert.Equal(10, manager.points);
-            Play.Until(() => Shown("BadFood(Clone)"));
+            Play.Until(() => Play.Shown("BadFood(Clone)"));
             Play.Run("trigger RightRunner BadFood(Clone)", "run 1");
             Assert.Equal(0, manager.points);
             Play.Run("wait 0.3");
             Assert.Equal(0, GameObject.Find("RightRunner").GetComponent<SpriteRenderer>().color.a);
-            Play.Until(() => Shown("BadFood(Clone)"));
+            Play.Until(() => Play.Shown("BadFood(Clone)"));
             Play.Run("trigger RightRunner BadFood(Clone)", "run 1");
             Assert.Equal(0, manager.points);
-            Play.Until(() => Shown("GoodFood(Clone)"));
+            Play.Until(() => Play.Shown("GoodFood(Clone)"));
             Play.Run("trigger RightRunner GoodFood(Clone)", "run 1");
 
             Play.Run("key A", "run 1");
             Assert.Equal(Vector3.zero, GameObject.Find("AchievementPanel").transform.localPosition);
-            Assert.Equal("achievementInfo[1].achievementName[0]", Text("AchievementName"));
+            Assert.Equal("achievementInfo[1].achievementName[0]", Play.Text("AchievementName"));
             Assert.Equal("1", PlayerPrefs.GetString("Achievements").Split('_')[1]);
 
             PlayToResults("KarateScore", 10, 10);
@@ -117,7 +111,7 @@ namespace Game.Tests
             Assert.False(GameObject.Find("HundredLine").GetComponent<Collider>().enabled);
             Play.Run("trigger Character SlidingHazard(Clone)", "run 1");
             Assert.Equal(0, character.points);
-            Assert.True(Shown("Shock(Clone)"));
+            Assert.True(Play.Shown("Shock(Clone)"));
             Play.Run("trigger Character SpinningHazard(Clone)", "run 1", "trigger Character PickUp", "run 1");
             Assert.Equal(10, character.points);
 
@@ -135,16 +129,16 @@ namespace Game.Tests
             Play.Run("wait 2");
             Assert.Equal(left, bear.gameTime);
             Assert.Equal(0, Time.timeScale);
-            Assert.True(Shown("PauseBackground"));
+            Assert.True(Play.Shown("PauseBackground"));
             Assert.Contains("mixer: MusicVolume = -80", output.ToString());
             Play.Run("call CharacterBehaviour_ctrl PauseGame PauseButton", "wait 1");
             Assert.True(bear.gameTime < left - 0.9f);
-            Assert.False(Shown("PauseBackground"));
+            Assert.False(Play.Shown("PauseBackground"));
 
             PlayToResults("KarateScore", 0, 50);
             Play.Run("call CharacterBehaviour_ctrl PauseGame PauseButton", "call CharacterBehaviour_ctrl LoadHome", "run 2");
             Assert.Equal(1, Time.timeScale);
-            Assert.True(!Loaded("MiniGame_1") && Loaded("MainMenu"));
+            Assert.True(!Play.Loaded("MiniGame_1") && Play.Loaded("MainMenu"));
         }
 
         [Fact]
@@ -153,14 +147,14 @@ namespace Game.Tests
             PersistentData.achievementsRequirements[8] = 0;
             StartPlaying("MiniGame_3", "call CharacterController_ctrl BeginPlay Tutorial");
             Play.Run("call CharacterController_ctrl CloseGame", "run 1");
-            Assert.True(SceneManager.sceneCount == 1 && Loaded("MainMenu"));
+            Assert.True(SceneManager.sceneCount == 1 && Play.Loaded("MainMenu"));
             Assert.Equal(1, PersistentData.achievementsRequirements[8]);
 
             StartPlaying("MiniGame_2", "call AthleteGameInfo_manager BeginPlay Tutorial", fromProfile: true);
-            Assert.False(Shown("FavoriteButton"));
+            Assert.False(Play.Shown("FavoriteButton"));
             Assert.Equal("endGameIcon", GameObject.Find("EndGameButton").GetComponent<Image>().sprite.name);
             Play.Run("call AthleteGameInfo_manager CloseGame", "run 2");
-            Assert.True(SceneManager.sceneCount == 2 && Loaded("MainMenu") && Loaded("Profile"));
+            Assert.True(SceneManager.sceneCount == 2 && Play.Loaded("MainMenu") && Play.Loaded("Profile"));
             PersistentData.loadedFromProfile = false;
         }
 
@@ -216,7 +210,7 @@ namespace Game.Tests
             PlayToResults("PPGScore", 10, 10);
 
             Play.Run("call SumoCharacterController_ctrl LoadHome", "run 2");
-            Assert.True(!Loaded("MiniGame_4") && Loaded("MainMenu"));
+            Assert.True(!Play.Loaded("MiniGame_4") && Play.Loaded("MainMenu"));
         }
 
         [Fact]
@@ -246,7 +240,7 @@ namespace Game.Tests
 
             PlayToResults("FuerzaMapacheScore", 10, 10);
             Play.Run("call FuerzaMachapeController_ctrl CloseGame", "run 1");
-            Assert.True(SceneManager.sceneCount == 1 && Loaded("MainMenu"));
+            Assert.True(SceneManager.sceneCount == 1 && Play.Loaded("MainMenu"));
         }
     }
 }

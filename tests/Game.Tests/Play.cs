@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using Runner;
 using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -22,6 +25,13 @@ namespace Game.Tests
         {
             foreach (string line in lines) Host.Execute(line);
         }
+
+        /// <summary>The text on the object NAME (an active one first).</summary>
+        public static string Text(string name) { return Host.Find(name).GetComponent<Text>().text; }
+
+        public static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+        public static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
 
         /// <summary>Frames until done (at most 20 s of game time).</summary>
         public static void Until(Func<bool> done)

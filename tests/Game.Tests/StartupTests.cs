@@ -23,8 +23,6 @@ namespace Game.Tests
 
         public void Dispose() { server.Stop(); }
 
-        static bool Loaded(string scene) { return SceneManager.GetSceneByName(scene).isLoaded; }
-
         /// <summary>The startup check of a player of CITY with the saved prefs, against BASEURL, until it leaves its scene.</summary>
         static void Check(int city, string baseUrl, params string[] prefs)
         {
@@ -32,7 +30,7 @@ namespace Game.Tests
             foreach (string key in prefs) PlayerPrefs.SetInt(key, 1);
             PersistentData.city = city;
             Play.Start("LoginCheck", baseUrl, Application.persistentDataPath);
-            Play.Until(() => !Loaded("LoginCheck"));
+            Play.Until(() => !Play.Loaded("LoginCheck"));
         }
 
         [Fact]
@@ -42,12 +40,12 @@ namespace Game.Tests
             PersistentData.city = 2;
             StringWriter output = Play.Start("SplashScreen", server.BaseUrl);
             Play.Run("call SplashController LoadNextScene");
-            Play.Until(() => Loaded("LoadingScene"));
+            Play.Until(() => Play.Loaded("LoadingScene"));
             Play.Run("run 1");
             Assert.Contains("device: movie IntroPOR.mp4", output.ToString());
             Assert.Equal("Carregando...", GameObject.Find("TextLoading").GetComponent<Text>().text);
 
-            Play.Until(() => Loaded("Tutorial"));
+            Play.Until(() => Play.Loaded("Tutorial"));
             Assert.Equal("Reto Monserrate", PersistentData.collaborativeGameName);
             Assert.Equal(100000, PersistentData.scoreObjectiveColl);
             Assert.Equal("2026/12/31", PersistentData.finishDateColl);
@@ -62,19 +60,19 @@ namespace Game.Tests
         public void CheckRoutesBySavedStateOnlineAndOffline()
         {
             Check(2, server.BaseUrl);
-            Assert.True(Loaded("Tutorial"));
+            Assert.True(Play.Loaded("Tutorial"));
             Check(2, server.BaseUrl, "HasSeenTutorial");
-            Assert.True(Loaded("Login"));
+            Assert.True(Play.Loaded("Login"));
             Check(2, server.BaseUrl, "IsLoggedIn");
-            Assert.True(Loaded("MainMenu"));
+            Assert.True(Play.Loaded("MainMenu"));
             Assert.Equal(1, PlayerPrefs.GetInt("DeviceSubscribed"));
 
             server.Stop();
             PersistentData.collaborativeGameName = "kept";
             Check(2, server.BaseUrl, "IsLoggedIn");
-            Assert.True(Loaded("MainMenu"));
+            Assert.True(Play.Loaded("MainMenu"));
             Check(2, server.BaseUrl, "HasSeenTutorial");
-            Assert.True(Loaded("Login"));
+            Assert.True(Play.Loaded("Login"));
             Assert.Equal("kept", PersistentData.collaborativeGameName);
             Assert.Equal(0, PlayerPrefs.GetInt("DeviceSubscribed"));
         }
@@ -86,7 +84,7 @@ namespace Game.Tests
             oneCity.Start();
             PersistentData.collaborativeGameName = "kept";
             Check(0, oneCity.BaseUrl);
-            Assert.True(Loaded("Tutorial"));
+            Assert.True(Play.Loaded("Tutorial"));
             Assert.Equal("kept", PersistentData.collaborativeGameName);
             Assert.Equal(0, PlayerPrefs.GetInt("DeviceSubscribed"));
             Assert.Empty(oneCity.Devices);
