@@ -94,21 +94,24 @@ namespace Runner
             }
         }
 
-        /// <summary>An object by name, active ones first.</summary>
+        /// <summary>An object by name, active ones first, then the newest scene's (the one on top).</summary>
         public static GameObject Find(string name)
         {
-            return Player.Objects.OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault(g => g.name == name)
+            return Player.Objects.OrderBy(g => g.activeInHierarchy ? 0 : 1).ThenByDescending(Depth).FirstOrDefault(g => g.name == name)
                 ?? throw new ArgumentException("no object " + name);
         }
 
-        /// <summary>The component TYPE (on OBJECT), as TYPE[#OBJECT] names it, active ones first (a button may call a component on an inactive object).</summary>
+        /// <summary>The component TYPE (on OBJECT), as TYPE[#OBJECT] names it, active ones first (a button may call a component on an inactive object), then the newest scene's.</summary>
         public static Component FindComponent(string spec)
         {
             string[] parts = spec.Split('#');
-            return Player.AllComponents().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1)
+            return Player.AllComponents().OrderBy(c => c.gameObject.activeInHierarchy ? 0 : 1).ThenByDescending(c => Depth(c.gameObject))
                     .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]))
                 ?? throw new ArgumentException("no component " + spec);
         }
+
+        /// <summary>A scene's handle (its hash) rises with each load.</summary>
+        static int Depth(GameObject g) { return g.scene.GetHashCode(); }
 
         static void Call(string[] w)
         {

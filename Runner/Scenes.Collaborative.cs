@@ -148,19 +148,14 @@ namespace Runner
             manager.labelUpdateScore = updateScore.gameObject;
             manager.textLabelUpdateScore = updateScore;
 
-            ParentControl parentControl = On<ParentControl>(Obj("ParentControl", canvas.gameObject, false));
-            parentControl.numberList = new[] { 0, 5 };
-            parentControl.localizationTitle = Named("localizationTitle", 2);
-            parentControl.localizationError = Named("localizationError", 2);
-            parentControl.localizationbtn = Named("localizationbtn", 2);
-            manager.panelParentCtrl = parentControl.gameObject;
+            manager.panelParentCtrl = ShareGate(server, canvas.gameObject, 1).gameObject;
 
             GameObject tutorialObject = Obj("TutorialColl", canvas.gameObject);
             TutorialColl_ctrl tutorial = On<TutorialColl_ctrl>(tutorialObject);
             tutorial.animTutorial = On<Animator>(tutorialObject);
             tutorial.textTutorial = Label("Text", tutorialObject);
-            tutorial.localizedTextTutorial_ESP = Named("localizedTextTutorial_ESP", 4);
-            tutorial.localizedTextTutorial_POR = Named("localizedTextTutorial_POR", 4);
+            tutorial.localizedTextTutorial_ESP = Strings("localizedTextTutorial_ESP", 4);
+            tutorial.localizedTextTutorial_POR = Strings("localizedTextTutorial_POR", 4);
         }
 
         /// <summary>An asset with the list entries that the code reads; as the filler does, its strings name their own path and its clips are blanks.</summary>
@@ -186,11 +181,6 @@ namespace Runner
         static Sprite[] Faces(string name)
         {
             return Enumerable.Range(0, 2).Select(i => (Sprite)Placeholder(typeof(Sprite), name + "[" + i + "]", null, null)).ToArray();
-        }
-
-        static string[] Named(string name, int count)
-        {
-            return Enumerable.Range(0, count).Select(i => name + "[" + i + "]").ToArray();
         }
     }
 }

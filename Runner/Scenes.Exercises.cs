@@ -193,7 +193,12 @@ namespace Runner
 
             GameObject buttons = Obj("buttons", canvas.gameObject);
             Obj("RefreshButton", buttons).tag = "RefreshButton";
-            FavoriteExerciseButton(buttons);
+            // The favourite button, tagged as Interfaz_manager looks it up; FavoriteButtonBehaviour runs its Animator.
+            GameObject favorite = FavoriteButton("FavoritesButton", buttons);
+            favorite.tag = "FavoritesButton";
+            On<Image>(favorite);
+            On<Animator>(favorite);
+            On<FavoriteButtonBehaviour>(favorite);
             return manager;
         }
 

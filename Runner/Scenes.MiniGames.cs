@@ -65,7 +65,7 @@ namespace Runner
             On<EndCountdownAnim>(parts.countdownScreen).music = parts.music;
             parts.gameTimeText = Label("GameTime", canvas);
             parts.pointsText = Label("Points", canvas);
-            parts.favoriteButton = On<Button>(Obj("FavoriteButton", canvas)).gameObject;
+            parts.favoriteButton = FavoriteButton("FavoriteButton", canvas);
             parts.endGameButton = On<Image>(Obj("EndGameButton", canvas));
             On<Button>(parts.endGameButton.gameObject);
             On<Button>(On<Image>(Obj("PauseButton", canvas)).gameObject);
@@ -234,8 +234,7 @@ namespace Runner
             }
             manager.AS = new[] { Spawner("LeftSpawner", -5.8f, -1.5f), Spawner("RightSpawner", 5.8f, 1.5f) };
 
-            // The achievement panel waits below the screen; ShowAchievement brings it up. This game has no
-            // Menu, so the panel's menu link is a Menu of its own (the filler would chain placeholders).
+            // The achievement panel waits below the screen; ShowAchievement brings it up. This game has no Menu.
             GameObject panel = Placed("AchievementPanel", parts.canvas, 0, -720);
             AchievementBehaviour achievement = On<AchievementBehaviour>(panel);
             manager.achievementPanel = achievement;
@@ -245,8 +244,7 @@ namespace Runner
             achievement.achievementeNameText = Label("AchievementName", achievementParent);
             achievement.achievementDescriptionText = Label("AchievementDescription", achievementParent);
             achievement.achievementImage = On<Image>(Obj("AchievementImage", achievementParent));
-            achievement.menu = On<Menu>(panel);
-            achievement.menu.achievementPanel = achievement;
+            HiddenMenu(panel, achievement);
         }
 
         // ---- MiniGame_3: drag the character past forty hazards, picking up what they carry

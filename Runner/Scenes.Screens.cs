@@ -143,15 +143,8 @@ namespace Runner
             achievement.achievementDescriptionText = Label("Description", parent);
             achievement.achievementImage = On<Image>(Obj("Image", parent));
 
-            // The favourite buttons of the five mini-games and of each tip (whose last child is its button).
+            // The favourite button of each tip (whose last child is its button).
             var favoriteSound = (AudioSource)Placeholder(typeof(AudioSource), "FavoriteSound", canvas, null);
-            GameObject games = Obj("MiniGames", canvas);
-            for (int i = 1; i <= 5; i++)
-            {
-                GameObject button = Obj("MiniGameFavorite" + i, games);
-                On<Button>(button);
-                Favorites(button, menu, favoriteSound);
-            }
             GameObject tips = Obj("Tips", canvas);
             for (int i = 1; i <= TipCount; i++)
             {
@@ -176,25 +169,30 @@ namespace Runner
         }
 
         /// <summary>
-        /// An exercise scene's favourite button, tagged as Interfaz_manager looks it up: FavoritesInfo.FavoriteExersice
-        /// marks the exercise, FavoriteButtonBehaviour runs the button's Animator. The exercise scene has no Menu
-        /// (FavoriteExersice uses none), so the link is a hidden Menu of its own with a panel of its own, or the filler
-        /// would chain placeholders without end.
+        /// A favourite button away from MainMenu, in an exercise or a mini-game: FavoritesInfo with the favourite sound.
+        /// FavoriteExersice and FavoriteGames use no Menu, so the link is a hidden one (HiddenMenu).
         /// </summary>
-        static GameObject FavoriteExerciseButton(GameObject parent)
+        static GameObject FavoriteButton(string name, GameObject parent)
         {
-            GameObject button = Obj("FavoritesButton", parent);
-            button.tag = "FavoritesButton";
-            On<Image>(button);
-            On<Animator>(button);
+            GameObject button = Obj(name, parent);
             On<Button>(button);
-            On<FavoriteButtonBehaviour>(button);
-            GameObject link = Obj("Menu", button, false);
-            Menu menu = On<Menu>(link);
-            menu.achievementPanel = On<AchievementBehaviour>(link);
-            menu.achievementPanel.menu = menu;
-            On<FavoritesInfo>(button).menu = menu;
+            FavoritesInfo favorites = On<FavoritesInfo>(button);
+            favorites.menu = HiddenMenu(button);
+            favorites.favoriteSound = Sound("FavoriteSound", button);
             return button;
+        }
+
+        /// <summary>
+        /// A Menu for a link that a scene without MainMenu's needs, on an inactive object so that it doesn't start, with the
+        /// given achievement panel or a hidden one of its own (the filler would chain placeholders without end).
+        /// </summary>
+        static Menu HiddenMenu(GameObject parent, AchievementBehaviour panel = null)
+        {
+            GameObject link = Obj("Menu", parent, false);
+            Menu menu = On<Menu>(link);
+            menu.achievementPanel = panel ?? On<AchievementBehaviour>(link);
+            menu.achievementPanel.menu = menu;
+            return menu;
         }
 
         /// <summary>
@@ -241,6 +239,18 @@ namespace Runner
             texts.achievementsNames = achievementNames;
 
             // The shares: Facebook behind the parental gate (hidden until a share button shows it), Twitter, and the screenshot.
+            ShareGate(server, canvas, 3);
+            GameObject screenshot = Obj("ShareScreenshot", canvas);
+            On<Button>(screenshot);
+            On<ShareScreenshot>(screenshot).message = "message";
+        }
+
+        /// <summary>
+        /// The Facebook share (its texts and pictures in both languages) behind the parental gate, hidden until a
+        /// button shows it; the right answer posts the share of the given type (ShareScript.ShareOnFb).
+        /// </summary>
+        static ParentControl ShareGate(string server, GameObject canvas, int shareType)
+        {
             ShareScript share = On<ShareScript>(Obj("ShareScript", canvas));
             share.localizationCollaborative = Strings("localizationCollaborative", 2);
             share.localizationTips = Strings("localizationTips", 2);
@@ -252,7 +262,7 @@ namespace Runner
             GameObject gate = Obj("ParentControl", canvas, false);
             ParentControl control = On<ParentControl>(gate);
             control.shareFB = share;
-            control.shareType = 3;
+            control.shareType = shareType;
             control.numberList = new[] { 0, 5 };
             control.animParent = On<Animator>(gate);
             control.localizationTitle = Strings("localizationTitle", 2);
@@ -265,9 +275,7 @@ namespace Runner
             control.errorResult = Obj("ErrorResult", gate, false);
             control.textError = Label("ErrorText", control.errorResult);
             control.textbuttonNext = Label("NextText", On<Button>(Obj("Next", gate)).gameObject);
-            GameObject screenshot = Obj("ShareScreenshot", canvas);
-            On<Button>(screenshot);
-            On<ShareScreenshot>(screenshot).message = "message";
+            return control;
         }
 
         /// <summary>A share's picture in each language, on the game's server.</summary>

@@ -116,6 +116,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GateSharesTheCollaborativePostInThePlayersLanguageOnlyOnTheRightAnswer()
+        {
+            Open("LoadWBB", "CollGame3", "0_0_0", 1);
+            string post = "name 'localizationCollaborative[1]', caption '', description 'localizationDescription[1]', picture " + server.BaseUrl + "images/urlCollaborative_1.png";
+            Assert.Equal(1, output.ToString().Split(post).Length - 1);
+            Play.Run("call Interfaz_Col_manager ActiveParentControl", "run 1");
+            var gate = (ParentControl)Host.FindComponent("ParentControl");
+            Play.Run("type EnterResult " + (gate.resultOp + 1), "call ParentControl CheckResult");
+            Assert.True(Play.Shown("ErrorResult"));
+            Play.Run("type EnterResult " + gate.resultOp, "call ParentControl CheckResult");
+            Assert.Equal(2, output.ToString().Split(post).Length - 1);
+            Assert.DoesNotContain("error:", output.ToString());
+        }
+
+        [Fact]
         public void UrlTestParsesItsGamesWithTheirNamesAndDates()
         {
             Play.Start("URLTest");

@@ -38,11 +38,7 @@ namespace Game.Tests
             PersistentData.sponsoredAchievementImage[18] = UnityEngine.Sprite.Create(new Texture2D(8, 8), new UnityEngine.Rect(0, 0, 8, 8), Vector2.zero);
             StringWriter output = Play.Start("MainMenu");
             PlayerPrefs.SetString("Achievements", string.Join("_", new int[30]));
-            Play.Run("run 1", "call FavoritesInfo#MiniGameFavorite3 FavoriteGames 2");
-            Assert.Equal("0_0_1_0_0", PlayerPrefs.GetString("FavoriteGames"));
-            Assert.False(On("MiniGameFavorite3"));
-
-            Play.Run("call FavoritesInfo#Tip3 FavoriteTip 3");
+            Play.Run("run 1", "call FavoritesInfo#Tip3 FavoriteTip 3");
             Assert.Equal("3_", PlayerPrefs.GetString("FavoriteTips"));
             Assert.False(On("TipFavorite3"));
             Assert.Equal("achievementInfo[12].achievementName[0]", Play.Text("Name"));
@@ -85,13 +81,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameMarkedFromItsOwnButtonIsSavedAndItsButtonHiddenWhenItOpensAgain()
+        {
+            StringWriter output = Play.Start("MainMenu");
+            Play.Run("add MiniGame_3", "run 1", "call FavoritesInfo FavoriteGames 2", "call FavoritesInfo FavoriteGames 2");
+            Assert.Equal("0_0_1_0_0", PlayerPrefs.GetString("FavoriteGames"));
+            Assert.False(On("FavoriteButton"));
+            Assert.Contains("sound: FavoriteSound", output.ToString());
+
+            Play.Start("MainMenu", data: Application.persistentDataPath);
+            Play.Run("add MiniGame_3", "run 1");
+            Assert.False(Play.Shown("FavoriteButton"));
+        }
+
+        [Fact]
         public void FavouriteStringsKeepTheirFormAndTheirLimits()
         {
             StringWriter output = Play.Start("MainMenu");
-            Play.Run("run 1", "call FavoritesInfo#MiniGameFavorite5 FavoriteGames 4", "call FavoritesInfo#MiniGameFavorite5 FavoriteGames 4");
-            Assert.Equal("0_0_0_0_1", PlayerPrefs.GetString("FavoriteGames"));
-
-            Play.Run("call FavoritesInfo#Tip7 FavoriteTip 7", "call FavoritesInfo#Tip7 FavoriteTip 7");
+            Play.Run("run 1", "call FavoritesInfo#Tip7 FavoriteTip 7", "call FavoritesInfo#Tip7 FavoriteTip 7");
             Assert.Equal("7_", PlayerPrefs.GetString("FavoriteTips"));
             Assert.Equal((2, 2), (PersistentData.achievementsRequirements[12], PersistentData.achievementsRequirements[18]));
             string nineteen = string.Concat(Enumerable.Range(1, 19).Select(i => i + "_"));
@@ -99,18 +106,19 @@ namespace Game.Tests
             Play.Run("call FavoritesInfo#Tip20 FavoriteTip 20");
             Assert.Equal(nineteen, PlayerPrefs.GetString("FavoriteTips"));
 
+            Play.Run("add Exercise_1_IN_IN", "run 2");
             (PersistentData.exerciseNum, PersistentData.isIndividual, PersistentData.isOutside) = (2, true, false);
-            Play.Run("call FavoritesInfo#MiniGameFavorite1 FavoriteExersice", "call FavoritesInfo#MiniGameFavorite1 FavoriteExersice");
+            Play.Run("call FavoritesInfo#FavoritesButton FavoriteExersice", "call FavoritesInfo#FavoritesButton FavoriteExersice");
             (PersistentData.exerciseNum, PersistentData.isIndividual, PersistentData.isOutside) = (9, false, true);
-            Play.Run("call FavoritesInfo#MiniGameFavorite1 FavoriteExersice");
+            Play.Run("call FavoritesInfo#FavoritesButton FavoriteExersice");
             (PersistentData.exerciseNum, PersistentData.warmStretch) = (1, "C");
-            Play.Run("call FavoritesInfo#MiniGameFavorite1 FavoriteExersice");
+            Play.Run("call FavoritesInfo#FavoritesButton FavoriteExersice");
             Assert.Equal("3II_10DO_1C_", PlayerPrefs.GetString("FavoriteExersices"));
             Assert.Equal("", PersistentData.warmStretch);
             Assert.Equal((7, 7), (PersistentData.achievementsRequirements[12], PersistentData.achievementsRequirements[18]));
             string full = string.Concat(Enumerable.Range(1, 47).Select(i => i + "E_"));
             PlayerPrefs.SetString("FavoriteExersices", full);
-            Play.Run("call FavoritesInfo#MiniGameFavorite1 FavoriteExersice");
+            Play.Run("call FavoritesInfo#FavoritesButton FavoriteExersice");
             Assert.Equal(full, PlayerPrefs.GetString("FavoriteExersices"));
             Assert.DoesNotContain("error:", output.ToString());
         }
