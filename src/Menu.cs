@@ -14,6 +14,14 @@ public class Menu : MonoBehaviour
     public GameObject UIEventSystem;
 
     /// <summary>
+    /// When MainMenu opens it shows, one after another, what was earned away from it, and saves the counters.
+    /// </summary>
+    void Start()
+    {
+        AchievementsValidations();
+    }
+
+    /// <summary>
     /// Queues every achievement whose requirement counter has been raised and that is not unlocked
     /// yet, shows the head of the queue, and saves the counters as "0_1_0..." for DisclaimerCheck.
     /// </summary>

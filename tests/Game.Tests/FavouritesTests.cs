@@ -67,6 +67,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AchievementsEarnedAwayFromTheMenuShowInTurnWhenItOpensAndNotAgainAfterARestart()
+        {
+            StringWriter output = Play.Start("Exercise_1_IN_IN");
+            Play.Run("run 2");
+            ExerciseTests.Swipe("CountDownAnim");
+            ExerciseTests.Shake(30);
+            Play.Run("wait 25", "call Interfaz_manager GoToMenu Exercise_1_IN_IN", "run 30");
+            Assert.Equal(Vector3.zero, Host.Find("Achievement").transform.localPosition);
+            var shown = new System.Collections.Generic.List<string>();
+            while (!Play.Loaded("Profile"))
+            {
+                shown.Add(Play.Text("Name"));
+                Play.Run("call AchievementBehaviour CloseAchievementeButton", "run 1");
+            }
+            Assert.Equal(new[] { 2, 4, 14, 22, 25 }.Select(i => "achievementInfo[" + i + "].achievementName[0]"), shown);
+            string raised = string.Join("_", Enumerable.Range(0, 34).Select(i => new[] { 2, 4, 14, 22, 25 }.Contains(i) ? 1 : 0));
+            Assert.Equal(raised, PlayerPrefs.GetString("AchievementsRequirements"));
+
+            Array.Clear(PersistentData.achievements);
+            Play.Start("DisclaimerCheck", data: Application.persistentDataPath);
+            PlayerPrefs.SetInt("HasChooseLanguage", 1);
+            Play.Run("load DisclaimerCheck", "run 1", "load MainMenu", "run 2");
+            Assert.Equal(new Vector3(0, -720, 0), Host.Find("Achievement").transform.localPosition);
+            Assert.DoesNotContain("error:", output.ToString());
+        }
+
+        [Fact]
         public void FavouriteExerciseIsSavedAndItsButtonHiddenWhenItOpensAgain()
         {
             Play.Start("MainMenu");
