@@ -176,9 +176,7 @@ namespace Runner
         {
             GameObject button = Obj(name, parent);
             On<Button>(button);
-            FavoritesInfo favorites = On<FavoritesInfo>(button);
-            favorites.menu = HiddenMenu(button);
-            favorites.favoriteSound = Sound("FavoriteSound", button);
+            Favorites(button, HiddenMenu(button), Sound("FavoriteSound", button));
             return button;
         }
 
