@@ -15,7 +15,7 @@ namespace LorbeNix
         {
             string text = string.Empty;
 
-            for (int i = 0; i < list.Length; i++)
+            for (int i = 0; list != null && i < list.Length; i++)
             {
                 text += list[i].Method.DeclaringType.Name + "." + list[i].Method.Name + "\n";
             }
