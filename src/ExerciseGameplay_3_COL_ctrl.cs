@@ -93,10 +93,9 @@ public class ExerciseGameplay_3_COL_ctrl : ExerciseCollabGameplay_ctrl
     // Update is called once per frame
     void Update()
     {
-        // Runs every frame whether or not a round is active, and expects both delegates to have at
-        // least one listener attached.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        // Runs every frame whether or not a round is active.
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {

@@ -87,6 +87,22 @@ namespace Game.Tests
             Assert.Equal(total, PersistentData.scoreAcumColl);
         }
 
+        static readonly string[] Games = { "LoadPPG", "LoadSteven", "LoadWBB", "LoadAdventure" };
+
+        [Fact]
+        public void RoundWhoseEventsHaveNoSubscriberStillCountsDownAndFinishes()
+        {
+            foreach (string game in Games)
+            {
+                Interfaz_Col_manager manager = Open(game, "CollGame1", "0_0_0");
+                manager.exercise.onFinishExercise = null;
+                manager.exercise.onDetectMove = null;
+                Play.Run("call CountDownCollAnim ExitCountDown", "wait 31");
+                Assert.True(manager.exercise.SetDuration() <= 0, game);
+                Assert.DoesNotContain("error:", output.ToString());
+            }
+        }
+
         [Fact]
         public void HomePanelMarksTheTopBestScoreAndNoneBeforeAnyScore()
         {
