@@ -134,8 +134,8 @@ public class ExerciseGameplay_1_COL_ctrl : ExerciseCollabGameplay_ctrl
             {
                 // Clamped so readers of GetSeconds see 0 instead of a small negative overshoot.
                 seconds = 0;
-                StopExercise();
                 if (onFinishExercise != null) onFinishExercise();
+                StopExercise();
             }
 
             // Unlike the solo controllers, sensing always runs here; NeedScoreExercise always
@@ -337,8 +337,8 @@ public class ExerciseGameplay_1_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     public override void StopExercise()
     {
-        // Points are zeroed on stop, and also on the timer-driven stop, so read GetPoints before
-        // StopExercise or the finish event handlers see 0.
+        // Points are zeroed on stop, so the next round starts from 0. The timer-driven stop runs
+        // after the finish event, so its handlers still read the round's points with GetPoints.
         counterPointsEx = 0;
         // stepsAudio is stopped for every sub-exercise, not only the second, so it must always be
         // assigned.

@@ -107,13 +107,13 @@ public class ExerciseGameplay_2_COL_ctrl : ExerciseCollabGameplay_ctrl
             if (seconds <= 0)
             {
                 seconds = 0;
-                // StopExercise clears the score before listeners hear onFinishExercise, so
-                // GetPoints reads 0 inside that callback.
-                StopExercise();
+                // Listeners hear onFinishExercise before StopExercise clears the score, so
+                // GetPoints still reads the round's points inside that callback.
                 if (onFinishExercise != null)
                 {
                     onFinishExercise();
                 }
+                StopExercise();
             }
 
             var accelNoFilter = FilterLowPass(Input.acceleration, ref lowPassBuferPos, ref lowPassBuferPosIx);

@@ -108,13 +108,13 @@ public class ExerciseGameplay_3_COL_ctrl : ExerciseCollabGameplay_ctrl
             if (seconds <= 0)
             {
                 seconds = 0;
-                // The score is cleared before listeners hear onFinishExercise, so GetPoints reads
-                // 0 inside that callback.
-                StopExercise();
+                // The score is cleared only after listeners hear onFinishExercise, so GetPoints
+                // reads the round's points inside that callback.
                 if (onFinishExercise != null)
                 {
                     onFinishExercise();
                 }
+                StopExercise();
             }
 
             var accelNoFilter = FilterLowPass(Input.acceleration, ref lowPassBuferPos, ref lowPassBuferPosIx);

@@ -104,6 +104,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FinishListenerReadsTheRoundsPoints()
+        {
+            foreach (string game in Games)
+            {
+                ExerciseCollabGameplay_ctrl exercise = Open(game, "CollGame1", "0_0_0").exercise;
+                int read = -1;
+                exercise.onFinishExercise += () => read = exercise.GetPoints();
+                PlayRound(1, 3);
+                Assert.Equal(30, read);
+            }
+        }
+
+        [Fact]
         public void HomePanelMarksTheTopBestScoreAndNoneBeforeAnyScore()
         {
             Interfaz_Col_manager manager = Open("LoadWBB", "CollGame3", "20_70_40");
