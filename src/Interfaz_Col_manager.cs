@@ -537,8 +537,8 @@ public class Interfaz_Col_manager : MonoBehaviour
 
     /// <summary>
     /// At least 30% of the maximum points counts as good. For example, with a maximum of 100, 30
-    /// points is good. The good branch sets the narrator clip but waits for FinishPointsCount to
-    /// play it. The bad clip is set in PlayNarratorAudio.
+    /// points is good. Each branch sets its narrator clip, which FinishPointsCount or
+    /// PlayNarratorAudio plays when the count ends.
     /// </summary>
     public void GoToFeedback()
     {
@@ -585,6 +585,8 @@ public class Interfaz_Col_manager : MonoBehaviour
             charControllerContxFBBad.startAnimation = nameAnimationFBBad;
             charControllerContxFBBad.playOnStart = true;
 
+            narratorAudio.clip = audioNarratorColl.exerciseList[idExercise].feedbackBad[numberExColl - 1].GetLocalizedAudio(language);
+
             feedbackText.text = textExercise.exerciseList[idExercise].feedbackBad[numberExColl - 1].text.GetLocalizedText(language);
         }
 
@@ -620,7 +622,6 @@ public class Interfaz_Col_manager : MonoBehaviour
     void PlayNarratorAudio()
     {
         feedBExerciseAudio.Play();
-        narratorAudio.clip = audioNarratorColl.exerciseList[idExercise].feedbackBad[numberExColl - 1].GetLocalizedAudio(language);
 
         if (coroutineNarrator != null)
         {

@@ -117,6 +117,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FeedbackNarrationIsGoodOrBadAsTheFeedbackIs()
+        {
+            Open("LoadPPG", "CollGame1", "0_0_0");
+            PlayRound(1, 2);
+            Assert.Contains("sound: exerciseList[0].feedbackBad[0].spanish", output.ToString());
+
+            Open("LoadPPG", "CollGame1", "100_0_0");
+            PlayRound(1, 9);
+            Assert.Contains("sound: exerciseList[0].feedbackGood[0].spanish", output.ToString());
+            Assert.DoesNotContain("feedbackBad[0].spanish", output.ToString());
+        }
+
+        [Fact]
         public void HomePanelMarksTheTopBestScoreAndNoneBeforeAnyScore()
         {
             Interfaz_Col_manager manager = Open("LoadWBB", "CollGame3", "20_70_40");
