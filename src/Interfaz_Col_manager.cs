@@ -893,6 +893,7 @@ public class Interfaz_Col_manager : MonoBehaviour
         contexExercises.SetActive(true);
         isCountdown = false;
         isContex = true;
+        points = 0;
         iTween.MoveTo(labelUpdateScore, iTween.Hash("position", new Vector3(0, 350, 0), "time", 1, "islocal", true));
         iTween.MoveTo(uiFeedback, iTween.Hash("position", posStartFeed.transform.position, "time", 1));
     }

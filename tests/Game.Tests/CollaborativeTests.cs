@@ -41,9 +41,9 @@ namespace Game.Tests
         }
 
         /// <summary>Picks the sub-exercise, swipes the countdown panel in, ends the countdown, shakes, and waits out the time and the count-up.</summary>
-        static void PlayRound(int subExercise, int moves)
+        static void PlayRound(int subExercise, int moves, bool retry = false)
         {
-            Play.Run("call Interfaz_Col_manager GoToContexExercise " + subExercise, "run 40",
+            Play.Run(retry ? "call Interfaz_Col_manager RefreshExerciseColl" : "call Interfaz_Col_manager GoToContexExercise " + subExercise, "run 40",
                 "touch Began 1000 360", "run 1", "touch Moved 500 360 -500 0", "run 1", "touch Ended 500 360", "run 20",
                 "call CountDownCollAnim ExitCountDown", "run 3");
             for (int i = 0; i < moves; i++) Play.Run("accel 0 0 -2", "wait 0.2", "accel 0 0 -1", "wait 0.2");
@@ -114,6 +114,17 @@ namespace Game.Tests
                 PlayRound(1, 3);
                 Assert.Equal(30, read);
             }
+        }
+
+        [Fact]
+        public void RetryWithoutMovesScoresNoneAgainstTheFirstRound()
+        {
+            Interfaz_Col_manager manager = Open("LoadPPG", "CollGame1", "0_0_0");
+            PlayRound(1, 2);
+            Assert.Equal("20", manager.textCurrentScoreFB.text);
+            PlayRound(1, 0, true);
+            Assert.Equal("0", manager.textCurrentScoreFB.text);
+            Assert.Equal("20", manager.textHighScoreFB.text);
         }
 
         [Fact]
