@@ -158,6 +158,8 @@ public class AthleteGameInfo_manager : MonoBehaviour
 	public void LoadHome() 
 	{
 		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects();
 
 		if (PersistentData.loadedFromProfile)
@@ -171,6 +173,9 @@ public class AthleteGameInfo_manager : MonoBehaviour
 	public void CloseGame() 
 	{
 	    PersistentData.achievementsRequirements[8] = 1;
+		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects();
 
 		if (PersistentData.loadedFromProfile) 

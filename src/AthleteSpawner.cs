@@ -28,9 +28,8 @@ public class AthleteSpawner : MonoBehaviour
 
 	public IEnumerator SpawnRandomObject(GameObject spawningItem, float waitTime) 
 	{
-		// The wait is always one second; the waitTime parameter and the spawningItem argument are
-		// not used in this method.
-		yield return new WaitForSeconds(1);
+		// The spawningItem argument is not used in this method.
+		yield return new WaitForSeconds(waitTime);
 
 		if (!AGI.gameOver) 
 		{

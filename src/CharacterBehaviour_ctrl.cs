@@ -309,6 +309,8 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	public void LoadHome() 
 	{
 		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects();
 
 		if (PersistentData.loadedFromProfile)
@@ -322,6 +324,9 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	public void CloseGame() 
 	{
 	    PersistentData.achievementsRequirements[8] = 1;
+		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects();
 
 		if (PersistentData.loadedFromProfile) 

@@ -146,7 +146,7 @@ public class CharacterController_ctrl : MonoBehaviour
 				fingerIsOn = true;
 				if(x != 0 && y != 0)
 				{
-					transform.position = mainCam.ScreenToWorldPoint(new Vector3(x, y, 10));
+					transform.position = new Vector3(x, y, transform.position.z);
 				}
 				iTween.MoveTo(movingBackground, iTween.Hash("x", 8.65f, "time", 60, "easetype", "linear"));
 				distanceReference.position = new Vector3 (0, transform.position.y, transform.position.z);
@@ -248,8 +248,10 @@ public class CharacterController_ctrl : MonoBehaviour
 
 	public void LoadHome()
 	{
-		// This resets timeScale in case the game was paused when leaving.
+		// This resets timeScale and the mixers in case the game was paused when leaving.
 		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat ("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat ("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects ();
 
 		if(PersistentData.loadedFromProfile == true)
@@ -263,6 +265,9 @@ public class CharacterController_ctrl : MonoBehaviour
 	public void CloseGame()
 	{
 		PersistentData.achievementsRequirements[8] = 1;
+		Time.timeScale = 1;
+		sfxMixer.audioMixer.SetFloat ("FXVolume", PersistentData.soundFXVolume);
+		musicMixer.audioMixer.SetFloat ("MusicVolume", PersistentData.musicVolume);
 		DestroySpawnedObjects ();
 
 		if(PersistentData.loadedFromProfile == true)

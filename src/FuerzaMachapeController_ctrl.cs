@@ -234,9 +234,11 @@ public class FuerzaMachapeController_ctrl : MonoBehaviour
     }
     public void LoadHome()
     {
-        // Restores time in case the player leaves while paused; otherwise the next scene would
-        // stay frozen.
+        // Restores time and the mixers in case the player leaves while paused; otherwise the next
+        // scene would stay frozen and silent.
         Time.timeScale = 1;
+        sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+        musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
         DestroySpawnedObjects();
         if (PersistentData.loadedFromProfile)
         {
@@ -250,6 +252,9 @@ public class FuerzaMachapeController_ctrl : MonoBehaviour
     {
         // Marks achievement requirement slot 8 before leaving.
         PersistentData.achievementsRequirements[8] = 1;
+        Time.timeScale = 1;
+        sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+        musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
         DestroySpawnedObjects();
         if (PersistentData.loadedFromProfile)
         {

@@ -310,8 +310,11 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
     public void LoadHome()
     {
-        // timeScale is global, so a pause left at 0 would carry into the menu scene.
+        // timeScale and the mixers are global, so a pause left at 0 and -80 dB would carry into the
+        // menu scene.
         Time.timeScale = 1;
+        sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+        musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
         DestroySpawnedObjects();
 
         if (PersistentData.loadedFromProfile)
@@ -325,6 +328,9 @@ public class SumoCharacterController_ctrl : MonoBehaviour
     {
         // Requirement slot 8 is marked as met whenever the game is closed.
         PersistentData.achievementsRequirements[8] = 1;
+        Time.timeScale = 1;
+        sfxMixer.audioMixer.SetFloat("FXVolume", PersistentData.soundFXVolume);
+        musicMixer.audioMixer.SetFloat("MusicVolume", PersistentData.musicVolume);
         DestroySpawnedObjects();
 
         if (PersistentData.loadedFromProfile)

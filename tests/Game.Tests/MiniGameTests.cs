@@ -158,6 +158,55 @@ namespace Game.Tests
             PersistentData.loadedFromProfile = false;
         }
 
+        [Fact]
+        public void LeavingAPausedGameByCloseOrHomeLeavesTimeRunningAndTheSoundOn()
+        {
+            string[][] games =
+            {
+                new[] { "MiniGame_1", "CharacterBehaviour_ctrl", "CharacterBehaviour_ctrl", "Tutorial" },
+                new[] { "MiniGame_2", "AthleteGameInfo_manager", "AthleteGameInfo_manager", "Tutorial" },
+                new[] { "MiniGame_3", "CharacterController_ctrl", "CharacterController_ctrl", "Tutorial" },
+                new[] { "MiniGame_4", "SumoCharacterController_ctrl", "SumoCharacterController_ctrl", "Tutorial" },
+                new[] { "MiniGame_5", "FuerzaMapacheSpawner", "FuerzaMachapeController_ctrl", "BeginPlay" },
+            };
+            foreach (string[] game in games)
+                foreach (string leave in new[] { "CloseGame", "LoadHome" })
+                {
+                    StringWriter output = StartPlaying(game[0], "call " + game[1] + " BeginPlay " + game[3]);
+                    Play.Run("call " + game[1] + " PauseGame PauseButton", "call " + game[2] + " " + leave, "run 2");
+                    Assert.Equal(1, Time.timeScale);
+                    string afterPause = output.ToString().Substring(output.ToString().LastIndexOf("= -80"));
+                    Assert.Contains("mixer: FXVolume = " + PersistentData.soundFXVolume, afterPause);
+                    Assert.Contains("mixer: MusicVolume = " + PersistentData.musicVolume, afterPause);
+                }
+        }
+
+        [Fact]
+        public void LaneCatchFoodComesAtTheSpawnersInterval()
+        {
+            StartPlaying("MiniGame_2", "call AthleteGameInfo_manager BeginPlay Tutorial");
+            var manager = GameObject.FindGameObjectWithTag("GameController").GetComponent<AthleteGameInfo_manager>();
+            // The spawners wait 2 to 3 s between items.
+            Play.Run("wait 1.5");
+            Assert.Empty(manager.foodOnLevel);
+            Play.Run("wait 1.5");
+            Assert.Equal(2, manager.foodOnLevel.Count);
+        }
+
+        [Fact]
+        public void FingerDragStartsAtTheScreenCentreWhereverTheCameraStands()
+        {
+            PersistentData.languange = 0;
+            PersistentData.loadedFromProfile = false;
+            Play.Start("MainMenu");
+            PlayerPrefs.SetString("FavoriteGames", "0_0_0_0_0");
+            Play.Run("add MiniGame_3");
+            var character = GameObject.Find("Character").GetComponent<CharacterController_ctrl>();
+            character.mainCam.transform.position = new Vector3(2, 1, -10);
+            Play.Run("run 1", "call CharacterController_ctrl BeginPlay Tutorial", "wait 3.1");
+            Near(new Vector3(2, 1, 0), character.transform.position);
+        }
+
         static Vector3 At(string name) { return Host.Find(name).transform.position; }
 
         static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual); }
