@@ -11,10 +11,9 @@ namespace Runner
         {
             Add("MovingClouds", () =>
             {
-                // The cloud drifts along its own left and comes back when its y passes -9: it stands turned a quarter.
+                // The cloud drifts down and comes back at the top when its y passes -9.
                 GameObject cloud = Obj("Cloud");
                 cloud.transform.position = new Vector3(2, -5, 0);
-                cloud.transform.rotation = Quaternion.Euler(0, 0, 90);
                 On<SpriteRenderer>(cloud);
                 On<MovingClouds>(cloud).randomClouds = Enumerable.Range(0, 4).Select(i => new Sprite { name = "randomClouds[" + i + "]" }).ToArray();
             });

@@ -12,6 +12,6 @@ public class PathTest : MonoBehaviour
 	void Update ()
 	{
 		// Translate uses local space, so the motion follows this object's rotation.
-		transform.Translate (Vector3.right * (Time.deltaTime + 10));
+		transform.Translate (Vector3.right * (Time.deltaTime * 10));
 	}
 }

@@ -60,6 +60,27 @@ namespace Game.Tests
         static void Near(Vector3 expected, Vector3 actual) { Assert.True((expected - actual).magnitude < 1e-4f, expected + " != " + actual); }
 
         [Fact]
+        public void CloudDriftsDownAndComesBackAtTheTop()
+        {
+            Play.Start("MovingClouds");
+            Transform cloud = Host.Find("Cloud").transform;
+            Play.Run("run 30");
+            Assert.InRange(cloud.position.y, -8, -6);
+            Play.Run("run 45");
+            Assert.InRange(cloud.position.y, 5, 9);
+        }
+
+        [Fact]
+        public void PathTestMovesTenUnitsASecond()
+        {
+            Play.Start("PathTest");
+            Play.Run("run 1");
+            float before = Host.Find("Path").transform.position.x;
+            Play.Run("run 30");
+            Assert.Equal(before + 10, Host.Find("Path").transform.position.x, 2);
+        }
+
+        [Fact]
         public void PanningMaterialMovesItsTextureEveryFrame()
         {
             Play.Start("PanningMaterial");
