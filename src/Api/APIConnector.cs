@@ -57,7 +57,8 @@ namespace Api
             Dictionary<string, string> headers = new Dictionary<string, string>();
             headers.Add("Content-Type", "application/json");
 
-            byte[] bodyRaw = Encoding.UTF8.GetBytes(string.Empty);
+            // A null body makes WWW send a GET; any body, even an empty one, makes it a POST.
+            byte[] bodyRaw = null;
 
             WWW www = new WWW(url, bodyRaw, headers);
             // Unlike POST, no timeout coroutine is started here, so this call waits for as long as

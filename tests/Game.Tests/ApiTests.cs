@@ -45,6 +45,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GetIsSentAsAGet()
+        {
+            int port = GameServer.Server.FreePort();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            string method = null;
+            listener.BeginGetContext(result =>
+            {
+                HttpListenerContext context = listener.EndGetContext(result);
+                method = context.Request.HttpMethod;
+                context.Response.Close();
+            }, null);
+
+            Player.Reset();
+            APIConnector api = new GameObject("api").AddComponent<APIConnector>();
+            bool done = false;
+            api.GET<string, string>("http://127.0.0.1:" + port + "/", (top, text) => top(text, null), (text, unused) => done = true);
+            for (int i = 0; i < 200 && !done; i++)
+            {
+                Thread.Sleep(10);
+                Player.Frame();
+            }
+            Assert.True(done);
+            Assert.Equal("GET", method);
+        }
+
+        [Fact]
         public void ScoreReplyIsParsedIntoErrorOrModel()
         {
             var notJson = PostScore("Bad Gateway");
