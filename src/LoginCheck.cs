@@ -48,7 +48,7 @@ public class LoginCheck : MonoBehaviour
                 failNet = true;
                 break;
             }
-            yield return www;
+            yield return null;
         }
 
         Debug.Log(www.isDone);

@@ -22,14 +22,6 @@ namespace Api
 
         public static APIConnector instance;
 
-        private int timer = 0;
-
-        private bool requestEnded = false;
-
-        private IEnumerator coroutineCheckTimeOut;
-
-        private IEnumerator coroutineWaitForRequest;
-
         public static APIConnector Instance
         {
             get
@@ -77,48 +69,41 @@ namespace Api
             byte[] bodyRaw = Encoding.UTF8.GetBytes(req);
 
             WWW www = new WWW(url, bodyRaw, headers);
-            // These fields belong to the instance, so only one POST is tracked at a time, and
-            // starting another resets the timer and replaces the stored coroutines.
-            requestEnded = false;
-            timer = 0;
-            coroutineWaitForRequest = WaitForRequest(www, onComplete, onCompleteTop);
+            // Each POST keeps its own wait and timeout check, so requests in flight at the same
+            // time don't stop or time out each other.
+            IEnumerator coroutineWaitForRequest = WaitForRequest(www, onComplete, onCompleteTop);
             StartCoroutine(coroutineWaitForRequest);
 
-            coroutineCheckTimeOut = CheckTimeout(onComplete, onCompleteTop);
-            StartCoroutine(coroutineCheckTimeOut);
+            StartCoroutine(CheckTimeout(www, coroutineWaitForRequest, onComplete, onCompleteTop));
 
             return www;
         }
 
-        public IEnumerator CheckTimeout<T1, T2>(Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
+        public IEnumerator CheckTimeout<T1, T2>(WWW www, IEnumerator coroutineWaitForRequest, Action<Action<T1, T2>, string> onComplete, Action<T1, T2> onCompleteTop)
         {
             Debug.Log("GOING!");
 
-            // The loop ends after WAIT_TIME ticks, or earlier once WaitForRequest sets
-            // requestEnded.
-            while (timer < WAIT_TIME && !requestEnded)
+            int timer = 0;
+            // The loop ends after WAIT_TIME ticks, or earlier once the request is done.
+            while (timer < WAIT_TIME && !www.isDone)
             {
                 timer++;
                 yield return new WaitForSeconds(1);
             }
 
-            if (!requestEnded)
+            if (!www.isDone)
             {
                 Debug.Log("GOING END!");
-                StopCoroutine(coroutineCheckTimeOut);
                 // Stopping WaitForRequest keeps a late reply from calling onComplete again after
                 // "timeout" has been reported.
                 StopCoroutine(coroutineWaitForRequest);
 
                 // The parsers treat "timeout" as a non-JSON reply and report it as networkErr.
                 onComplete(onCompleteTop, "timeout");
-
-                requestEnded = true;
             }
             else
             {
                 Debug.Log("STOP CHECKTIMEOUT");
-                StopCoroutine(coroutineCheckTimeOut);
             }
         }
 
@@ -130,10 +115,8 @@ namespace Api
 
             Debug.Log("STOP GOING!");
 
-            // This is set before the callback runs, so on its next tick CheckTimeout takes the
-            // else branch and does not report a timeout.
-            requestEnded = true;
-            StopCoroutine(coroutineCheckTimeOut);
+            // The request is done, so on its next tick CheckTimeout takes the else branch and
+            // does not report a timeout.
 
             if (www.error == null)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using StandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -31,6 +32,27 @@ namespace Game.Tests
             PersistentData.city = city;
             Play.Start("LoginCheck", baseUrl, Application.persistentDataPath);
             Play.Until(() => !Play.Loaded("LoginCheck"));
+        }
+
+        /// <summary>A server on PORT that keeps every request waiting, but the connection check when ANSWERSCHECK.</summary>
+        static HttpListener Slow(int port, bool answersCheck)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            AsyncCallback next = null;
+            next = result =>
+            {
+                try
+                {
+                    HttpListenerContext context = listener.EndGetContext(result);
+                    listener.BeginGetContext(next, null);
+                    if (answersCheck && context.Request.Url.AbsolutePath == "/") context.Response.Close();
+                }
+                catch (Exception) { } // the listener was closed
+            };
+            listener.BeginGetContext(next, null);
+            return listener;
         }
 
         [Fact]
@@ -75,6 +97,26 @@ namespace Game.Tests
             Assert.True(Play.Loaded("Login"));
             Assert.Equal("kept", PersistentData.collaborativeGameName);
             Assert.Equal(0, PlayerPrefs.GetInt("DeviceSubscribed"));
+        }
+
+        [Fact]
+        public void CheckGoesOfflineWhenTheServerDoesNotAnswerTheConnectionCheck()
+        {
+            int port = GameServer.Server.FreePort();
+            using HttpListener slow = Slow(port, false);
+            Check(2, "http://127.0.0.1:" + port + "/", "HasSeenTutorial");
+            Assert.True(Play.Loaded("Login"));
+        }
+
+        [Fact]
+        public void EachRequestTimesOutOnItsOwnWhenTheServerAnswersOnlyTheConnectionCheck()
+        {
+            int port = GameServer.Server.FreePort();
+            using HttpListener slow = Slow(port, true);
+            PersistentData.collaborativeGameName = "kept";
+            Check(2, "http://127.0.0.1:" + port + "/");
+            Assert.True(Play.Loaded("Tutorial"));
+            Assert.Equal("kept", PersistentData.collaborativeGameName);
         }
 
         [Fact]
