@@ -76,7 +76,7 @@ public class ShareScreenshot : MonoBehaviour
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), message);
 
             // establece el tipo base para compartir captura de pantalla
-            intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+            intentObject.Call<AndroidJavaObject>("setType", "image/png");
 
             // Obtiene la actividad actual de Unity
             AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");

@@ -229,6 +229,7 @@ namespace Game.Tests
             var screen = new Texture2D(1, 1);
             Assert.True(screen.LoadImage(File.ReadAllBytes(Directory.GetFiles(data, "*.png").Single())));
             Assert.Equal(1280, screen.width);
+            Assert.Contains("android: android.content.Intent.setType(image/png)", output.ToString());
             Assert.DoesNotContain("error:", output.ToString());
             Directory.Delete(data, true);
         }
