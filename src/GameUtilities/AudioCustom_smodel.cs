@@ -81,6 +81,8 @@ namespace GameUtilities
             if (audioSource.spatialBlend != spatialBlend)
                 audioSource.spatialBlend = spatialBlend;
 
+            if (audioSource.loop != loop)
+                audioSource.loop = loop;
 
 
             // Pitch equals 2^(semitones/12): 12 gives 2.0, -12 gives 0.5, and 7 gives about 1.498.
