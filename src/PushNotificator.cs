@@ -35,7 +35,7 @@ public class PushNotificator : MonoBehaviour
 
     /// <summary>
     /// PushNotificationAPI logs the reply; a reply with status true marks the device subscribed
-    /// so it is not registered again, and lets LoginCheck move on.
+    /// so it is not registered again. Any reply, a failed one too, lets LoginCheck move on.
     /// </summary>
     void GetRegisterDevice(APIErrorMessageModel error, APIRegisterDeviceModel registerDeviceModel)
     {
@@ -44,7 +44,7 @@ public class PushNotificator : MonoBehaviour
         if (error == null && registerDeviceModel.status)
         {
             PlayerPrefs.SetInt("DeviceSubscribed", 1);
-            PersistentData.deviceRegistred = true;
         }
+        PersistentData.deviceRegistred = true;
     }
 }

@@ -117,6 +117,11 @@ namespace Game.Tests
             Check(2, "http://127.0.0.1:" + port + "/");
             Assert.True(Play.Loaded("Tutorial"));
             Assert.Equal("kept", PersistentData.collaborativeGameName);
+
+            // A signed-in player's device registration times out too, and the check still opens the menu.
+            Check(2, "http://127.0.0.1:" + port + "/", "IsLoggedIn");
+            Assert.True(Play.Loaded("MainMenu"));
+            Assert.Equal(0, PlayerPrefs.GetInt("DeviceSubscribed"));
         }
 
         [Fact]
