@@ -59,8 +59,8 @@ public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
             timeExercise -= Time.deltaTime;
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
-            // Stopping first gives the feedback once; the same wrap at each minute applies.
-            if (seconds <= 0) {
+            // Stopping first gives the feedback once.
+            if (timeExercise <= 0) {
                 StopExercise();
                 uiManager.GoToFeedback();
             }

@@ -64,17 +64,15 @@ public class ExerciseGameplayJump_ctrl : ExerciseGameplay_ctrl {
 
 	void Update ()
 	{
-		// Throws if either delegate has no subscriber.
-		dDebug = DDebug.DelegatesList(onFinishExercise.GetInvocationList ());
-		dDebug += DDebug.DelegatesList(onDetectMove.GetInvocationList ());
+		dDebug = DDebug.DelegatesList(onFinishExercise?.GetInvocationList ());
+		dDebug += DDebug.DelegatesList(onDetectMove?.GetInvocationList ());
 		if (isStartGame) {
 			timeExercise -= Time.deltaTime;
 			minutes = timeExercise / 60;
-			// The % 60 wrap makes the exercise end at the first whole minute reached.
 			seconds = timeExercise % 60;
 
 
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				// Stopping before raising the event keeps onFinishExercise from repeating on later
 				// frames.
 				StopExercise ();
@@ -194,6 +192,7 @@ public class ExerciseGameplayJump_ctrl : ExerciseGameplay_ctrl {
 	public override void RestartExercise ()
 	{
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 
 	public override void StartExercise ()

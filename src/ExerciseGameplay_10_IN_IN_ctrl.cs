@@ -94,18 +94,15 @@ public class ExerciseGameplay_10_IN_IN_ctrl : ExerciseGameplay_ctrl {
 
 	void Update ()
 	{
-		// Throws if onFinishExercise or onDetectMove has no subscriber.
-		dDebug = DDebug.DelegatesList(onFinishExercise.GetInvocationList ());
-		dDebug += DDebug.DelegatesList(onDetectMove.GetInvocationList ());
+		dDebug = DDebug.DelegatesList(onFinishExercise?.GetInvocationList ());
+		dDebug += DDebug.DelegatesList(onDetectMove?.GetInvocationList ());
 		if (isStartGame) {
 			timeExercise -= Time.deltaTime;
 			minutes = timeExercise / 60;
-			// seconds wraps every minute, so any duration over 60 s ends at the first whole
-			// minute.
 			seconds = timeExercise % 60;
 
 
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				// Clearing isStartGame before raising the event makes it fire only once.
 				StopExercise ();
 				if (onFinishExercise != null)
@@ -280,8 +277,9 @@ public class ExerciseGameplay_10_IN_IN_ctrl : ExerciseGameplay_ctrl {
 
 	public override void RestartExercise ()
 	{
-		// Restores only the duration; points and the edge state persist.
+		// Restores the duration and clears the points; the edge state persists.
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 
 	public override void StartExercise ()

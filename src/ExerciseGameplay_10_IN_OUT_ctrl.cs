@@ -109,23 +109,18 @@ public class ExerciseGameplay_10_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 
 	// Update is called once per frame
 	void Update () {
-		// GetInvocationList throws if either event has no subscriber, so both must be subscribed
-		// before the first frame.
-		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise.GetInvocationList ());
-		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove.GetInvocationList ());
+		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise?.GetInvocationList ());
+		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove?.GetInvocationList ());
 
 		if (isStartGame) {
 			//reduce tiempo exercise			
 			timeExercise -= Time.deltaTime;
 			//calcula el tiempo restante del exercise 
 			minutes = timeExercise / 60;
-			// seconds is the remainder after whole minutes, so it reaches zero at each full
-			// minute, e.g. 120.0 -> 60.0 -> 0.0, and the session ends at the first minute boundary
-			// it crosses rather than at the total duration.
 			seconds = timeExercise % 60; 
 			// Once stopped, isStartGame is false and this branch is not reached again, so
 			// onFinishExercise fires once per run.
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				StopExercise ();
 				if (onFinishExercise != null) {
 					onFinishExercise ();
@@ -342,11 +337,12 @@ public class ExerciseGameplay_10_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 
 	/// <summary>
-	/// Restores only the duration; points, the edge flag and the charts keep their values.
+	/// Restores the duration and clears the points; the edge flag and the charts are kept.
 	/// </summary>
 	public override void RestartExercise()
 	{
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 
 	public override void StartExercise()

@@ -94,8 +94,8 @@ public class ExerciseGameplay_1_IN_IN_ctrl : ExerciseGameplay_ctrl
 
     private void Update()
     {
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame == true)
         {
@@ -106,7 +106,7 @@ public class ExerciseGameplay_1_IN_IN_ctrl : ExerciseGameplay_ctrl
 
             // The session ends at most once per start, because StopExercise clears isStartGame
             // before the next frame.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 StopExercise();
                 if (onFinishExercise != null)
@@ -315,9 +315,9 @@ public class ExerciseGameplay_1_IN_IN_ctrl : ExerciseGameplay_ctrl
 
     public override void RestartExercise()
     {
-        // Only the timer is restored; counterPoints and the threshold edge state keep their
-        // values.
+        // The timer is restored and counterPoints cleared; the threshold edge state is kept.
         timeExercise = auxTimeExercise;
+        counterPoints = 0;
     }
 
     public override void StartExercise()

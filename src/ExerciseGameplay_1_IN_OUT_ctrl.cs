@@ -107,10 +107,8 @@ public class ExerciseGameplay_1_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	// Update is called once per frame
 	void Update () {
 
-		// GetInvocationList throws on a null event, so both events need a subscriber before this
-		// runs.
-		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise.GetInvocationList ());
-		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove.GetInvocationList ());
+		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise?.GetInvocationList ());
+		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove?.GetInvocationList ());
 		
 
 		if (isStartGame) {
@@ -118,10 +116,8 @@ public class ExerciseGameplay_1_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 			timeExercise -= Time.deltaTime;
 			//calcula el tiempo restante del exercise 
 			minutes = timeExercise / 60;
-			// The remainder hits zero at each whole minute, e.g. a 90 s session stops at 60 s, not
-			// at 0.
 			seconds = timeExercise % 60; 
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				StopExercise ();
 				if (onFinishExercise != null) {
 					onFinishExercise ();
@@ -329,11 +325,12 @@ public class ExerciseGameplay_1_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	
 	/// <summary>
-	/// Only the duration is reset; points and flags carry over.
+	/// The duration and the points are reset; flags carry over.
 	/// </summary>
 	public override void RestartExercise()
 	{
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 	
 	public override void StartExercise()

@@ -103,8 +103,8 @@ public class ExerciseGameplay_2_CA_ctrl : ExerciseGameplay_ctrl {
     void Update ()
     {
         // Lists the current subscribers of both events into the Inspector text field every frame.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame){
 
@@ -117,7 +117,7 @@ public class ExerciseGameplay_2_CA_ctrl : ExerciseGameplay_ctrl {
             // time runs out.
             seconds = timeExercise % 60;
 
-            if (seconds <= 0)   //Indica si se termino el tiempo del ejercicio
+            if (timeExercise <= 0)   //Indica si se termino el tiempo del ejercicio
             {
                 //Informa que el exercicio a finalizado
                 StopExercise();
@@ -295,9 +295,9 @@ public class ExerciseGameplay_2_CA_ctrl : ExerciseGameplay_ctrl {
     public override bool  NeedScoreExercise(){ return needScore; }
     
 	/// <summary>
-	/// Restores only the timer. Points and the filter state are left as they are.
+	/// Restores the timer and clears the points; the filter state is left as it is.
 	/// </summary>
-	public override void RestartExercise(){ timeExercise = auxTimeExercise; }
+	public override void RestartExercise(){ timeExercise = auxTimeExercise; counterPoints = 0; }
     public override void StartExercise(){
         Debug.Log("Ejercicio Inicializado");
         exerciseAudio.Play();

@@ -90,10 +90,9 @@ public class ExerciseGameplay_2_ES_ctrl : ExerciseGameplay_ctrl
 
 	void Update ()
     {
-        // Runs every frame, even before the exercise starts; GetInvocationList throws if either
-        // delegate has no subscribers, so both must have at least one handler by the first frame.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        // Runs every frame, even before the exercise starts.
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -101,9 +100,7 @@ public class ExerciseGameplay_2_ES_ctrl : ExerciseGameplay_ctrl
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
 
-            // seconds is the remainder modulo 60, so this is also true at a whole minute: with
-            // 60.0 left, 60 % 60 is 0 and the exercise stops a minute early.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 // Stop comes before the finish event so isStartGame is already false when handlers
                 // run and the countdown does not fire again next frame.
@@ -150,6 +147,12 @@ public class ExerciseGameplay_2_ES_ctrl : ExerciseGameplay_ctrl
                     // True when speed leaves the band between thresholdDown and thresholdUp, so
                     // thresholdDown is expected to be below thresholdUp, usually negative.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < thresholdDown; // si la velocidad se pasa del umbral
+
+                    if (flagOverThreshold && !oldFlagOverThreshold)
+                    {
+                        counterPoints++;
+                        if (onDetectMove != null) onDetectMove();
+                    }
 
                     oldFlagOverThreshold = flagOverThreshold;
 
@@ -313,11 +316,12 @@ public class ExerciseGameplay_2_ES_ctrl : ExerciseGameplay_ctrl
     }
 
     /// <summary>
-    /// Restores only the time; curves, points, speeds and the filter buffer keep their values.
+    /// Restores the time and clears the points; curves, speeds and the filter buffer are kept.
     /// </summary>
     public override void RestartExercise()
     { 
         timeExercise = auxTimeExercise; 
+        counterPoints = 0;
     }
 
     public override void StartExercise()

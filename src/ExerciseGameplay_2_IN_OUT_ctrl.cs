@@ -105,19 +105,16 @@ public class ExerciseGameplay_2_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	
 	// Update is called once per frame
 	void Update () {
-		// Both events need a subscriber, since GetInvocationList throws on null.
-		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise.GetInvocationList ());
-		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove.GetInvocationList ());
+		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise?.GetInvocationList ());
+		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove?.GetInvocationList ());
 
 		if (isStartGame) {
 			//reduce tiempo exercise			
 			timeExercise -= Time.deltaTime;
 			//calcula el tiempo restante del exercise 
 			minutes = timeExercise / 60;
-			// seconds wraps at each minute, so it reaches zero first at a minute boundary, e.g. 75
-			// s stops after 15 s.
 			seconds = timeExercise % 60; 
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				StopExercise ();
 				if (onFinishExercise != null) {
 					onFinishExercise ();
@@ -316,11 +313,12 @@ public class ExerciseGameplay_2_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	
 	/// <summary>
-	/// Restores the duration only; counterPoints and the threshold flags are unchanged.
+	/// Restores the duration and clears counterPoints; the threshold flags are unchanged.
 	/// </summary>
 	public override void RestartExercise()
 	{
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 	
 	public override void StartExercise()

@@ -92,8 +92,8 @@ public class ExerciseGameplay_3_IN_IN_ctrl : ExerciseGameplay_ctrl {
 
     private void Update()
     {
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame == true)
         {
@@ -103,7 +103,7 @@ public class ExerciseGameplay_3_IN_IN_ctrl : ExerciseGameplay_ctrl {
             seconds = timeExercise % 60f;
 
             // The session ends once per start, because StopExercise clears isStartGame.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 StopExercise();
                 if (onFinishExercise != null)
@@ -310,8 +310,9 @@ public class ExerciseGameplay_3_IN_IN_ctrl : ExerciseGameplay_ctrl {
 
     public override void RestartExercise()
     {
-        // Only the timer is restored; the points and the edge state are kept.
+        // The timer is restored and the points cleared; the edge state is kept.
         timeExercise = auxTimeExercise;
+        counterPoints = 0;
     }
 
     public override void StartExercise()

@@ -102,8 +102,8 @@ public class ExerciseGameplay_4_CA_ctrl : ExerciseGameplay_ctrl {
     {
 
         // Shows the subscribers of both events in the Inspector text field.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
 
         if (isStartGame)
@@ -114,7 +114,7 @@ public class ExerciseGameplay_4_CA_ctrl : ExerciseGameplay_ctrl {
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
             
-            if (seconds <= 0)   //Indica si se termino el tiempo del ejercicio
+            if (timeExercise <= 0)   //Indica si se termino el tiempo del ejercicio
             {
                 //Informa que el exercicio a finalizado
                 StopExercise();
@@ -156,6 +156,12 @@ public class ExerciseGameplay_4_CA_ctrl : ExerciseGameplay_ctrl {
 
                     // The threshold is crossed by fast motion in either direction.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < thresholdDown;
+
+                    if (flagOverThreshold && !oldFlagOverThreshold)
+                    {
+                        counterPoints++;
+                        if (onDetectMove != null) onDetectMove();
+                    }
 
                     oldFlagOverThreshold = flagOverThreshold;
  
@@ -282,9 +288,9 @@ public class ExerciseGameplay_4_CA_ctrl : ExerciseGameplay_ctrl {
     public override bool  NeedScoreExercise(){ return needScore; }
     
 	/// <summary>
-	/// Only the timer is restored to the duration captured in Start.
+	/// The timer is restored to the duration captured in Start, and the points are cleared.
 	/// </summary>
-	public override void RestartExercise(){ timeExercise = auxTimeExercise; }
+	public override void RestartExercise(){ timeExercise = auxTimeExercise; counterPoints = 0; }
     public override void StartExercise(){
         exerciseAudio.Play();
         isStartGame = true;

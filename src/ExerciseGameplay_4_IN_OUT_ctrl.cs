@@ -107,8 +107,8 @@ public class ExerciseGameplay_4_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	
 	void Update () {	
-		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise.GetInvocationList ());
-		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove.GetInvocationList ());
+		dDebug = LorbeNix.DDebug.DelegatesList (onFinishExercise?.GetInvocationList ());
+		dDebug += LorbeNix.DDebug.DelegatesList (onDetectMove?.GetInvocationList ());
 		
 		// Area de ejecucion
 		
@@ -118,9 +118,8 @@ public class ExerciseGameplay_4_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 			timeExercise -= Time.deltaTime;
 			minutes = timeExercise / 60;
 			seconds = timeExercise % 60;
-			// Checks the modulo remainder rather than the total, so the stop fires once that
-			// remainder reaches zero or below.
-			if (seconds <= 0) {
+			// Checks the total remaining time, so the stop fires once it reaches zero or below.
+			if (timeExercise <= 0) {
 				StopExercise ();
 				if (onFinishExercise != null) {
 					onFinishExercise ();
@@ -294,10 +293,11 @@ public class ExerciseGameplay_4_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	
 	/// <summary>
-	/// Resets only the countdown; points and threshold state carry over.
+	/// Resets the countdown and the points; threshold state carries over.
 	/// </summary>
 	public override void RestartExercise () {
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 	
 	public override void StartExercise () {

@@ -91,8 +91,8 @@ public class ExerciseGameplay_5_CA_ctrl : ExerciseGameplay_ctrl {
     void Update ()
     {
         // Copies the subscriber lists of both events into the debug text every frame.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame){
 
@@ -101,7 +101,7 @@ public class ExerciseGameplay_5_CA_ctrl : ExerciseGameplay_ctrl {
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
             
-            if (seconds <= 0)   //Indica si se termino el tiempo del ejercicio
+            if (timeExercise <= 0)   //Indica si se termino el tiempo del ejercicio
             {
                 //Informa que el exercicio a finalizado
                 StopExercise();
@@ -141,6 +141,12 @@ public class ExerciseGameplay_5_CA_ctrl : ExerciseGameplay_ctrl {
 
                     // Speed above thresholdUp or below thresholdDown sets the flag.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < thresholdDown;
+
+                    if (flagOverThreshold && !oldFlagOverThreshold)
+                    {
+                        counterPoints++;
+                        if (onDetectMove != null) onDetectMove();
+                    }
 
                     oldFlagOverThreshold = flagOverThreshold;
  
@@ -264,7 +270,7 @@ public class ExerciseGameplay_5_CA_ctrl : ExerciseGameplay_ctrl {
     public override bool  DuoExercise(){ return isDuoExercise; }
     public override bool  NeedScoreExercise(){ return needScore; }
     
-	public override void RestartExercise(){ timeExercise = auxTimeExercise; }
+	public override void RestartExercise(){ timeExercise = auxTimeExercise; counterPoints = 0; }
     /// <summary>
     /// Both the exercise track and the second audio source start together, and StopExercise stops
     /// both.

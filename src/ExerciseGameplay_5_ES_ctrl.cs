@@ -87,10 +87,8 @@ public class ExerciseGameplay_5_ES_ctrl : ExerciseGameplay_ctrl
 
 	void Update ()
     {
-        // Runs every frame before the start check; GetInvocationList throws when a delegate is
-        // null, so both events need a subscriber before the first frame.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -98,9 +96,7 @@ public class ExerciseGameplay_5_ES_ctrl : ExerciseGameplay_ctrl
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
 
-            // seconds is timeExercise modulo 60, so at exactly 120.0 or 60.0 left it reads 0 and
-            // the exercise ends early.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 // Clears isStartGame before raising the finish event so it is raised once.
                 StopExercise();
@@ -141,6 +137,12 @@ public class ExerciseGameplay_5_ES_ctrl : ExerciseGameplay_ctrl
                     // Outside the band set by thresholdDown and thresholdUp counts as over
                     // threshold.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < thresholdDown; // si la velocidad se pasa del umbral
+
+                    if (flagOverThreshold && !oldFlagOverThreshold)
+                    {
+                        counterPoints++;
+                        if (onDetectMove != null) onDetectMove();
+                    }
 
                     oldFlagOverThreshold = flagOverThreshold;
 
@@ -302,11 +304,12 @@ public class ExerciseGameplay_5_ES_ctrl : ExerciseGameplay_ctrl
     }
 
     /// <summary>
-    /// Only the remaining time is reset; graphs, filter state and points are kept.
+    /// The remaining time and the points are reset; graphs and filter state are kept.
     /// </summary>
     public override void RestartExercise()
     { 
         timeExercise = auxTimeExercise; 
+        counterPoints = 0;
     }
 
     public override void StartExercise()

@@ -85,10 +85,8 @@ public class ExerciseGameplay_8_ES_ctrl : ExerciseGameplay_ctrl
 
 	void Update ()
     {
-        // Evaluated every frame; GetInvocationList throws on a null delegate, so both events need
-        // subscribers before the first Update.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -96,9 +94,7 @@ public class ExerciseGameplay_8_ES_ctrl : ExerciseGameplay_ctrl
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
 
-            // seconds is the remainder modulo 60, so a whole minute left, e.g. 60.0, also reads 0
-            // and ends the exercise.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 // Stopping first keeps the finish event from firing again on later frames.
                 StopExercise();
@@ -137,6 +133,12 @@ public class ExerciseGameplay_8_ES_ctrl : ExerciseGameplay_ctrl
 
                     // Set when speed is above thresholdUp or below thresholdDown.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < thresholdDown; // si la velocidad se pasa del umbral
+
+                    if (flagOverThreshold && !oldFlagOverThreshold)
+                    {
+                        counterPoints++;
+                        if (onDetectMove != null) onDetectMove();
+                    }
 
                     oldFlagOverThreshold = flagOverThreshold;
 
@@ -300,6 +302,7 @@ public class ExerciseGameplay_8_ES_ctrl : ExerciseGameplay_ctrl
     public override void RestartExercise()
     { 
         timeExercise = auxTimeExercise; 
+        counterPoints = 0;
     }
 
     public override void StartExercise()

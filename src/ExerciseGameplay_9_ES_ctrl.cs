@@ -77,19 +77,15 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 
 	void Update ()
 	{
-		// Both delegates must have at least one subscriber here, or GetInvocationList is called on
-		// null and Update throws before any timing runs.
-		dDebug = DDebug.DelegatesList(onFinishExercise.GetInvocationList ());
-		dDebug += DDebug.DelegatesList(onDetectMove.GetInvocationList ());
+		dDebug = DDebug.DelegatesList(onFinishExercise?.GetInvocationList ());
+		dDebug += DDebug.DelegatesList(onDetectMove?.GetInvocationList ());
 		if (isStartGame) {
 			timeExercise -= Time.deltaTime;
 			minutes = timeExercise / 60;
-			// The % 60 wrap means seconds reaches zero at every whole minute, so a 90 s exercise
-			// stops after 30 s, when 60 s remain.
 			seconds = timeExercise % 60;
 
 
-			if (seconds <= 0) {
+			if (timeExercise <= 0) {
 				// Stopping first clears isStartGame, so the finish event fires once and not on
 				// every frame after.
 				StopExercise ();
@@ -113,9 +109,14 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 					realAccelCurve.AddKey (new Keyframe (Time.time, realAccel));
 					Debug.Log (realSpeed);
 					// Speed outside the thresholdDown..thresholdUp band counts as over the
-					// threshold; no points are added in this class.
+					// threshold.
 					flagOverThreshold = ((realSpeed > thresholdUp) || (realSpeed < thresholdDown));
 
+					if (flagOverThreshold && !oldFlagOverThreshold) {
+						counterPoints++;
+						if (onDetectMove != null)
+							onDetectMove ();
+					}
 					oldFlagOverThreshold = flagOverThreshold;
 					currentTime = 0;
 				}
@@ -272,8 +273,9 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 
 	public override void RestartExercise ()
 	{
-		// Resets only the clock; counterPoints and the filter state carry over.
+		// Resets the clock and counterPoints; the filter state carries over.
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 
 	public override void StartExercise ()

@@ -98,8 +98,8 @@ public class ExerciseGameplay_9_IN_OUT_ctrl : ExerciseGameplay_ctrl
 
     private void Update()
     {
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -111,7 +111,7 @@ public class ExerciseGameplay_9_IN_OUT_ctrl : ExerciseGameplay_ctrl
             seconds = timeExercise % 60;
 
             // StopExercise clears isStartGame, so finish fires once; later frames skip this block.
-            if (seconds <= 0)
+            if (timeExercise <= 0)
             {
                 StopExercise();
                 if (onFinishExercise != null) onFinishExercise();
@@ -293,11 +293,12 @@ public class ExerciseGameplay_9_IN_OUT_ctrl : ExerciseGameplay_ctrl
     }
 
     /// <summary>
-    /// Restores only the time; points, flags and the filter keep their values.
+    /// Restores the time and clears the points; flags and the filter keep their values.
     /// </summary>
     public override void RestartExercise()
     {
         timeExercise = auxTimeExercise;
+        counterPoints = 0;
     }
 
     public override void StartExercise()

@@ -398,7 +398,8 @@ public class Interfaz_manager : MonoBehaviour
 		// to stay between 0 and 3.
 		Invoke("PlayAudioFeedback", timeSoundStarsFB[amountStar]);
 		// Two or more stars count as a good result, fewer than two as a bad one.
-		if(amountStar >= 2)
+		// An exercise without a score always ends with the good result.
+		if(amountStar >= 2 || !exercise.NeedScoreExercise())
 		{
 			charControllerContxFBGood = this.CreateCharacter(characterPrefabFBGood, parentCharacterContextFB);
 			charControllerContxFBGood.startAnimation = nameAnimationFBGood;

@@ -104,6 +104,7 @@ namespace Game.Tests
             Interfaz_manager ui = Find<Interfaz_manager>();
             Assert.Equal("exerciseList[51].feedbackGood.spanish", ui.feedbackText.text);
             Assert.False(ui.starsFeedback.activeSelf);
+            Assert.Equal("Good", ui.parentCharacterContextFB.GetChild(0).GetComponent<CharacterContx_ctrl>().startAnimation);
             Assert.Equal(1, Count(output, "sound: endExcAudio"));
 
             output = Begin("ExerciseGameplayJumpStar_ctrl");
@@ -112,6 +113,68 @@ namespace Game.Tests
             Assert.Equal(2, ui.exercise.GetPoints());
             Play.Run("wait 30");
             Assert.Equal(1, Count(output, "sound: endExcAudio"));
+        }
+
+        [Fact]
+        public void ExercisesWhoseEventsHaveNoListenerStillCountDownAndStop()
+        {
+            foreach (string scene in new[] { "Exercise_2_CA", "Exercise_4_CA", "Exercise_6_CA", "Exercise_5_ES", "Exercise_9_ES",
+                "Exercise_3_IN_IN", "Exercise_5_IN_IN", "Exercise_7_IN_IN", "Exercise_3_IN_OUT", "Exercise_4_IN_OUT", "ExerciseJump" })
+            {
+                StringWriter output = Play.Start("MainMenu");
+                Play.Run("add " + scene);
+                Interfaz_manager ui = Find<Interfaz_manager>();
+                ui.enabled = false;
+                Play.Run("run 2", "call " + ui.exercise.GetType().Name + " StartExercise", "wait 21");
+                Assert.InRange(ui.exercise.SetDuration(), -0.1f, 0f);
+                Assert.DoesNotContain("error:", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void ScoredWarmUpsAndStretchesCountEachRisingEdge()
+        {
+            foreach (string scene in new[] { "Exercise_4_CA", "Exercise_5_CA", "Exercise_2_ES", "Exercise_8_ES" })
+            {
+                Begin(scene);
+                ExerciseGameplay_ctrl exercise = Find<Interfaz_manager>().exercise;
+                ((dynamic)exercise).needScore = true;
+                Shake(3);
+                Assert.Equal(3, exercise.GetPoints());
+            }
+        }
+
+        [Fact]
+        public void ExerciseRunsItsWholeTimeThroughAWholeMinute()
+        {
+            PersistentData.achievementsRequirements = new int[34];
+            Play.Start("MainMenu");
+            Play.Run("add Exercise_9_ES");
+            var exercise = Find<ExerciseGameplay_9_ES_ctrl>();
+            exercise.setupExercise.exerciseList[59].child.level3.exerciseDuration = 60.1f;
+            Play.Run("run 2");
+            Swipe("CountDownAnim");
+            Play.Run("wait 1");
+            Assert.True(exercise.isStartGame);
+            Assert.False(Find<Interfaz_manager>().uiFeedback.activeSelf);
+        }
+
+        [Fact]
+        public void RestartedExerciseStartsFromNoPoints()
+        {
+            foreach (string scene in new[] { "Exercise_6_CA", "Exercise_8_CA", "Exercise_3_IN_IN", "Exercise_4_IN_IN", "Exercise_7_IN_OUT" })
+            {
+                Begin(scene);
+                ExerciseGameplay_ctrl exercise = Find<Interfaz_manager>().exercise;
+                Shake(3);
+                Play.Run("wait 21");
+                Assert.True(exercise.GetPoints() >= 2);
+                string type = exercise.GetType().Name;
+                Play.Run("call " + type + " RestartExercise", "call " + type + " StartExercise");
+                Assert.Equal(0, exercise.GetPoints());
+                Shake(1);
+                Assert.Equal(1, exercise.GetPoints());
+            }
         }
 
         [Fact]
