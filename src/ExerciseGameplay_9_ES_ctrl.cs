@@ -109,14 +109,9 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 					realAccelCurve.AddKey (new Keyframe (Time.time, realAccel));
 					Debug.Log (realSpeed);
 					// Speed outside the thresholdDown..thresholdUp band counts as over the
-					// threshold.
+					// threshold; no points are added in this class.
 					flagOverThreshold = ((realSpeed > thresholdUp) || (realSpeed < thresholdDown));
 
-					if (flagOverThreshold && !oldFlagOverThreshold) {
-						counterPoints++;
-						if (onDetectMove != null)
-							onDetectMove ();
-					}
 					oldFlagOverThreshold = flagOverThreshold;
 					currentTime = 0;
 				}
@@ -273,9 +268,8 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 
 	public override void RestartExercise ()
 	{
-		// Resets the clock and counterPoints; the filter state carries over.
+		// Resets only the clock; counterPoints and the filter state carry over.
 		timeExercise = auxTimeExercise;
-		counterPoints = 0;
 	}
 
 	public override void StartExercise ()
