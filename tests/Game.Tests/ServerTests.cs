@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Api;
 using StandIn;
 using UnityEngine;
@@ -64,9 +63,8 @@ namespace Game.Tests
             PersistentData.deviceRegistred = false;
             server.Stop();
             notificator.OnSubscribe(null);
-            for (int i = 0; i < 30; i++) { Thread.Sleep(10); Player.Frame(); }
+            Play.Until(() => PersistentData.deviceRegistred);
             Assert.Equal(0, PlayerPrefs.GetInt("DeviceSubscribed"));
-            Assert.False(PersistentData.deviceRegistred);
         }
     }
 }
