@@ -88,9 +88,9 @@ public class ExerciseDuoGameplay_3_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
         // The difficulty saved for this exercise replaces any value set in the Inspector. This
         // must run before SetupExercise reads it.
         difficulty = PersistentData.dualInside[exerciseNum];
-        // Countdown first fires 2 s after start and then every 3 s, whether or not the exercise
-        // has started.
-        InvokeRepeating("Countdown", 2f, 3f);
+        // Without score no move is detected, so Countdown first fires 2 s after start and then
+        // every 3 s, whether or not the exercise has started.
+        if (!needScore) InvokeRepeating("Countdown", 2f, 3f);
 
         SetupExercise(idExercise, ageUser, difficulty);
 
@@ -110,8 +110,8 @@ public class ExerciseDuoGameplay_3_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     // Update is called once per frame
     void Update()
     {
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -120,16 +120,16 @@ public class ExerciseDuoGameplay_3_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
 
-            // Points are cleared before onFinishExercise runs, so handlers that call GetPoints see
-            // 0.
+            // Points are cleared after onFinishExercise runs, so handlers that call GetPoints see
+            // the round's points.
             if (seconds <= 0)
             {
-                ResetPoints();
                 StopExercise();
                 if (onFinishExercise != null)
                 {
                     onFinishExercise();
                 }
+                ResetPoints();
             }
 
             if (needScore == true)

@@ -89,9 +89,9 @@ public class ExerciseDuoGameplay_5_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
         // The difficulty saved for this exercise replaces any value set in the Inspector. This
         // must run before SetupExercise reads it.
         difficulty = PersistentData.dualInside[exerciseNum];
-        // Countdown first fires 1 s after start and then every second, whether or not the exercise
-        // has started.
-        InvokeRepeating("Countdown", 1, 1);
+        // Without score no move is detected, so Countdown first fires 1 s after start and then
+        // every second, whether or not the exercise has started.
+        if (!needScore) InvokeRepeating("Countdown", 1, 1);
 
         SetupExercise(idExercise, ageUser, difficulty);
 
@@ -111,8 +111,8 @@ public class ExerciseDuoGameplay_5_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     // Update is called once per frame
     void Update()
     {
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
 
         if (isStartGame)
         {
@@ -121,16 +121,16 @@ public class ExerciseDuoGameplay_5_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
             minutes = timeExercise / 60;
             seconds = timeExercise % 60;
 
-            // Points are cleared before onFinishExercise runs, so handlers that call GetPoints see
-            // 0.
+            // Points are cleared after onFinishExercise runs, so handlers that call GetPoints see
+            // the round's points.
             if (seconds <= 0)
             {
-                ResetPoints();
                 StopExercise();
                 if (onFinishExercise != null)
                 {
                     onFinishExercise();
                 }
+                ResetPoints();
             }
 
             if (needScore == true)

@@ -541,8 +541,9 @@ public class Interfaz_Duo_manager : MonoBehaviour
 
 			Invoke("PlayAudioFeedback", timeSoundStarsFB [amountAux]);
 
-			// Good feedback is shown when either player reached at least 2 stars.
-			if (amountStar >= 2 || amountStar_Duo >= 2)
+			// Good feedback is shown when the exercise has no score or either player reached at
+			// least 2 stars, as PlayAudioFeedback narrates.
+			if (!exercise.NeedScoreExercise() || amountStar >= 2 || amountStar_Duo >= 2)
 			{
 				charControllerContxFBGood = CreateCharacter(characterPrefabFBGood, parentCharacterContextFB);
 				charControllerContxFBGood.startAnimation = nameAnimationFBGood;
@@ -667,6 +668,9 @@ public class Interfaz_Duo_manager : MonoBehaviour
 			star1Gameplay.sprite = emptyStar;
 			star2Gameplay.sprite = emptyStar;
 			star3Gameplay.sprite = emptyStar;
+			// A star sound still due from the first player's last move is not played on the second
+			// player's first move.
+			isGetStar = false;
 
 			// The swipe panel and countdown are reset so the second player can swipe again.
 			// isCountdown is cleared to re-enable SlicePanel.

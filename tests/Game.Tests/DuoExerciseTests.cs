@@ -13,15 +13,19 @@ namespace Game.Tests
     {
         static readonly int[] Counters = { 2, 4, 6, 14, 19, 25, 27 };
 
-        static Interfaz_Duo_manager Begin(string scene, out StringWriter output)
+        static Interfaz_Duo_manager Begin(string scene, out StringWriter output, bool needScore = true)
         {
             PersistentData.achievementsRequirements = new int[34];
             PersistentData.dualInside = new int[10];
+            PersistentData.dualOutside = new int[10];
             PersistentData.exercisesDone = new List<int>();
             PersistentData.loadedFromProfile = false;
             output = Play.Start("MainMenu");
-            Play.Run("add " + scene, "run 2");
-            return (Interfaz_Duo_manager)Host.FindComponent("Interfaz_Duo_manager");
+            Play.Run("add " + scene);
+            var ui = (Interfaz_Duo_manager)Host.FindComponent("Interfaz_Duo_manager");
+            ui.exercise.GetType().GetField("needScore").SetValue(ui.exercise, needScore);
+            Play.Run("run 2");
+            return ui;
         }
 
         /// <summary>A whole turn: the swipe, the shakes, and the time running out.</summary>
@@ -102,6 +106,58 @@ namespace Game.Tests
             Turn(30);
             Turn(30);
             Assert.Equal(new[] { 1, 2, 1, 2, 1, 2, 1 }, Counters.Select(i => PersistentData.achievementsRequirements[i]));
+        }
+        [Fact]
+        public void AnExerciseWithNoMoveListenerStillCountsTheMovesAndFinishes()
+        {
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
+            ui.exercise.onDetectMove = null;
+            ExerciseTests.Swipe("CountDownDuoAnim");
+            ExerciseTests.Shake(5);
+            Assert.Equal(5, ui.exercise.GetPoints());
+            Play.Run("wait 21");
+            Assert.True(ui.uiPrepareDuo.activeSelf);
+            Assert.DoesNotContain("error:", output.ToString());
+        }
+
+        [Fact]
+        public void AFinishListenerReadsTheTurnsPointsAndTheNextTurnStartsFromNone()
+        {
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out _);
+            var read = new List<int>();
+            ui.exercise.onFinishExercise += () => read.Add(ui.exercise.GetPoints());
+            Turn(5);
+            Assert.Equal(new[] { 5 }, read);
+            Assert.Equal(0, ui.exercise.GetPoints());
+        }
+
+        [Fact]
+        public void AStillPhoneIsNoMoveAndAStarSoundDueStaysInItsPlayersTurn()
+        {
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
+            Sprite face = ui.faceChar.sprite;
+            ExerciseTests.Swipe("CountDownDuoAnim");
+            Play.Run("accel 0 0 -1", "wait 10");
+            Assert.Equal(face, ui.faceChar.sprite);
+            ExerciseTests.Shake(10);
+            Assert.NotEqual(face, ui.faceChar.sprite);
+            Play.Run("wait 11");
+            ExerciseTests.Swipe("CountDownDuoAnim");
+            ExerciseTests.Shake(1);
+            Assert.DoesNotContain("sound: getStarAudio", output.ToString());
+        }
+
+        [Fact]
+        public void AnExerciseWithoutScoreEndsOnTheGoodCharacterTextAndNarration()
+        {
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output, false);
+            Turn(0);
+            Turn(0);
+            Play.Run("wait 2");
+            Assert.Equal(new[] { 0, 0 }, new[] { ui.amountStar, ui.amountStar_Duo });
+            Assert.Equal("exerciseList[21].feedbackGood.spanish", ui.feedbackText.text);
+            Assert.Equal("Good", Animation(ui));
+            Assert.Contains("sound: exerciseList[21].feedbackGood.spanish", output.ToString());
         }
     }
 }
