@@ -73,9 +73,9 @@ public class ExerciseDuoGameplay_5_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
         // difficulty is overwritten here; exerciseNum must be a valid index into dualOutside.
         difficulty = PersistentData.dualOutside[exerciseNum];
 
-        // Countdown fires onDetectMove once per second from one second after Start, whether or not
-        // the round has started, so listeners also receive these ticks.
-        InvokeRepeating("Countdown", 1.0f, 1.0f);
+        // Without score no move is detected, so Countdown fires onDetectMove once per second from
+        // one second after Start, whether or not the round has started.
+        if (!needScore) InvokeRepeating("Countdown", 1.0f, 1.0f);
         SetupExercise(idExercise, ageUser, difficulty);
         // Keeps the configured duration so RestartExercise can restore it after timeExercise has
         // been counted down.
@@ -91,10 +91,8 @@ public class ExerciseDuoGameplay_5_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
     private void Update()
     {
-        // Both delegates are dereferenced without a null check, so each needs at least one
-        // subscriber before the first Update.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
         if (isStartGame)
         {
             timeExercise -= Time.deltaTime;
@@ -105,11 +103,11 @@ public class ExerciseDuoGameplay_5_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
             if (seconds <= 0)
             {
-                // Points are cleared before listeners hear of the finish, so GetPoints inside an
-                // onFinishExercise handler returns 0.
-                ResetPoints();
+                // Points are cleared after listeners hear of the finish, so GetPoints inside an
+                // onFinishExercise handler returns the round's points.
                 StopExercise();
                 if (onFinishExercise != null) onFinishExercise();
+                ResetPoints();
             }
 
             if (needScore)
@@ -135,13 +133,12 @@ public class ExerciseDuoGameplay_5_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
                     realSpeedCurve.AddKey(new Keyframe(Time.time, realSpeed));
                     realAccelCurve.AddKey(new Keyframe(Time.time, realAccel));
 
-                    // Every sample outside the band from thresholdDown to thresholdUp scores.
-                    // There is no edge detection here, so a sustained movement can add one point
-                    // on each tick, up to about ten per second at 0.1 s.
+                    // A sample outside the band from thresholdDown to thresholdUp scores when the
+                    // one before was inside it, so a sustained movement scores once per crossing.
                     flagOverThreshold = realSpeed > thresholdUp || realSpeed < 
                         thresholdDown;
 
-                    if (flagOverThreshold)
+                    if (!oldFlagOverThreshold && flagOverThreshold)
                     {
                         Debug.Log("Contador");
                         counterPoints++;

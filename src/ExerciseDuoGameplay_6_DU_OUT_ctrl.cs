@@ -72,9 +72,9 @@ public class ExerciseDuoGameplay_6_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
         // must index dualOutside.
         difficulty = PersistentData.dualOutside[exerciseNum];
 
-        // Here the onDetectMove tick repeats every three seconds instead of every second, and it
-        // runs before and after the round as well.
-        InvokeRepeating("Countdown", 3.0f, 3.0f);
+        // Without score no move is detected, so an onDetectMove tick repeats every three seconds
+        // instead, and it runs before and after the round as well.
+        if (!needScore) InvokeRepeating("Countdown", 3.0f, 3.0f);
         SetupExercise(idExercise, ageUser, difficulty);
         // Stored so RestartExercise can reset the countdown to the configured length.
         auxTimeExercise = timeExercise;
@@ -88,10 +88,8 @@ public class ExerciseDuoGameplay_6_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
     private void Update()
     {
-        // GetInvocationList is called on both delegates without null checks, so subscribers must
-        // be attached before Update runs.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
         if (isStartGame)
         {
             timeExercise -= Time.deltaTime;
@@ -102,11 +100,11 @@ public class ExerciseDuoGameplay_6_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
             if (seconds <= 0)
             {
-                // Points are zeroed before onFinishExercise runs, so handlers cannot read the
-                // final score through GetPoints.
-                ResetPoints();
+                // Points are zeroed after onFinishExercise runs, so handlers can read the final
+                // score through GetPoints.
                 StopExercise();
                 if (onFinishExercise != null) onFinishExercise();
+                ResetPoints();
             }
 
             if (needScore)

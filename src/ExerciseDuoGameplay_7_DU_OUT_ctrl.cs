@@ -73,9 +73,9 @@ public class ExerciseDuoGameplay_7_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
         // Overrides the Inspector difficulty with the stored value for this exerciseNum.
         difficulty = PersistentData.dualOutside[exerciseNum];
 
-        // Sends onDetectMove every second from one second after Start, including while the round
-        // is stopped.
-        InvokeRepeating("Countdown", 1.0f,1.0f);
+        // Without score no move is detected, so this sends onDetectMove every second from one
+        // second after Start, including while the round is stopped.
+        if (!needScore) InvokeRepeating("Countdown", 1.0f,1.0f);
         SetupExercise(idExercise,ageUser,difficulty);
         // Keeps the original duration for RestartExercise.
         auxTimeExercise = timeExercise;
@@ -89,9 +89,8 @@ public class ExerciseDuoGameplay_7_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
     private void Update()
     {
-        // No null checks here, so both events need subscribers before the first frame.
-        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise.GetInvocationList());
-        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove.GetInvocationList());
+        dDebug = LorbeNix.DDebug.DelegatesList(onFinishExercise?.GetInvocationList());
+        dDebug += LorbeNix.DDebug.DelegatesList(onDetectMove?.GetInvocationList());
         if (isStartGame)
         {
             timeExercise -= Time.deltaTime;
@@ -102,10 +101,10 @@ public class ExerciseDuoGameplay_7_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
             if (seconds <= 0)
             {
-                // Score is cleared before the finish event, so listeners see zero points.
-                ResetPoints();
+                // Score is cleared after the finish event, so listeners see the round's points.
                 StopExercise();
                 if (onFinishExercise != null) onFinishExercise();
+                ResetPoints();
             }
 
             if (needScore)

@@ -107,44 +107,65 @@ namespace Game.Tests
             Turn(30);
             Assert.Equal(new[] { 1, 2, 1, 2, 1, 2, 1 }, Counters.Select(i => PersistentData.achievementsRequirements[i]));
         }
+        /// <summary>A scene of each player's group of controllers.</summary>
+        static readonly string[] Scenes = { "ExerciseDuo_1_DU_IN", "ExerciseDuo_1_DU_OUT" };
+
         [Fact]
         public void AnExerciseWithNoMoveListenerStillCountsTheMovesAndFinishes()
         {
-            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
-            ui.exercise.onDetectMove = null;
-            ExerciseTests.Swipe("CountDownDuoAnim");
-            ExerciseTests.Shake(5);
-            Assert.Equal(5, ui.exercise.GetPoints());
-            Play.Run("wait 21");
-            Assert.True(ui.uiPrepareDuo.activeSelf);
-            Assert.DoesNotContain("error:", output.ToString());
+            foreach (string scene in Scenes)
+            {
+                Interfaz_Duo_manager ui = Begin(scene, out StringWriter output);
+                ui.exercise.onDetectMove = null;
+                ExerciseTests.Swipe("CountDownDuoAnim");
+                ExerciseTests.Shake(5);
+                Assert.Equal(5, ui.exercise.GetPoints());
+                Play.Run("wait 21");
+                Assert.True(ui.uiPrepareDuo.activeSelf);
+                Assert.DoesNotContain("error:", output.ToString());
+            }
         }
 
         [Fact]
         public void AFinishListenerReadsTheTurnsPointsAndTheNextTurnStartsFromNone()
         {
-            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out _);
-            var read = new List<int>();
-            ui.exercise.onFinishExercise += () => read.Add(ui.exercise.GetPoints());
-            Turn(5);
-            Assert.Equal(new[] { 5 }, read);
-            Assert.Equal(0, ui.exercise.GetPoints());
+            foreach (string scene in Scenes)
+            {
+                Interfaz_Duo_manager ui = Begin(scene, out _);
+                var read = new List<int>();
+                ui.exercise.onFinishExercise += () => read.Add(ui.exercise.GetPoints());
+                Turn(5);
+                Assert.Equal(new[] { 5 }, read);
+                Assert.Equal(0, ui.exercise.GetPoints());
+            }
         }
 
         [Fact]
         public void AStillPhoneIsNoMoveAndAStarSoundDueStaysInItsPlayersTurn()
         {
-            Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
-            Sprite face = ui.faceChar.sprite;
+            foreach (string scene in Scenes)
+            {
+                Interfaz_Duo_manager ui = Begin(scene, out StringWriter output);
+                Sprite face = ui.faceChar.sprite;
+                ExerciseTests.Swipe("CountDownDuoAnim");
+                Play.Run("accel 0 0 -1", "wait 10");
+                Assert.Equal(face, ui.faceChar.sprite);
+                ExerciseTests.Shake(10);
+                Assert.NotEqual(face, ui.faceChar.sprite);
+                Play.Run("wait 11");
+                ExerciseTests.Swipe("CountDownDuoAnim");
+                ExerciseTests.Shake(1);
+                Assert.DoesNotContain("sound: getStarAudio", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void ASustainedMoveCountsOncePerCrossing()
+        {
+            Interfaz_Duo_manager ui = Begin("ExerciseDuo_5_DU_OUT", out _);
             ExerciseTests.Swipe("CountDownDuoAnim");
-            Play.Run("accel 0 0 -1", "wait 10");
-            Assert.Equal(face, ui.faceChar.sprite);
-            ExerciseTests.Shake(10);
-            Assert.NotEqual(face, ui.faceChar.sprite);
-            Play.Run("wait 11");
-            ExerciseTests.Swipe("CountDownDuoAnim");
-            ExerciseTests.Shake(1);
-            Assert.DoesNotContain("sound: getStarAudio", output.ToString());
+            Play.Run("accel 0 0 -3", "run 12", "accel 0 0 -1", "run 12");
+            Assert.Equal(2, ui.exercise.GetPoints());
         }
 
         [Fact]
