@@ -171,6 +171,7 @@ namespace Game.Tests
         [Fact]
         public void AnExerciseWithoutScoreEndsOnTheGoodCharacterTextAndNarration()
         {
+            PersistentData.languange = 0;
             Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output, false);
             Turn(0);
             Turn(0);
