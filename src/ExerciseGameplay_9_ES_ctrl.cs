@@ -109,9 +109,14 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 					realAccelCurve.AddKey (new Keyframe (Time.time, realAccel));
 					Debug.Log (realSpeed);
 					// Speed outside the thresholdDown..thresholdUp band counts as over the
-					// threshold; no points are added in this class.
+					// threshold.
 					flagOverThreshold = ((realSpeed > thresholdUp) || (realSpeed < thresholdDown));
 
+					if (flagOverThreshold && !oldFlagOverThreshold) {
+						counterPoints++;
+						if (onDetectMove != null)
+							onDetectMove ();
+					}
 					oldFlagOverThreshold = flagOverThreshold;
 					currentTime = 0;
 				}
@@ -268,8 +273,9 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 
 	public override void RestartExercise ()
 	{
-		// Resets only the clock; counterPoints and the filter state carry over.
+		// Resets the clock and counterPoints; the filter state carries over.
 		timeExercise = auxTimeExercise;
+		counterPoints = 0;
 	}
 
 	public override void StartExercise ()
