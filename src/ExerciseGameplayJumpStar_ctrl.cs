@@ -119,7 +119,7 @@ public class ExerciseGameplayJumpStar_ctrl : ExerciseGameplay_ctrl {
     }
 
     #region implemented abstract members of ExerciseGameplay_ctrl
-    public override float SetDuration() {
+    public override float GetTimeLeft() {
         return timeExercise;
     }
 

@@ -136,7 +136,7 @@ public class ExerciseGameplayJump_ctrl : ExerciseGameplay_ctrl {
 
 	#region implemented abstract members of ExerciseGameplay_ctrl
 
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

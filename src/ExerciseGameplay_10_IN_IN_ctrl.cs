@@ -226,7 +226,7 @@ public class ExerciseGameplay_10_IN_IN_ctrl : ExerciseGameplay_ctrl {
 
 	#region implemented abstract members of ExerciseGameplay_ctrl
 
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

@@ -280,7 +280,7 @@ public class ExerciseGameplay_10_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 			onDetectMove ();
 		}
 	}
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

@@ -257,7 +257,7 @@ public class ExerciseGameplay_1_ES_ctrl : ExerciseGameplay_ctrl {
     #endregion
 
     #region IExercise
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

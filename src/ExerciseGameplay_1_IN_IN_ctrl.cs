@@ -263,7 +263,7 @@ public class ExerciseGameplay_1_IN_IN_ctrl : ExerciseGameplay_ctrl
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -268,7 +268,7 @@ public class ExerciseGameplay_1_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	{
 		Application.LoadLevel ("ExerciseJump");
 	}
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

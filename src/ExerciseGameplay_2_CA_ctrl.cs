@@ -281,7 +281,7 @@ public class ExerciseGameplay_2_CA_ctrl : ExerciseGameplay_ctrl {
 
 //---------------------- IPlayExercise_ctrl ----------------------//
 
-    public override float SetDuration(){ return timeExercise; }
+    public override float GetTimeLeft(){ return timeExercise; }
     public override float SetSeconds(){ return seconds; }
     public override float GetSeconds(){ return seconds; }
     public override int   GetPoints(){ return counterPoints; }

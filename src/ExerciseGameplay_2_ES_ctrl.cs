@@ -266,7 +266,7 @@ public class ExerciseGameplay_2_ES_ctrl : ExerciseGameplay_ctrl
         Application.LoadLevel("ExerciseJump");
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -249,7 +249,7 @@ public class ExerciseGameplay_2_IN_IN_ctrl : ExerciseGameplay_ctrl
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -256,7 +256,7 @@ public class ExerciseGameplay_2_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 		Application.LoadLevel ("ExerciseJump");
 	}
 
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

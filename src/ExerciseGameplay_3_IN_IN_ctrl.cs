@@ -258,7 +258,7 @@ public class ExerciseGameplay_3_IN_IN_ctrl : ExerciseGameplay_ctrl {
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -250,7 +250,7 @@ public class ExerciseGameplay_3_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	//------  NUEVO ------
 	
-	public override float SetDuration () {
+	public override float GetTimeLeft () {
 		return this.timeExercise;
 	}
 	

@@ -292,7 +292,7 @@ public class ExerciseGameplay_4_IN_IN_ctrl : ExerciseGameplay_ctrl
     }
     #endregion
     #region INHERIT_METHODS
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         // This is the remaining time, so after the countdown starts it no longer equals the
         // configured duration.

@@ -251,7 +251,7 @@ public class ExerciseGameplay_4_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	//------  NUEVO ------
 	
-	public override float SetDuration () {
+	public override float GetTimeLeft () {
 		return this.timeExercise;
 	}
 	

@@ -254,7 +254,7 @@ public class ExerciseGameplay_5_ES_ctrl : ExerciseGameplay_ctrl
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

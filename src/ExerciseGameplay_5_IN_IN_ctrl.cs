@@ -278,7 +278,7 @@ public class ExerciseGameplay_5_IN_IN_ctrl : ExerciseGameplay_ctrl
     }
     #endregion
     #region INHERIT_METHODS
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         // This returns the time still left, not the configured duration, once counting has begun.
         return timeExercise;

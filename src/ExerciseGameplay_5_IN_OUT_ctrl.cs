@@ -252,7 +252,7 @@ public class ExerciseGameplay_5_IN_OUT_ctrl : ExerciseGameplay_ctrl {
 	}
 	//------  NUEVO ------
 	
-	public override float SetDuration () {
+	public override float GetTimeLeft () {
 		return this.timeExercise;
 	}
 	

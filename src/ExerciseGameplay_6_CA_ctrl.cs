@@ -283,7 +283,7 @@ public class ExerciseGameplay_6_CA_ctrl : ExerciseGameplay_ctrl
 
     #region Overrides
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -292,7 +292,7 @@ public class ExerciseGameplay_6_IN_IN_ctrl : ExerciseGameplay_ctrl
     }
     #endregion
     #region INHERIT_METHODS
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         // After the countdown starts, this is the time remaining rather than the original
         // duration.

@@ -206,7 +206,7 @@ public class ExerciseGameplay_6_IN_OUT_ctrl : ExerciseGameplay_ctrl {
         }
     }
     // ------------------------------------------------------------------------------------------
-    public override float SetDuration() {
+    public override float GetTimeLeft() {
         return timeExercise;
     }
 

@@ -243,7 +243,7 @@ public class ExerciseGameplay_7_IN_IN_ctrl : ExerciseGameplay_ctrl {
 	/// <summary>
 	/// Returns the remaining time, not the configured duration.
 	/// </summary>
-	public override float SetDuration(){
+	public override float GetTimeLeft(){
 		return timeExercise;
 	}
 

@@ -208,7 +208,7 @@ public class ExerciseGameplay_7_IN_OUT_ctrl : ExerciseGameplay_ctrl {
         Application.LoadLevel("ExerciseJump");
     }
     // ------------------------------------------------------------------------------------------
-    public override float SetDuration() {
+    public override float GetTimeLeft() {
         return timeExercise;
     }
 

@@ -271,7 +271,7 @@ public class ExerciseGameplay_8_CA_ctrl : ExerciseGameplay_ctrl
 
     #region Overrides
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -250,7 +250,7 @@ public class ExerciseGameplay_8_ES_ctrl : ExerciseGameplay_ctrl
         Application.LoadLevel("ExerciseJump");
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -236,7 +236,7 @@ public class ExerciseGameplay_8_IN_IN_ctrl : ExerciseGameplay_ctrl {
 	public void ReloadScene() {
 		Application.LoadLevel("ExerciseJump");
 	}
-	public override float SetDuration(){
+	public override float GetTimeLeft(){
 		return timeExercise;
 	}
 	public override float SetSeconds()

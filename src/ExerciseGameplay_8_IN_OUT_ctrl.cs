@@ -204,7 +204,7 @@ public class ExerciseGameplay_8_IN_OUT_ctrl : ExerciseGameplay_ctrl {
         Application.LoadLevel("ExerciseJump");
     }
     // ------------------------------------------------------------------------------------------
-    public override float SetDuration() {
+    public override float GetTimeLeft() {
         return timeExercise;
     }
 

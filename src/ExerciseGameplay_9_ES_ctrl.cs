@@ -218,7 +218,7 @@ public class ExerciseGameplay_9_ES_ctrl : ExerciseGameplay_ctrl
 
 	#region implemented abstract members of ExerciseGameplay_ctrl
 
-	public override float SetDuration ()
+	public override float GetTimeLeft ()
 	{
 		return timeExercise;
 	}

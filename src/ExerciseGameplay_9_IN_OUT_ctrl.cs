@@ -243,7 +243,7 @@ public class ExerciseGameplay_9_IN_OUT_ctrl : ExerciseGameplay_ctrl
 
 
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

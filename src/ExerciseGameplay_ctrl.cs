@@ -10,7 +10,7 @@ public abstract class ExerciseGameplay_ctrl : MonoBehaviour {
     /// Raised on each detected move, or on the repeating timer in ExerciseGameplay_9_ES_ctrl.
     /// </summary>
     public System.Action onDetectMove;
-    public abstract float SetDuration();
+    public abstract float GetTimeLeft();
     public abstract float SetSeconds();
     public abstract float GetSeconds();
     public abstract int GetPoints();

@@ -222,14 +222,14 @@ public class Interfaz_manager : MonoBehaviour
 	// Update is called once per frame
 	void Update () {
 
-		if(exercise.SetDuration()>0)
+		if(exercise.GetTimeLeft()>0)
 		{
 			// Shows whole seconds only; for example 7.8 remaining shows as 7.
 			txt_TimeExercise.text = string.Format("{00}", Mathf.Floor(exercise.SetSeconds()));
 		}
 		// The isTickTack flag makes the ticking sound play only once, when five or fewer seconds
 		// remain.
-		if(exercise.SetDuration()<=5 && isTickTack==false){
+		if(exercise.GetTimeLeft()<=5 && isTickTack==false){
 			isTickTack = true;
 			GameUtilities.PlaySound.PlayOneShot(effectsAudioGroup,tickTackAudio, 0.5f);
 		}

@@ -126,7 +126,7 @@ namespace Game.Tests
                 Interfaz_manager ui = Find<Interfaz_manager>();
                 ui.enabled = false;
                 Play.Run("run 2", "call " + ui.exercise.GetType().Name + " StartExercise", "wait 21");
-                Assert.InRange(ui.exercise.SetDuration(), -0.1f, 0f);
+                Assert.InRange(ui.exercise.GetTimeLeft(), -0.1f, 0f);
                 Assert.DoesNotContain("error:", output.ToString());
             }
         }
