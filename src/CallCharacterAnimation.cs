@@ -21,7 +21,7 @@ public class CallCharacterAnimation : MonoBehaviour
 
     Interfaz_manager CreateCharacter(GameObject original, Transform parenCharacter)
     {
-        var clone = (GameObject)Instantiate(original);
+        var clone = Instantiate(original);
         clone.transform.SetParent(parenCharacter);
         clone.transform.localPosition = Vector3.zero;
         clone.name = "CharacterContext";

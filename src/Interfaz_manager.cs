@@ -573,14 +573,12 @@ public class Interfaz_manager : MonoBehaviour
 
 	CharacterContx_ctrl CreateCharacter(GameObject original, Transform parenCharacter)
 	{
-		GameObject go = GameObject.Instantiate (original) as GameObject;
+		GameObject go = GameObject.Instantiate (original);
 		go.transform.SetParent (parenCharacter, false);
 		go.transform.localPosition = Vector3.zero;
 		go.name = "CharacterContext";
 
-		CharacterContx_ctrl charControllerContx = go.GetComponent<CharacterContx_ctrl>();
-
-		return charControllerContx;
+		return go.GetComponent<CharacterContx_ctrl>();
 	}
 
     public void UnlockAchievement()
