@@ -169,12 +169,10 @@ public class Interfaz_manager : MonoBehaviour
 		// countdown once it is dragged past half that width.
 		panelCountDown.anchoredPosition = new Vector2(canvasRect.rect.width, panelCountDown.anchoredPosition.y);
 		amountStar = 0;
-		//Step_01___________________________________________________________________Step_01
 		charControllerContx = this.CreateCharacter(characterPrefab, parentCharacterContext); 
 		charControllerContx.startAnimation = nameAnimation;
 		charControllerContx.playOnStart = true;
 		
-		//Step_01___________________________________________________________________Step_01
 		characterPrefab.SetActive(true);
 		// Each detected move both checks the star thresholds and counts toward a face change, so
 		// these two handlers run once per move.
