@@ -178,7 +178,7 @@ public class ExerciseDuoGameplay_10_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
                     acellmtrPosCurve.AddKey(new Keyframe(Time.time, Input.acceleration.magnitude));
                     realSpeedCurve.AddKey(new Keyframe(Time.time, realSpeed));
                     realAccelCurve.AddKey(new Keyframe(Time.time, realAccel));
-                    flagOverThreshold = (Input.acceleration.magnitude > threshold) ? true : false;
+                    flagOverThreshold = (Input.acceleration.magnitude > threshold);
 
                     if (!oldFlagOverThreshold && flagOverThreshold)
                     {
