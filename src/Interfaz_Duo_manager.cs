@@ -831,7 +831,7 @@ public class Interfaz_Duo_manager : MonoBehaviour
 	{
 		// The instance is parented without keeping world position and centred on the parent. Its
 		// controller is returned so the caller can set the animation before it starts.
-		GameObject NewCharacter = (GameObject)Instantiate(original);
+		GameObject NewCharacter = Instantiate(original);
 		NewCharacter.transform.SetParent(parenCharacter, false);
 		NewCharacter.transform.localPosition = Vector3.zero;
 		NewCharacter.name = "CharacterContext";
