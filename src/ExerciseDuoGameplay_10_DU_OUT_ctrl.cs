@@ -253,7 +253,7 @@ public class ExerciseDuoGameplay_10_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
     }
 
     #region public methods
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

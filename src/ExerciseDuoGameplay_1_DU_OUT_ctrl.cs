@@ -249,7 +249,7 @@ public class ExerciseDuoGameplay_1_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
     }
 
     #region public methods
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -298,7 +298,7 @@ public class ExerciseDuoGameplay_2_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     /// <summary>
     /// Returns the current remaining time, not the configured duration.
     /// </summary>
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

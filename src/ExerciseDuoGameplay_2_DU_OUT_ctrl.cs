@@ -317,7 +317,7 @@ public class ExerciseDuoGameplay_2_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -278,7 +278,7 @@ public class ExerciseDuoGameplay_3_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     }
         
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

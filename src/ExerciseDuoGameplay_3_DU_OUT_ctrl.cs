@@ -297,7 +297,7 @@ public class ExerciseDuoGameplay_3_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
     {
     }
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

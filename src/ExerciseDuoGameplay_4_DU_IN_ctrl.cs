@@ -279,7 +279,7 @@ public class ExerciseDuoGameplay_4_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     }
 
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -279,7 +279,7 @@ public class ExerciseDuoGameplay_5_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     }
 
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

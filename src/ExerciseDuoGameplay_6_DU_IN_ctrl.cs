@@ -271,7 +271,7 @@ public class ExerciseDuoGameplay_6_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     /// <summary>
     /// Despite its name this returns the remaining time, which decreases during a round.
     /// </summary>
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -259,7 +259,7 @@ public class ExerciseDuoGameplay_6_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
     #region PUBLIC FUNCTIONS
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -266,7 +266,7 @@ public class ExerciseDuoGameplay_7_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     /// <summary>
     /// Returns the remaining time, which counts down during a round.
     /// </summary>
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

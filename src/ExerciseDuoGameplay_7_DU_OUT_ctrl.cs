@@ -250,7 +250,7 @@ public class ExerciseDuoGameplay_7_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl
 
     #region PUBLIC FUNCTIONS
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -265,7 +265,7 @@ public class ExerciseDuoGameplay_8_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     /// <summary>
     /// Returns the remaining round time, not a fixed duration.
     /// </summary>
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

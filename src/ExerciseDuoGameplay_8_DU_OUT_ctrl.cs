@@ -293,7 +293,7 @@ public class ExerciseDuoGameplay_8_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl {
 
     #region IExercise
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

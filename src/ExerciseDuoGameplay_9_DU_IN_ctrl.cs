@@ -250,7 +250,7 @@ public class ExerciseDuoGameplay_9_DU_IN_ctrl : ExerciseDuoGameplay_ctrl
     }
 
     #region public methods
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

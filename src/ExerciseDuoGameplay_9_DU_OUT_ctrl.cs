@@ -287,7 +287,7 @@ public class ExerciseDuoGameplay_9_DU_OUT_ctrl : ExerciseDuoGameplay_ctrl {
 
     #region IExercise
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -257,7 +257,7 @@ public class Interfaz_Duo_manager : MonoBehaviour
 
 		uiGamePlay.SetActive(false);
 
-		timeExcersise = exercise.SetDuration();
+		timeExcersise = exercise.GetTimeLeft();
 		slotColorOn = slotNextScreen.color;
 		starsFeedback.SetActive(false);
 		starsFeedbackDuo.SetActive(false);
@@ -297,7 +297,7 @@ public class Interfaz_Duo_manager : MonoBehaviour
 
 	void Update()
 	{
-		if (exercise.SetDuration() > 0)
+		if (exercise.GetTimeLeft() > 0)
 		{
 			txt_TimeExercise.text = string.Format("{00}", Mathf.Floor(exercise.SetSeconds()));
 			txt_TimeExercise_Duo.text = txt_TimeExercise.text;
@@ -305,7 +305,7 @@ public class Interfaz_Duo_manager : MonoBehaviour
 
 		// Tick-tock plays once per screen when five or fewer seconds remain, because isTickTack is
 		// never reset after it is set.
-		if (exercise.SetDuration() <= 5 && !isTickTack)
+		if (exercise.GetTimeLeft() <= 5 && !isTickTack)
 		{
 			isTickTack = true;
 			PlaySound.PlayOneShot(effectsAudioGroup, tickTackAudio, 0.5f);

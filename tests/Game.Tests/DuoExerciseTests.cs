@@ -79,12 +79,12 @@ namespace Game.Tests
             Interfaz_Duo_manager ui = Begin("ExerciseDuo_1_DU_IN", out StringWriter output);
             ExerciseDuoGameplay_ctrl exercise = ui.exercise;
             Turn(10);
-            Assert.Equal(20, exercise.SetDuration());
+            Assert.Equal(20, exercise.GetTimeLeft());
             Assert.Equal(new[] { 0, 0, 10 }, new[] { exercise.GetPoints(), ui.countScore, ui.countScoreP1 });
             ExerciseTests.Swipe("CountDownDuoAnim");
             ExerciseTests.Shake(3);
             Assert.Equal(3, exercise.GetPoints());
-            Assert.Equal(20 - 24 / 30f, exercise.SetDuration(), 3);
+            Assert.Equal(20 - 24 / 30f, exercise.GetTimeLeft(), 3);
             ExerciseTests.Shake(17);
             Play.Run("wait 21");
             Assert.Equal(new[] { 1, 2 }, new[] { ui.amountStar, ui.amountStar_Duo });
