@@ -6,7 +6,7 @@ public abstract class ExerciseCollabGameplay_ctrl : MonoBehaviour {
     /// </summary>
     public System.Action onFinishExercise;
     public System.Action onDetectMove;
-    public abstract float SetDuration();
+    public abstract float GetTimeLeft();
     public abstract float SetSeconds();
     public abstract float GetSeconds();
     public abstract int GetPoints();

@@ -261,7 +261,7 @@ public class ExerciseGameplay_1_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     #region Overrides
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -259,7 +259,7 @@ public class ExerciseGameplay_3_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     #region  Implementacion de la interface de Collaborative
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

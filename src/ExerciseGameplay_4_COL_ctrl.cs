@@ -270,7 +270,7 @@ public class ExerciseGameplay_4_COL_ctrl : ExerciseCollabGameplay_ctrl
 
     #region  Implementacion de la interface de Collaborative
 
-    public override float SetDuration()
+    public override float GetTimeLeft()
     {
         return timeExercise;
     }

@@ -367,14 +367,14 @@ public class Interfaz_Col_manager : MonoBehaviour
     void Update()
     {
         // The label is only updated while time remains, so the last shown value stays at the end.
-        if (exercise.SetDuration() > 0)
+        if (exercise.GetTimeLeft() > 0)
         {
             txt_TimeExercise.text = string.Format("{00}", Mathf.Floor(exercise.SetSeconds()));
         }
 
         // isTickTack makes the ticking sound play once per scene, when 5 or fewer seconds remain.
         // It is never reset here.
-        if (exercise.SetDuration() <= 5 && !isTickTack)
+        if (exercise.GetTimeLeft() <= 5 && !isTickTack)
         {
             isTickTack = true;
             PlaySound.PlayOneShot(tickTackAudio, 0.5f);

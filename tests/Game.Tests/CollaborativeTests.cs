@@ -98,7 +98,7 @@ namespace Game.Tests
                 manager.exercise.onFinishExercise = null;
                 manager.exercise.onDetectMove = null;
                 Play.Run("call CountDownCollAnim ExitCountDown", "wait 31");
-                Assert.True(manager.exercise.SetDuration() <= 0, game);
+                Assert.True(manager.exercise.GetTimeLeft() <= 0, game);
                 Assert.DoesNotContain("error:", output.ToString());
             }
         }
