@@ -951,10 +951,10 @@ public class Interfaz_Col_manager : MonoBehaviour
         bool updateSocios = false;
         int diferenceScore = 0;
 
-        int temp = Mathf.Max(currentScoreExColl);
-        Debug.Log(temp);
-        List<int> l = new List<int>(currentScoreExColl);
-        int index = l.FindIndex(f => f == temp);
+        int bestScore = Mathf.Max(currentScoreExColl);
+        Debug.Log(bestScore);
+        List<int> scores = new List<int>(currentScoreExColl);
+        int index = scores.FindIndex(score => score == bestScore);
         Debug.Log(index);
 
         // A gain is sent only when FinishPointsCount has set isHighScore and this run is at least
@@ -1019,8 +1019,8 @@ public class Interfaz_Col_manager : MonoBehaviour
             }
         }
 
-        // l was built from the array before any change, so this copy does not alter the values.
-        currentScoreExColl = l.ToArray();
+        // scores was copied from the array before any change, so this does not alter the values.
+        currentScoreExColl = scores.ToArray();
 
         // Exactly three slots are written and saved, so currentScoreExColl and textHighScoreExColl
         // need at least three entries.
