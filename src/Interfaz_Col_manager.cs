@@ -367,14 +367,14 @@ public class Interfaz_Col_manager : MonoBehaviour
     void Update()
     {
         // The label is only updated while time remains, so the last shown value stays at the end.
-        if (exercise.SetDuration() > 0)
+        if (exercise.GetTimeLeft() > 0)
         {
             txt_TimeExercise.text = string.Format("{00}", Mathf.Floor(exercise.SetSeconds()));
         }
 
         // isTickTack makes the ticking sound play once per scene, when 5 or fewer seconds remain.
         // It is never reset here.
-        if (exercise.SetDuration() <= 5 && !isTickTack)
+        if (exercise.GetTimeLeft() <= 5 && !isTickTack)
         {
             isTickTack = true;
             PlaySound.PlayOneShot(tickTackAudio, 0.5f);
@@ -951,10 +951,10 @@ public class Interfaz_Col_manager : MonoBehaviour
         bool updateSocios = false;
         int diferenceScore = 0;
 
-        int temp = Mathf.Max(currentScoreExColl);
-        Debug.Log(temp);
-        List<int> l = new List<int>(currentScoreExColl);
-        int index = l.FindIndex(f => f == temp);
+        int bestScore = Mathf.Max(currentScoreExColl);
+        Debug.Log(bestScore);
+        List<int> scores = new List<int>(currentScoreExColl);
+        int index = scores.FindIndex(score => score == bestScore);
         Debug.Log(index);
 
         // A gain is sent only when FinishPointsCount has set isHighScore and this run is at least
@@ -1019,8 +1019,8 @@ public class Interfaz_Col_manager : MonoBehaviour
             }
         }
 
-        // l was built from the array before any change, so this copy does not alter the values.
-        currentScoreExColl = l.ToArray();
+        // scores was copied from the array before any change, so this does not alter the values.
+        currentScoreExColl = scores.ToArray();
 
         // Exactly three slots are written and saved, so currentScoreExColl and textHighScoreExColl
         // need at least three entries.
