@@ -36,7 +36,7 @@ public class AthleteSpawner : MonoBehaviour
 			int randSpawner = Random.Range(0, spawners.Length);
 			// The prefab is chosen again here at random, independent of the argument that was
 			// passed in.
-			GameObject tempFood = Instantiate(foodParts[Random.Range(0,foodParts.Length)], spawners[randSpawner].position, Quaternion.identity) as GameObject;
+			GameObject tempFood = Instantiate(foodParts[Random.Range(0,foodParts.Length)], spawners[randSpawner].position, Quaternion.identity);
 			tempFood.transform.parent = this.transform;
 
 			AGI.foodOnLevel.Add (tempFood);

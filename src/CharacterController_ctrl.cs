@@ -200,7 +200,7 @@ public class CharacterController_ctrl : MonoBehaviour
 			// The collider is disabled so the line registers only once.
 			other.GetComponent<Collider> ().enabled = false;
 		} else {
-			GameObject shock = Instantiate (shockPrefab, transform.position, Quaternion.identity) as GameObject;
+			GameObject shock = Instantiate (shockPrefab, transform.position, Quaternion.identity);
 			Destroy (shock, 0.25f);
 			// Points never go below 0. For example, 0 minus 10 is clamped back to 0.
 			points -= 10;

@@ -17,7 +17,7 @@ public class HazardSpawner : MonoBehaviour
 		// Each call raises later batches 50 on y.
 		for (int i = 0; i < 40; i++) {
 			int randIndex = Random.Range (0, levelHazards.Count);
-			GameObject hazard = Instantiate (levelHazards [randIndex], startPosition + (Vector3.left * (i * 10)) + characterController.spawnOffset, transform.rotation) as GameObject;
+			GameObject hazard = Instantiate (levelHazards [randIndex], startPosition + (Vector3.left * (i * 10)) + characterController.spawnOffset, transform.rotation);
 			hazard.transform.parent = hazardsParent;
 		}
 		characterController.spawnOffset += new Vector3 (0, 50, 0);

@@ -44,7 +44,7 @@ public class SpawnerBehaviour : MonoBehaviour
 
             foreach (Transform t in spawners)
             {
-                var tempFallingObject = Instantiate(spawningItem, t.position, Quaternion.identity) as GameObject;
+                var tempFallingObject = Instantiate(spawningItem, t.position, Quaternion.identity);
                 tempFallingObject.transform.localScale = t.lossyScale;
                 // Random spin around Z so the drops do not fall identically.
                 tempFallingObject.GetComponent<Rigidbody>().AddTorque(new Vector3(0, 0, (Random.Range(500, -500))));

@@ -29,7 +29,7 @@ public class SplineDecorator : MonoBehaviour {
 		{
 			for (int i = 0; i < items.Length; i++)
 			{ 
-				Transform item = Instantiate(items[i]) as Transform;
+				Transform item = Instantiate(items[i]);
 				Vector3 position = spline.GetPoint(placementIndex * stepSize);
 				item.transform.localPosition = position;
 				if (lookForward) {

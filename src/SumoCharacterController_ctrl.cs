@@ -130,7 +130,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
                 GameObject aux;
                 // The first guide becomes child 0 of curveParent, the start of the path.
-                aux = Instantiate(guideObject, startPosition.position, Quaternion.identity) as GameObject;
+                aux = Instantiate(guideObject, startPosition.position, Quaternion.identity);
                 aux.transform.parent = curveParent;
             }
 
@@ -158,21 +158,21 @@ public class SumoCharacterController_ctrl : MonoBehaviour
                     startPosition.position = endPosition.position;
 
                     GameObject aux;
-                    aux =Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    aux =Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     aux.transform.forward = endPosition.forward;
                     aux.transform.parent = curveParent;
 
                     // The left and right guides are not parented to curveParent, so they never
                     // count among the path children read on release.
                     GameObject leftGuide;
-                    leftGuide =Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    leftGuide =Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     compareDir = aux.transform.forward;
                     leftDirRange = compareDir;
                     leftDirRange *= 20;
                     leftGuide.transform.forward = leftDirRange;
 
                     GameObject rightGuide;
-                    rightGuide = Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    rightGuide = Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     rightDirRange = compareDir;
                     rightDirRange.Scale(new Vector2(0.2f, 0.2f));
                     rightGuide.transform.forward = rightDirRange;

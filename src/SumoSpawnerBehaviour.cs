@@ -45,7 +45,7 @@ public class SumoSpawnerBehaviour : MonoBehaviour
 
 
             //spawn the object
-            aux = Instantiate(spawnObjects[Random.Range(0, maxRange)], tempTransform.position, Quaternion.identity) as GameObject;
+            aux = Instantiate(spawnObjects[Random.Range(0, maxRange)], tempTransform.position, Quaternion.identity);
             foreach (Transform variation in aux.transform) //to each child in prefab
             {
                 // One index picks both sprite and animator, so barrierAnimators needs at least as
@@ -66,7 +66,7 @@ public class SumoSpawnerBehaviour : MonoBehaviour
         //possibility of select a special option
         if (sumoCharacter.points > 20)
         {
-            aux = Instantiate(goalKeeper, new Vector3(Random.Range(-1.4f, 1.4f), 1.2f, 0), Quaternion.identity) as GameObject;
+            aux = Instantiate(goalKeeper, new Vector3(Random.Range(-1.4f, 1.4f), 1.2f, 0), Quaternion.identity);
             if (sumoCharacter.points > 40)
             {
                 aux.GetComponent<SumoClarenceMovement>().canMove = true;
@@ -82,7 +82,7 @@ public class SumoSpawnerBehaviour : MonoBehaviour
             viablePlaces.Remove(tempTransform);
             
             //spawn the obstacle (a curved obstacle)
-            aux = Instantiate(spawnObjects[Random.Range(2, 4)], tempTransform.position, Quaternion.identity) as GameObject;
+            aux = Instantiate(spawnObjects[Random.Range(2, 4)], tempTransform.position, Quaternion.identity);
         }
 
 
