@@ -68,11 +68,10 @@ public class AthleteGameInfo_manager : MonoBehaviour
 		{
 			// The displayed value is taken before the decrement and wrapped with % 60, so 75.4
 			// seconds shows as 15.
-			float tempDecimale = gameTime;
-			int tempEntiere = (int)(tempDecimale % 60);
+			int seconds = (int)(gameTime % 60);
 
 			gameTime -= Time.deltaTime;
-			gameTimeText.text = string.Empty + tempEntiere;
+			gameTimeText.text = string.Empty + seconds;
 
 			// GameOverFunction sets gameOver, so this block and the timer stop after the first
 			// call.

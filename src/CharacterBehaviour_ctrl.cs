@@ -90,13 +90,12 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	{
 		if (beginPlay && !gameOver)
         {
-		    float tempDecimale = gameTime;
 		    // The value is taken before the decrement and shown modulo 60, so 75.4 displays as 15.
-		    int tempEntiere = (int)(tempDecimale % 60);
+		    int seconds = (int)(gameTime % 60);
 
 		    gameTime -= Time.deltaTime;
 
-		    gameTimeText.text = string.Empty + tempEntiere;       
+		    gameTimeText.text = string.Empty + seconds;       
 
             // No swipe is read while the eat animation runs.
             if (!isEating)

@@ -159,8 +159,7 @@ public class CharacterController_ctrl : MonoBehaviour
 			if (fingerIsOn) {
 				// The seconds shown come from the value before this frame's decrement. For
 				// example, 59.7 shows 59.
-				float tmp = gameTime;
-				int seconds = (int)(tmp % 60);
+				int seconds = (int)(gameTime % 60);
 
 				gameTime -= Time.deltaTime;
 

@@ -102,9 +102,9 @@ public class FuerzaMachapeController_ctrl : MonoBehaviour
         {
             // Read before the decrement and shown as int of time % 60. For example, time 75.4
             // shows 15.
-            var minutes = (int)(time % 60);
+            var seconds = (int)(time % 60);
             time -= Time.deltaTime;
-            timeText.text = string.Empty + minutes;
+            timeText.text = string.Empty + seconds;
             pointsText.text = point + pointsString;
 
             //move input

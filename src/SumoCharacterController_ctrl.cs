@@ -107,8 +107,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
         {
             // Seconds are taken before deltaTime is subtracted, so the label shows the value at
             // the start of the frame. The % 60 wraps longer times, e.g. 75.4 shows 15.
-            float secondsLeft = gameTime;
-            int seconds = (int)(secondsLeft % 60);
+            int seconds = (int)(gameTime % 60);
             gameTime -= Time.deltaTime;
             gameTimeText.text = "" + seconds;
 
