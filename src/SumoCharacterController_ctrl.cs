@@ -87,10 +87,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
         // FavoriteGames must hold at least four '_'-separated numeric fields; fewer fields, or
         // text that is not a number, throws here. A 1 in field 3 hides the favourite button.
-        var test = PlayerPrefs.GetString("FavoriteGames");
-        string[] aux = test.Split('_');
-
-        if (int.Parse(aux[3])==1)
+        if (int.Parse(PlayerPrefs.GetString("FavoriteGames").Split('_')[3])==1)
         {
             favoriteButton.SetActive(false);
         }
