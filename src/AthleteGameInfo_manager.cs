@@ -219,14 +219,14 @@ public class AthleteGameInfo_manager : MonoBehaviour
 
 	void DestroySpawnedObjects() 
 	{
-		GameObject[] tempFishList = GameObject.FindGameObjectsWithTag("GoodFood");
-		foreach (GameObject obj in tempFishList) 
+		GameObject[] goodFoods = GameObject.FindGameObjectsWithTag("GoodFood");
+		foreach (GameObject obj in goodFoods) 
 		{
 			Destroy (obj);
 		}
 
-		GameObject[] tempWoodList = GameObject.FindGameObjectsWithTag("BadFood");
-		foreach (GameObject obj in tempWoodList) 
+		GameObject[] badFoods = GameObject.FindGameObjectsWithTag("BadFood");
+		foreach (GameObject obj in badFoods) 
 		{
 			Destroy (obj);
 		}

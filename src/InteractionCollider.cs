@@ -58,12 +58,12 @@ public class InteractionCollider : MonoBehaviour
         // many children as the array has entries.
         for (int i = 0; i < chunks.Length; ++i) 
         {
-		    GameObject wood = Instantiate(chunks[i], other.GetChild(i).position, other.GetChild(i).rotation);
+		    GameObject chunk = Instantiate(chunks[i], other.GetChild(i).position, other.GetChild(i).rotation);
 		    // Random.Range(500, -500) with reversed bounds still yields values between -500 and
 		    // 500, so chunks scatter in any direction.
-		    wood.GetComponent<Rigidbody2D>().AddForce(new Vector2(Random.Range(500,-500), Random.Range(500,-500)));				
-		    wood.GetComponent<Rigidbody2D>().AddTorque(Random.Range(500,-500));
-		    Destroy(wood, 4);
+		    chunk.GetComponent<Rigidbody2D>().AddForce(new Vector2(Random.Range(500,-500), Random.Range(500,-500)));				
+		    chunk.GetComponent<Rigidbody2D>().AddTorque(Random.Range(500,-500));
+		    Destroy(chunk, 4);
         }
     }
 }
