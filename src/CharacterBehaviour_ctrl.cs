@@ -186,10 +186,10 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
                 }
                 nextHold= 0;
             }
-		    // RestartGame ends the round; it does not restart it.
+		    // GameOver ends the round once the time runs out.
 		    if(gameTime <= 0)
 		    {
-                RestartGame();
+                GameOver();
 		    }
         }
 		// This runs every frame, even while paused or after game over, so score changes from
@@ -278,7 +278,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 		StartCoroutine (SB.SpawnRandomObject (SB.fallingObjects[0], 2));
 	}
 
-	void RestartGame() 
+	void GameOver() 
 	{
 	    PersistentData.hasFinish = true;
 		gameOver = true;

@@ -270,10 +270,10 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
             pointsText.text = points + pointsString;
 
-            //restart the game when the game time reach 0
+            //end the game when the game time reach 0
             if (gameTime <= 0)
             {
-                RestartGame();
+                GameOver();
             }
         }
 
@@ -406,7 +406,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
         }
     }
 
-    void RestartGame()
+    void GameOver()
     {
         // This ends the round rather than resetting it: input stops, the finish sound plays, and
         // the score follows.
