@@ -19,7 +19,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	private float hitRate = 1.00f;
 	private float nextHit = 0.00f;
 	private float holdRate = 0.25f;
-	private float nextHold = 0.00f;
+	private float holdTime = 0.00f;
 
 	public Button beginGameButton;
 	public bool beginPlay = false;
@@ -144,7 +144,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 		                            nextHit = Time.time + hitRate;
 		                            // Resetting the hold time means the release of this swipe is
 		                            // not also read as a tap.
-		                            nextHold = 0;
+		                            holdTime = 0;
                                     StartCoroutine(EndPunch());
 		                        }
 		                    }
@@ -154,14 +154,14 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
                     startPosition = endPosition = Vector3.zero;
                 }
             }
-            // nextHold adds up press time; a release before 0.25 s counts as a tap.
+            // holdTime adds up press time; a release before 0.25 s counts as a tap.
             if (Input.GetMouseButton(0)) 
             {
-                nextHold+= Time.deltaTime;            
+                holdTime+= Time.deltaTime;            
             }
             else if (Input.GetMouseButtonUp(0) && !isEating && !isHitting)
             {
-                if(nextHold < holdRate)
+                if(holdTime < holdRate)
                 {		
 		            isEating = true;
                     GetComponent<Animator>().SetBool("isEating", true);
@@ -184,7 +184,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
                     isEating = true; 
                     StartCoroutine(EndEat());
                 }
-                nextHold= 0;
+                holdTime= 0;
             }
 		    // GameOver ends the round once the time runs out.
 		    if(gameTime <= 0)
