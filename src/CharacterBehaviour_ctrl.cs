@@ -19,7 +19,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	private float hitRate = 1.00f;
 	private float nextHit = 0.00f;
 	private float holdRate = 0.25f;
-	private float nextHold = 0.00f;
+	private float holdTime = 0.00f;
 
 	public Button beginGameButton;
 	public bool beginPlay = false;
@@ -90,13 +90,12 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 	{
 		if (beginPlay && !gameOver)
         {
-		    float tempDecimale = gameTime;
 		    // The value is taken before the decrement and shown modulo 60, so 75.4 displays as 15.
-		    int tempEntiere = (int)(tempDecimale % 60);
+		    int seconds = (int)(gameTime % 60);
 
 		    gameTime -= Time.deltaTime;
 
-		    gameTimeText.text = string.Empty + tempEntiere;       
+		    gameTimeText.text = string.Empty + seconds;       
 
             // No swipe is read while the eat animation runs.
             if (!isEating)
@@ -145,7 +144,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 		                            nextHit = Time.time + hitRate;
 		                            // Resetting the hold time means the release of this swipe is
 		                            // not also read as a tap.
-		                            nextHold = 0;
+		                            holdTime = 0;
                                     StartCoroutine(EndPunch());
 		                        }
 		                    }
@@ -155,14 +154,14 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
                     startPosition = endPosition = Vector3.zero;
                 }
             }
-            // nextHold adds up press time; a release before 0.25 s counts as a tap.
+            // holdTime adds up press time; a release before 0.25 s counts as a tap.
             if (Input.GetMouseButton(0)) 
             {
-                nextHold+= Time.deltaTime;            
+                holdTime+= Time.deltaTime;            
             }
             else if (Input.GetMouseButtonUp(0) && !isEating && !isHitting)
             {
-                if(nextHold < holdRate)
+                if(holdTime < holdRate)
                 {		
 		            isEating = true;
                     GetComponent<Animator>().SetBool("isEating", true);
@@ -185,12 +184,12 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
                     isEating = true; 
                     StartCoroutine(EndEat());
                 }
-                nextHold= 0;
+                holdTime= 0;
             }
-		    // RestartGame ends the round; it does not restart it.
+		    // GameOver ends the round once the time runs out.
 		    if(gameTime <= 0)
 		    {
-                RestartGame();
+                GameOver();
 		    }
         }
 		// This runs every frame, even while paused or after game over, so score changes from
@@ -279,7 +278,7 @@ public class CharacterBehaviour_ctrl : MonoBehaviour
 		StartCoroutine (SB.SpawnRandomObject (SB.fallingObjects[0], 2));
 	}
 
-	void RestartGame() 
+	void GameOver() 
 	{
 	    PersistentData.hasFinish = true;
 		gameOver = true;

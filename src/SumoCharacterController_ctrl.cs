@@ -87,10 +87,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
         // FavoriteGames must hold at least four '_'-separated numeric fields; fewer fields, or
         // text that is not a number, throws here. A 1 in field 3 hides the favourite button.
-        var test = PlayerPrefs.GetString("FavoriteGames");
-        string[] aux = test.Split('_');
-
-        if (int.Parse(aux[3])==1)
+        if (int.Parse(PlayerPrefs.GetString("FavoriteGames").Split('_')[3])==1)
         {
             favoriteButton.SetActive(false);
         }
@@ -107,8 +104,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
         {
             // Seconds are taken before deltaTime is subtracted, so the label shows the value at
             // the start of the frame. The % 60 wraps longer times, e.g. 75.4 shows 15.
-            float secondsLeft = gameTime;
-            int seconds = (int)(secondsLeft % 60);
+            int seconds = (int)(gameTime % 60);
             gameTime -= Time.deltaTime;
             gameTimeText.text = "" + seconds;
 
@@ -130,7 +126,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
                 GameObject aux;
                 // The first guide becomes child 0 of curveParent, the start of the path.
-                aux = Instantiate(guideObject, startPosition.position, Quaternion.identity) as GameObject;
+                aux = Instantiate(guideObject, startPosition.position, Quaternion.identity);
                 aux.transform.parent = curveParent;
             }
 
@@ -158,21 +154,21 @@ public class SumoCharacterController_ctrl : MonoBehaviour
                     startPosition.position = endPosition.position;
 
                     GameObject aux;
-                    aux =Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    aux =Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     aux.transform.forward = endPosition.forward;
                     aux.transform.parent = curveParent;
 
                     // The left and right guides are not parented to curveParent, so they never
                     // count among the path children read on release.
                     GameObject leftGuide;
-                    leftGuide =Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    leftGuide =Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     compareDir = aux.transform.forward;
                     leftDirRange = compareDir;
                     leftDirRange *= 20;
                     leftGuide.transform.forward = leftDirRange;
 
                     GameObject rightGuide;
-                    rightGuide = Instantiate(guideObject, endPosition.position, Quaternion.identity) as GameObject;
+                    rightGuide = Instantiate(guideObject, endPosition.position, Quaternion.identity);
                     rightDirRange = compareDir;
                     rightDirRange.Scale(new Vector2(0.2f, 0.2f));
                     rightGuide.transform.forward = rightDirRange;
@@ -274,10 +270,10 @@ public class SumoCharacterController_ctrl : MonoBehaviour
 
             pointsText.text = points + pointsString;
 
-            //restart the game when the game time reach 0
+            //end the game when the game time reach 0
             if (gameTime <= 0)
             {
-                RestartGame();
+                GameOver();
             }
         }
 
@@ -410,7 +406,7 @@ public class SumoCharacterController_ctrl : MonoBehaviour
         }
     }
 
-    void RestartGame()
+    void GameOver()
     {
         // This ends the round rather than resetting it: input stops, the finish sound plays, and
         // the score follows.
