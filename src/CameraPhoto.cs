@@ -62,22 +62,22 @@ public class CameraPhoto : MonoBehaviour
         {
             if (f.Name == "photo.png")
             {
-                byte[] noose2;
+                byte[] photoBytes;
 
                 if (Application.platform == RuntimePlatform.IPhonePlayer)
                 {
-                    noose2 = File.ReadAllBytes(GetiPhoneDocumentsPath() + "/photo.png");
+                    photoBytes = File.ReadAllBytes(GetiPhoneDocumentsPath() + "/photo.png");
                 }
                 else
                 {
-                    noose2 = File.ReadAllBytes(Application.persistentDataPath + "/photo.png");
+                    photoBytes = File.ReadAllBytes(Application.persistentDataPath + "/photo.png");
                 }
 
                 // The 64x64 size is a placeholder; LoadImage resizes the texture to the PNG's own
                 // size.
                 Texture2D tex = new Texture2D(64, 64, TextureFormat.ARGB32, false);
 
-                tex.LoadImage(noose2);
+                tex.LoadImage(photoBytes);
 
                 if (Application.platform == RuntimePlatform.IPhonePlayer)
                 {
@@ -194,20 +194,20 @@ public class CameraPhoto : MonoBehaviour
         }
         else if (leftTextField.text == "USAR")
         {
-            byte[] noose2;
+            byte[] photoBytes;
 
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                noose2 = File.ReadAllBytes(GetiPhoneDocumentsPath() + "/photo.png");
+                photoBytes = File.ReadAllBytes(GetiPhoneDocumentsPath() + "/photo.png");
             }
             else
             {
-                noose2 = File.ReadAllBytes(Application.persistentDataPath + "/photo.png");
+                photoBytes = File.ReadAllBytes(Application.persistentDataPath + "/photo.png");
             }
 
             Texture2D tex = new Texture2D(64, 64, TextureFormat.ARGB32, false);
 
-            tex.LoadImage(noose2);
+            tex.LoadImage(photoBytes);
 
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
