@@ -47,7 +47,7 @@ public class CameraPhoto : MonoBehaviour
             if (!dir.Exists)
             {
                 // The created stream is never closed, so the handle stays open.
-                FileStream Test = File.Create(GetiPhoneDocumentsPath());
+                File.Create(GetiPhoneDocumentsPath());
             }
         }
         else
