@@ -20,9 +20,9 @@ public class AchievementBehaviour : MonoBehaviour
 
         // Holds the decoded unlock flags; the saved string from the language setup has 30 entries,
         // so indexes 30 to 33 stay zero unless set here.
-        int[] temp = new int[34];
+        int[] achievementFlags = new int[34];
 
-        string temp2 = string.Empty;
+        string flagsString = string.Empty;
 
         transform.localPosition = Vector2.zero;
 
@@ -77,27 +77,27 @@ public class AchievementBehaviour : MonoBehaviour
 
             while (j < PlayerPrefs.GetString("Achievements").Split('_').Length)
             {
-                temp[j] = int.Parse(PlayerPrefs.GetString("Achievements").Split('_')[j]);
+                achievementFlags[j] = int.Parse(PlayerPrefs.GetString("Achievements").Split('_')[j]);
                 j++;
             }
         }
 
-        temp[achievementeNumber] = 1;
+        achievementFlags[achievementeNumber] = 1;
         PersistentData.achievements[achievementeNumber] = 1;
 
         j = 0;
 
         // Rebuilds the string with all 34 flags, so after the first unlock a 30-entry save grows
         // to 34 entries.
-        while (j < temp.Length)
+        while (j < achievementFlags.Length)
         {
-            if (j < temp.Length - 1)
+            if (j < achievementFlags.Length - 1)
             {
-                temp2 += temp[j] + "_";
+                flagsString += achievementFlags[j] + "_";
             }
             else
             {
-                temp2 += temp[j] + string.Empty;
+                flagsString += achievementFlags[j] + string.Empty;
             }
 
             j++;
@@ -110,7 +110,7 @@ public class AchievementBehaviour : MonoBehaviour
             PersistentData.outsideAchievementsList.RemoveAt(0);
         }
 
-        PlayerPrefs.SetString("Achievements", temp2);
+        PlayerPrefs.SetString("Achievements", flagsString);
     }
 
     public void ShowAchievementButton(int num)
