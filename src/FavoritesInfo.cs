@@ -58,7 +58,7 @@ public class FavoritesInfo : MonoBehaviour
         {
             // Index 4 is the last field, so it gets no trailing separator; "1_0_0_0_0" stays five
             // fields long.
-            if (i < (4))
+            if (i < 4)
             {
                 gamesArrayInString += gamesArray[i] + "_";
             }
@@ -131,7 +131,7 @@ public class FavoritesInfo : MonoBehaviour
     /// </summary>
     public void FavoriteExersice()
     {
-        string gamesArrayInString = string.Empty;
+        string favoritesString = string.Empty;
 
         string exerciseRef;
 
@@ -142,7 +142,7 @@ public class FavoritesInfo : MonoBehaviour
         PersistentData.achievementsRequirements[18]++;
         
         favoriteSound.Play();
-        gamesArrayInString = PlayerPrefs.GetString("FavoriteExersices");
+        favoritesString = PlayerPrefs.GetString("FavoriteExersices");
 
         // The key is the 1-based exercise number plus 'I'/'D' (isIndividual) and 'O'/'I'
         // (isOutside), e.g. exerciseNum 2, individual, outside gives "3IO".
@@ -173,7 +173,7 @@ public class FavoritesInfo : MonoBehaviour
             exerciseRef = PersistentData.exerciseNum +PersistentData.warmStretch;
         }
 
-        list = new List<string>(gamesArrayInString.Split('_'));
+        list = new List<string>(favoritesString.Split('_'));
 
         if(!list.Contains(exerciseRef))
         {
@@ -181,10 +181,10 @@ public class FavoritesInfo : MonoBehaviour
             // Count includes the trailing empty item, so at most 47 exercises are stored.
             if (list.Count < 48)
             {
-                gamesArrayInString = gamesArrayInString + exerciseRef;
+                favoritesString = favoritesString + exerciseRef;
             }
             //Guarda la informacion
-            PlayerPrefs.SetString("FavoriteExersices", gamesArrayInString);
+            PlayerPrefs.SetString("FavoriteExersices", favoritesString);
         }
         
         //Desactiva el boton porque ya es favorito
