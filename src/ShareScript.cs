@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class ShareScript : MonoBehaviour {
 
 	public	string puntaje;
-	private Interfaz_Col_manager maxPoints;
+	private Interfaz_Col_manager colManager;
 	[TextAreaAttribute(2, 20)]
 	public string[] localizationCollaborative;
 	[TextAreaAttribute(2, 20)]
@@ -50,7 +50,7 @@ public class ShareScript : MonoBehaviour {
 
 		}
 
-		maxPoints = gameObject.GetComponent<Interfaz_Col_manager>();
+		colManager = gameObject.GetComponent<Interfaz_Col_manager>();
 
 	}
 
