@@ -220,8 +220,6 @@ public class ShareScript : MonoBehaviour {
 	void Callback(IGraphResult result)
 	{
 		lastResponseTexture = null;
-
-		lastResponseTexture = null;
 		if (result.Error != null)
 		{
 			lastResponse = "Error Response:\n" + result.Error;
