@@ -116,11 +116,11 @@ public class ExerciseGameplay_4_COL_ctrl : ExerciseCollabGameplay_ctrl
                 StopExercise();
             }
 
-            var accelNoFilter = FilterLowPass(Input.acceleration, ref lowPassBuferPos, ref lowPassBuferPosIx);
+            var accelFiltered = FilterLowPass(Input.acceleration, ref lowPassBuferPos, ref lowPassBuferPosIx);
             // The change of the smoothed magnitude per frame, e.g. 1.02 to 1.05 over 0.02 s gives
             // 1.5.
-            realSpeed = (accelNoFilter.magnitude - oldAccelPos) / Time.deltaTime;
-            oldAccelPos = accelNoFilter.magnitude;
+            realSpeed = (accelFiltered.magnitude - oldAccelPos) / Time.deltaTime;
+            oldAccelPos = accelFiltered.magnitude;
 
             realAccel = (realSpeed - oldSpeed) / Time.deltaTime;
             oldSpeed = realSpeed;

@@ -19,9 +19,9 @@ namespace Api
         public void GetCollaborativeInfoReq(APICollaborativeReq req, Action<APIErrorMessageModel, APICollaborativeModel> onComplete)
         {
             string req_string = JsonHelper.SaveToString(req);
-            Action<Action<APIErrorMessageModel, APICollaborativeModel>, string> onCompleteTop = GetCollaborativeInfoResponse;
+            Action<Action<APIErrorMessageModel, APICollaborativeModel>, string> onResponse = GetCollaborativeInfoResponse;
 
-            api.POST(api.baseUrl + "score/get/collaborative", req_string, onCompleteTop, onComplete);
+            api.POST(api.baseUrl + "score/get/collaborative", req_string, onResponse, onComplete);
         }
 
         public void GetCollaborativeInfoResponse(Action<APIErrorMessageModel, APICollaborativeModel> onCompleteTop, string result)

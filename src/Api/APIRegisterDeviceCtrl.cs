@@ -19,9 +19,9 @@ namespace Api
         public void GetRegisterDeviceInfoReq(APIRegisterDeviceReq req, Action<APIErrorMessageModel, APIRegisterDeviceModel> onComplete)
         {
             string req_string = JsonHelper.SaveToString(req);
-            Action<Action<APIErrorMessageModel, APIRegisterDeviceModel>, string> onCompleteTop = GetRegisterDeviceInfoResponse;
+            Action<Action<APIErrorMessageModel, APIRegisterDeviceModel>, string> onResponse = GetRegisterDeviceInfoResponse;
 
-            api.POST(api.baseUrl + "score/device/register", req_string, onCompleteTop, onComplete);
+            api.POST(api.baseUrl + "score/device/register", req_string, onResponse, onComplete);
         }
 
         public void GetRegisterDeviceInfoResponse(Action<APIErrorMessageModel, APIRegisterDeviceModel> onCompleteTop, string result)

@@ -19,9 +19,9 @@ namespace Api
         public void GetScoreInfoReq(APIScoreReq req, Action<APIErrorMessageModel, APIScoreModel> onComplete)
         {
             string req_string = JsonHelper.SaveToString(req);
-            Action<Action<APIErrorMessageModel, APIScoreModel>, string> onCompleteTop = GetScoreInfoResponse;
+            Action<Action<APIErrorMessageModel, APIScoreModel>, string> onResponse = GetScoreInfoResponse;
 
-            api.POST(api.baseUrl + "score/update/total-score", req_string, onCompleteTop, onComplete);
+            api.POST(api.baseUrl + "score/update/total-score", req_string, onResponse, onComplete);
         }
 
         public void GetScoreInfoResponse(Action<APIErrorMessageModel, APIScoreModel> onCompleteTop, string result)

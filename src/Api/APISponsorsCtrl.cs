@@ -19,9 +19,9 @@ namespace Api
         public void GetSponsorsInfoReq(APISponsorsReq req, Action<APIErrorMessageModel, APISponsorsModel> onComplete)
         {
             string req_string = JsonHelper.SaveToString(req);
-            Action<Action<APIErrorMessageModel, APISponsorsModel>, string> onCompleteTop = GetSponsorsInfoResponse;
+            Action<Action<APIErrorMessageModel, APISponsorsModel>, string> onResponse = GetSponsorsInfoResponse;
 
-            api.POST(api.baseUrl + "score/get/campaing", req_string, onCompleteTop, onComplete);
+            api.POST(api.baseUrl + "score/get/campaing", req_string, onResponse, onComplete);
         }
 
         public void GetSponsorsInfoResponse(Action<APIErrorMessageModel, APISponsorsModel> onCompleteTop, string result)
